@@ -1,0 +1,1 @@
+using UnityEngine; using System.Collections; public class EndGameScreen : MonoBehaviour { private void Start() { } private void Update() { } }
