@@ -145,8 +145,8 @@ public class AIBehaviour : MonoBehaviour
             }
         }
 
-        // Attack-mode pieces get a +1 nudge toward threatened cells.
-        if (move.PieceToMove.MoveType == Mode.Attack && IsThreatened(move.Destination, HumanPossibleMoves))
+        // Every piece gets a +1 nudge toward threatened cells.
+        if (IsThreatened(move.Destination, HumanPossibleMoves))
         {
             moveWeight += 1;
         }

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
-using Common;
 
 /// <summary>
 /// The first instance becomes the singleton; later copies destroy their whole GameObject.

@@ -575,7 +575,7 @@ public class FlowController : MonoBehaviour
 		}
 	}
 
-	public void LocalEndGame(bool lose, bool abandon)
+	public void LocalEndGame(bool lose, bool abandon = false)
 	{
         _gameObjectiveController.EndGame();
 
@@ -622,7 +622,7 @@ public class FlowController : MonoBehaviour
         }
     }
 
-	public void LoseGame(PhotonPlayer loser, bool abandon)
+	public void LoseGame(PhotonPlayer loser, bool abandon = false)
 	{
         Debug.Log("loser : " + loser.ID);
         _scenePhotonView.RPC("RpcGameOver", PhotonTargets.All, loser, abandon);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Tooltip;
 
 /// <summary>
 /// Plays in, idle and out clips one after another; the idle step ends early when Dismiss is set.

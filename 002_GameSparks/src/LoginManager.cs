@@ -2,6 +2,7 @@ using UnityEngine;
 using Chezz;
 using System.Collections;
 using GameSparks.Core;
+using GameSparks.Api.Requests;
 using System.Collections.Generic;
 using Facebook.Unity;
 using UnityEngine.UI;

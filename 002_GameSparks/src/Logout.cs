@@ -8,7 +8,7 @@ using UnityEngine;
     public void OnLogoutClick()
     {
         // Logout happens first so the device login starts from a cleared session.
-        LoginManager.Instance.Logout();
+        LoginManager.Instance.Logout(false);
         LoginManager.Instance.OnClickDevice();
     }
 }

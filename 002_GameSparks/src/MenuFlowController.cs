@@ -274,7 +274,7 @@ public class MenuFlowController : MonoBehaviour {
         var friends = FindObjectOfType<FriendListController>();
         if(friends != null)
         {
-            friends.OnloginOver();
+            friends.OnLoginOver();
         }
 
         // A leftover matchmaking queue from before login is cancelled so no match starts behind

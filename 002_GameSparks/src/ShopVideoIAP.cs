@@ -20,9 +20,9 @@ public class ShopVideoIAP : MonoBehaviour
     public void ShowRewardedAd()
     {
         AppODealManager.Instance.ShowRewarded(
-                                _ctx: (MenuFlowController.Instance.CurrentSubMenu == SubMenu.Shop ? "shop" : "main"),
-                                _reward: true,
-                                _callback: RewardedAdCallback
+                                placement: (MenuFlowController.Instance.CurrentSubMenu == SubMenu.Shop ? "shop" : "main"),
+                                resetEndGameCounter: true,
+                                callback: RewardedAdCallback
                             );
     }
 

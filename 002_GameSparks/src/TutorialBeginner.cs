@@ -50,6 +50,6 @@ public class TutorialBeginner : MonoBehaviour
         UserDataManager.Instance.SaveArmyProfile();
 
         FindObjectOfType<ResultHolder>().BeginnerTutoAnim = true;
-        FlowController.Instance.LocalEndGame(localPlayerWon: false);
+        FlowController.Instance.LocalEndGame(lose: true);
     }
 }

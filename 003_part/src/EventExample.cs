@@ -31,7 +31,7 @@ public class EventExample : MonoBehaviour
     {
         // Runs against the sandbox environment with the collector address given here. Every Send
         // method below assumes this call has already run.
-        FireRooster.Instance.StartSDK ("YOUR_APP_SECRET", Environment.SANDBOX, "http://203.0.113.10:6001");
+        FireRooster.Instance.StartSDK ("YOUR_APP_SECRET", DRAVETIA.Environment.SANDBOX, "http://203.0.113.10:6001");
         StartCoroutine(NiceEffect());
     } 
     private void update()

@@ -1,0 +1,11 @@
+namespace DRAVETIA
+{
+    /// <summary>
+    /// The environment the SDK reports to. It is sent with every event.
+    /// </summary>
+    public enum Environment
+    {
+        SANDBOX,
+        Production
+    }
+}

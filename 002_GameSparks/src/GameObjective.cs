@@ -1,0 +1,7 @@
+public enum GameObjective
+{
+    TakeKing,
+    Survival,
+    Destruction,
+    Tutorial
+}

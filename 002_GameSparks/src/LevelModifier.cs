@@ -1,0 +1,5 @@
+public enum LevelModifier
+{
+    None,
+    Tutorial
+}

@@ -1,0 +1,6 @@
+public enum NodeStatus
+{
+    Lock,
+    Unlock,
+    Completed
+}

@@ -1,0 +1,9 @@
+public enum Skill
+{
+    None,
+    CancelCooldown,
+    ForceCooldown,
+    Commander,
+    Horseman,
+    Mad
+}

@@ -1,0 +1,5 @@
+public enum StatType
+{
+    SpeedIncrease,
+    CooldownDecrease
+}

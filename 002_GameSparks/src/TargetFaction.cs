@@ -1,0 +1,6 @@
+public enum TargetFaction
+{
+    All,
+    Ally,
+    Ennemy
+}

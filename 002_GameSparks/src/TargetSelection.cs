@@ -1,0 +1,5 @@
+public enum TargetSelection
+{
+    EachPiece,
+    OnePiece
+}

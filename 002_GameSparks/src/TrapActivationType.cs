@@ -1,0 +1,7 @@
+public enum TrapActivationType
+{
+    DestroyPiece,
+    PlayAnimation,
+    ModifyCooldown,
+    ModifySpeed
+}
