@@ -115,9 +115,9 @@ namespace Host
             RewardPawns = Entry<RewardItemView>("RewardPawns");
             RewardItem = Entry<RewardItemView>("RewardItem");
             ChallengeEntry = Entry<FriendChallengeEntry>("ChallengeEntry");
-            CaptureIcon = Entry<InGameRoundCounterIcon>("CaptureRoundIcon");
-            DestructionIcon = Entry<InGameRoundCounterIcon>("DestructionRoundIcon");
-            SurviveIcon = Entry<InGameRoundCounterIcon>("SurviveRoundIcon");
+            CaptureIcon = Entry<InGameRoundCounterIcon>("CaptureRoundIcon", typeof(Animator));
+            DestructionIcon = Entry<InGameRoundCounterIcon>("DestructionRoundIcon", typeof(Animator));
+            SurviveIcon = Entry<InGameRoundCounterIcon>("SurviveRoundIcon", typeof(Animator));
         }
 
         /// <summary>A ScriptableObject asset with its fields set, findable by name.</summary>
@@ -192,9 +192,13 @@ namespace Host
         }
 
         /// <summary>A list entry prefab holding one view component and its children.</summary>
-        static GameObject Entry<T>(string name) where T : Component
+        static GameObject Entry<T>(string name, params Type[] with) where T : Component
         {
             GameObject entry = Wire.Prefab(name);
+            foreach (Type type in with)
+            {
+                Wire.AddComponent(entry, type);
+            }
             Wire.Add<T>(entry);
             return entry;
         }

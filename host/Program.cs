@@ -46,6 +46,10 @@ namespace Host
             double next = 0;
             while (!Engine.QuitRequested)
             {
+                Engine.Frame(Step);
+                waiting -= Step;
+
+                // Touches come between frames, once the scene has had its first frame.
                 while (waiting <= 0 && !Engine.QuitRequested)
                 {
                     string line;
@@ -62,13 +66,6 @@ namespace Host
                         break;
                     }
                 }
-                if (Engine.QuitRequested)
-                {
-                    break;
-                }
-
-                Engine.Frame(Step);
-                waiting -= Step;
 
                 next += Step;
                 int rest = (int)((next - clock.Elapsed.TotalSeconds) * 1000);
@@ -173,6 +170,23 @@ namespace Host
 
         static IEnumerable<Component> Targets(string name)
         {
+            // A path from a live root ("Canvas/LeaderboardPopup", "Cell_4_1/White_Pawn(Clone)")
+            // reaches the object a button elsewhere points at, shown or hidden.
+            if (name.Contains("/"))
+            {
+                string[] path = name.Split('/');
+                GameObject root = GameObject.Find(path[0]);
+                Transform t = root != null ? root.transform : null;
+                foreach (string child in path.Skip(1))
+                {
+                    t = t == null ? null : t.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == child);
+                }
+                foreach (MonoBehaviour b in t == null ? new MonoBehaviour[0] : Behaviours(t.gameObject))
+                {
+                    yield return b;
+                }
+                yield break;
+            }
             foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
             {
                 if (b.gameObject.name == name && b.gameObject.activeInHierarchy)
@@ -192,6 +206,11 @@ namespace Host
                     }
                 }
             }
+        }
+
+        static IEnumerable<MonoBehaviour> Behaviours(GameObject go)
+        {
+            return Wire.Components(go).OfType<MonoBehaviour>();
         }
 
         static Type FindType(string name)

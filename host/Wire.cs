@@ -150,6 +150,16 @@ namespace Host
             return (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
         }
 
+        static Type[] _gameBehaviours;
+
+        /// <summary>The game's behaviours on a GameObject, shown or hidden.</summary>
+        public static IEnumerable<Component> Components(GameObject go)
+        {
+            _gameBehaviours = _gameBehaviours ?? GameAssembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsGenericTypeDefinition).ToArray();
+            MethodInfo get = typeof(GameObject).GetMethod("GetComponent", Type.EmptyTypes);
+            return _gameBehaviours.Select(t => (Component)get.MakeGenericMethod(t).Invoke(go, null)).Where(c => c != null).Distinct();
+        }
+
         /// <summary>FindObjectsOfType with a type known only at run time.</summary>
         public static UnityEngine.Object[] FindObjectsOfType(Type type)
         {

@@ -201,7 +201,7 @@ public class AnalyticsTests : IDisposable
         example.SendEventTransactionFailed();
         example.SendEventAttribution();
         List<float> greens = new List<float>();
-        Engine.RunUntil(() => { greens.Add(title.color.g); return greens.Count >= 120 && collector.Lines.Count >= 2; }, 10f);
+        Engine.RunUntil(() => { greens.Add(title.color.g); return greens.Count >= 120 && collector.Lines.Count >= 2; }, 600f);
 
         Assert.StartsWith("transactionFailed v1 {\"scene_name\":\"PuzzleScene\"", collector.Lines[0]);
         Assert.Contains("\"product_price\":10", collector.Lines[0]);

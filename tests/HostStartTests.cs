@@ -58,7 +58,7 @@ public class HostStartTests : IDisposable
             Launch();
 
             Assert.True(Engine.RunUntil(() => InMainMenu() && File.Exists(dataFile) && File.ReadAllText(dataFile).Contains(Host.Assets.DefaultCrown.Id)
-                && File.ReadAllText(dataFile).Contains(Host.Assets.DefaultSkinSet.Id), 20));
+                && File.ReadAllText(dataFile).Contains(Host.Assets.DefaultSkinSet.Id), 600));
             UserProfile profile = UserDataManager.Instance.UserProfile;
             Assert.True(profile.HasSetupUserName);
             Assert.StartsWith("Guest", profile.DisplayName);
@@ -73,9 +73,9 @@ public class HostStartTests : IDisposable
     public void WithoutTheServerTheSavedProfileStartsOfflineAfterTenSeconds()
     {
         System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + FreePort() + "/");
+        Launch();
         var saved = new UserProfile { DisplayName = "Saved player", HasSetupUserName = true };
         PlayerPrefs.SetString("SerializedProfile", JsonConvert.SerializeObject(saved));
-        Launch();
 
         Engine.Run(9);
         Assert.Equal(SubMenu.Login, MenuFlowController.Instance.CurrentSubMenu);

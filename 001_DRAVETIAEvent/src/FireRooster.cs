@@ -24,7 +24,7 @@ namespace DRAVETIA
         /// </summary>
         private const string COLLECTOR_URL_SETTING = "FIREROOSTER_URL";
         private const string DEFAULT_COLLECTOR_URL = "http://127.0.0.1:6001/";
-        private const int STOP_WAIT_MILLISECONDS = 2000;
+        private const int STOP_WAIT_MILLISECONDS = 5000;
 
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GameSparks.Api.Messages;
 using GameSparks.Api.Requests;
 using UnityEngine;
@@ -9,6 +10,11 @@ using UnityEngine;
 public class FriendChallengeManager : MonoBehaviour
 {
     public static FriendChallengeManager Instance;
+
+    // The profile is loaded again after every purchase or name change, and each load lists the
+    // pending challenges; a challenge is shown once per challenge panel (the menu scene makes a new one).
+    private HashSet<string> _shown = new HashSet<string>();
+    private FriendChallengeController _shownIn;
 
     private void Awake()
     {
@@ -28,9 +34,21 @@ public class FriendChallengeManager : MonoBehaviour
         }
     }
 
+    private bool ShouldShow(string challengeId)
+    {
+        if (FriendChallengeController.Instance == null)
+            return false;
+        if (_shownIn != FriendChallengeController.Instance)
+        {
+            _shown.Clear();
+            _shownIn = FriendChallengeController.Instance;
+        }
+        return _shown.Add(challengeId);
+    }
+
     private void OnChallengeIssued(ChallengeIssuedMessage message)
     {
-        if (FriendChallengeController.Instance != null)
+        if (ShouldShow(message.Challenge.ChallengeId))
         {
             FriendChallengeController.Instance.Show(message);
         }
@@ -49,12 +67,10 @@ public class FriendChallengeManager : MonoBehaviour
                 return;
             }
 
-            if (FriendChallengeController.Instance == null)
-                return;
-
             foreach (var challenge in response.ChallengeInstances)
             {
-                FriendChallengeController.Instance.Show(challenge);
+                if (ShouldShow(challenge.ChallengeId))
+                    FriendChallengeController.Instance.Show(challenge);
             }
         });
     }

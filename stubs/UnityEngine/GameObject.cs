@@ -19,8 +19,6 @@ namespace UnityEngine
         internal bool keepOnLoad;         // DontDestroyOnLoad was called on this root
         internal bool activeSelfValue = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -42,7 +40,7 @@ namespace UnityEngine
         // Active itself and all parents, whether live or asset.
         internal bool ActiveChain
         {
-            get { return activeSelfValue && (transform.parent == null || transform.parent.gameObject.ActiveChain); }
+            get { return activeSelfValue && (ReferenceEquals(transform.parentT, null) || transform.parentT.gameObject.ActiveChain); }
         }
 
         internal bool IsAsset { get { return transform.root.gameObject.isAssetRoot; } }
