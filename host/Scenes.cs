@@ -233,7 +233,9 @@ namespace Host
             Wire.Add<PhotonView>(countdownGo);
             Countdown countdown = Wire.Add<Countdown>(countdownGo);
             Wire.Child<SkillController>(canvas, "Skill");
-            Wire.Child<EffectController>(canvas, "Effects", "_intercept", Wire.Prefab("Intercept"));
+            GameObject intercept = Wire.Prefab("Intercept");
+            Wire.Anim(intercept, "Intercept");
+            Wire.Child<EffectController>(canvas, "Effects", "_intercept", intercept);
             NextRoundAnimation nextRound = Wire.Child<NextRoundAnimation>(canvas, "NextRound", "_animWinName", "NextRoundWin", "_animLoseName", "NextRoundLose");
             Wire.Anim(nextRound.gameObject);
             PopupController connectionLost = Popup(canvas, "ConnectionLostPopup");
@@ -244,7 +246,8 @@ namespace Host
             Wire.Add<InGameObjectiveController>(flow, "_loading", loadingBase, "_blur", blur, "_pveLocal", counters[0], "_pveRemote", counters[1],
                 "_pvpLocal", counters[2], "_pvpRemote", counters[3], "_captureRoundIcon", Assets.CaptureIcon, "_destructionRoundIcon", Assets.DestructionIcon,
                 "_surviveRoundIcon", Assets.SurviveIcon, "_gameGoalText", new[] { Wire.Child<Text>(canvas, "Goal") },
-                "_objectivesIntro", Wire.Anim(Wire.Go("ObjectivesIntro", canvas)), "_bottomInitAnimation", Wire.Anim(Wire.Go("BottomInit", canvas)));
+                "_pveTopBar", Wire.Child<Animator>(canvas, "PveTopBar").gameObject, "_pvpTopBar", Wire.Child<Animator>(canvas, "PvpTopBar").gameObject,
+                "_outroRoot", Wire.Child<Animator>(canvas, "Outro").gameObject, "_objectivesIntro", Wire.Anim(Wire.Go("ObjectivesIntro", canvas)), "_bottomInitAnimation", Wire.Anim(Wire.Go("BottomInit", canvas)));
             Wire.Add<FlowController>(flow, "_ghostPrefabRed", Assets.Ghost, "_loading", loadingBase, "_countdown", countdown, "_nextRoundAnimator", nextRound,
                 "_connectionLostPopup", connectionLost, "_replacementSpeed", 400f, "_boardRoot", boardGo.transform,
                 "_commanderNormalColor", new Color(1f, 1f, 1f), "_commanderOrderGivenColor", new Color(1f, 0.8f, 0.2f));

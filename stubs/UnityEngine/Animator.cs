@@ -1,8 +1,7 @@
 // Stands in for Unity's Animator. Nothing is drawn: parameters are recorded, and a trigger enters
 // the state that the host declared for it in `states` (Unity keeps those in the Animator
-// Controller asset). Entering a state calls OnStateEnter on its StateMachineBehaviours; once the
-// state's length of simulated time has passed, OnStateExit is called and the Animator goes back
-// to its default state.
+// Controller asset). Once the state's length of simulated time has passed, its
+// StateMachineBehaviours get OnStateExit and the Animator goes back to its default state.
 using System;
 using System.Collections.Generic;
 
@@ -60,10 +59,6 @@ namespace UnityEngine
                     if (_current != null) Exit();
                     _current = state;
                     _currentTime = 0f;
-                    foreach (StateMachineBehaviour behaviour in state.behaviours)
-                    {
-                        //TMP behaviour.OnStateEnter(this, new AnimatorStateInfo(), 0);
-                    }
                     break;
                 }
             }
