@@ -98,10 +98,13 @@ namespace Host
             Rewards = Wire.List(new StoryModeReward { LevelIndex = 3, Item = Crown2.Id });
 
             Ranks = new[] { Tuple.Create(1199, "Pawn"), Tuple.Create(1399, "Knight"), Tuple.Create(1699, "Bishop"), Tuple.Create(int.MaxValue, "King") }
-                .Select((r, i) => new Rank { MaxRank = r.Item1, Name = r.Item2, Color = new Color(0.3f + 0.2f * i, 0.5f, 0.8f - 0.2f * i), FakeOpponent = FakeRanked,
+                .Select((r, i) => new Rank { MaxRank = r.Item1, Name = r.Item2, Icon = new Sprite { name = "Rank_" + r.Item2 }, Color = new Color(0.3f + 0.2f * i, 0.5f, 0.8f - 0.2f * i), FakeOpponent = FakeRanked,
                     LeaderboardPrefab = Entry<LeaderboardRank>("Rank_" + r.Item2) }).ToList();
             Products = new[] { Tuple.Create("pawns_small", 100), Tuple.Create("pawns_big", 500) }
                 .Select(p => Data<Product>(p.Item1, "Id", p.Item1, "Amount", p.Item2, "Name", p.Item2 + " pawns", "Description", "A bag of " + p.Item2 + " pawns.")).ToList();
+            // The billing plugin's settings list the same packs as store products.
+            VoxelBusters.NativePlugins.NPSettings.Billing.Products = Products.Select(p => new VoxelBusters.NativePlugins.BillingProduct
+                { ProductIdentifier = p.Id, Price = p.Amount / 100f, LocalizedPrice = "$" + (p.Amount / 100f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), CurrencyCode = "USD" }).ToArray();
 
             // Prefabs of menu entries and floating texts.
             GainCurrency = Floating("GainCurrency");
@@ -118,10 +121,11 @@ namespace Host
             CaptureIcon = Entry<InGameRoundCounterIcon>("CaptureRoundIcon", typeof(Animator));
             DestructionIcon = Entry<InGameRoundCounterIcon>("DestructionRoundIcon", typeof(Animator));
             SurviveIcon = Entry<InGameRoundCounterIcon>("SurviveRoundIcon", typeof(Animator));
+            GameAssets.Build();
         }
 
         /// <summary>A ScriptableObject asset with its fields set, findable by name.</summary>
-        static T Data<T>(string name, params object[] fieldsAndValues) where T : ScriptableObject
+        internal static T Data<T>(string name, params object[] fieldsAndValues) where T : ScriptableObject
         {
             T data = ScriptableObject.CreateInstance<T>();
             data.name = name;
@@ -170,7 +174,7 @@ namespace Host
             GameObject piece = Wire.Prefab(name);
             Image timer = Wire.Child<Image>(Wire.Go("TimerRoot", piece), "Timer");
             Photon<PieceBase>(piece, "_type", type, "_timer", timer, "_animator", Wire.Add<Animator>(piece), "_sounds", Wire.Add<PieceSounds>(piece),
-                "_onDeathParticle", Wire.Prefab(name + "_Death"), "_startegicValue", type == PieceType.King ? 100f : type == PieceType.Queen ? 9f : type == PieceType.Pawn ? 1f : 3f);
+                "_onDeathParticle", Wire.Prefab(name + "_Death"), "_onBeingTargeted", Wire.Child<Image>(piece, "OnBeingTargeted").gameObject, "_startegicValue", type == PieceType.King ? 100f : type == PieceType.Queen ? 9f : type == PieceType.Pawn ? 1f : 3f);
             return piece;
         }
 

@@ -80,18 +80,11 @@ namespace Host
         }
 
         /// <summary>
-        /// Unity's exit: every live behaviour gets OnApplicationQuit, and PlayerPrefs are written.
+        /// Unity's exit: Application.Quit has sent OnApplicationQuit to every live behaviour; the
+        /// PlayerPrefs are written.
         /// </summary>
         static void Quit()
         {
-            foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-            {
-                MethodInfo m = b.GetType().GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (m != null)
-                {
-                    Invoke(b, m, new object[0]);
-                }
-            }
             PlayerPrefs.Save();
         }
 

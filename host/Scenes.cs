@@ -107,13 +107,14 @@ namespace Host
             PopupController errorPopup = Popup(canvas, "ErrorPopup");
             ErrorPopupController error = Wire.Add<ErrorPopupController>(errorPopup.gameObject, "_popupController", errorPopup);
             PopupController help = Popup(canvas, "HelpPopup");
-            Wire.Add<AllTutorialController>(help.gameObject, "_popupController", help, "_blur", blur);
+            Wire.Add<AllTutorialController>(help.gameObject, "_popupController", help, "_blur", blur, "_intros", GameAssets.HowToPlay);
             PopupController leaderboard = Popup(canvas, "LeaderboardPopup");
             Wire.Add<LeaderboardController>(leaderboard.gameObject, "_leaderboardEntryPrefab", Assets.LeaderboardEntry,
                 "_leaderboardEntryPrefabPlayer", Assets.LeaderboardPlayer, "_leaderboardRank", Assets.Ranks[0].LeaderboardPrefab, "nbEntry", 50);
             PopupController rankPopup = Popup(canvas, "RankPopup");
             Image[] lockIcons = Assets.Ranks.Select(r => Wire.Child<Image>(Wire.Go("Slot", Wire.Go("Rank_" + r.Name, rankPopup.gameObject)), "Lock")).ToArray();
-            PopupRankController ranks = Wire.Add<PopupRankController>(rankPopup.gameObject, "_rankLockIcon", lockIcons);
+            PopupRankController ranks = Wire.Add<PopupRankController>(rankPopup.gameObject, "_rankLockIcon", lockIcons,
+                "_lockIcon", new Sprite { name = "Locked" }, "_unlockIcon", new Sprite { name = "Unlocked" });
             PopupController waitingFriend = Popup(canvas, "WaitingFriendPopup");
             GameObject invite = Wire.Go("InviteCreatorPopup", canvas);
             Wire.Add<InviteCreatorController>(invite);
@@ -156,8 +157,17 @@ namespace Host
                 "_armyViews", new[] { PieceType.King, PieceType.Queen, PieceType.Bishop, PieceType.Knight, PieceType.Tower, PieceType.Pawn }
                     .Select(t => Wire.Child<ArmyPieceView>(armyScreen.gameObject, "Army" + t, "_type", t, "Name", t.ToString())).ToArray(),
                 "_crownView", Wire.Add<ArmyCrownSelectionView>(crowns, "_animation", Wire.Anim(crowns)), "_noPointAnimator", Wire.Child<Animator>(armyScreen.gameObject, "NoPoint"));
+            // The stat sliders: whole steps from 0 to a piece's stat count, reported to the army.
+            ArmyController army = armyScreen.GetComponent<ArmyController>();
+            var statSliders = new[] { (Slider)Wire.Get(army, "_speedSlider"), (Slider)Wire.Get(army, "_cooldownSlider") };
+            statSliders[0].onValueChanged.AddListener(army.OnSpeedValueChange);
+            statSliders[1].onValueChanged.AddListener(army.OnCooldownValueChange);
+            foreach (Slider slider in statSliders)
+            {
+                slider.maxValue = Assets.Pieces[0].GetSpeedCount();
+            }
             GameObject armyTuto = Wire.Go("ArmyTutorial", canvas);
-            ArmyTutoController armyTutoController = Wire.Add<ArmyTutoController>(armyTuto);
+            ArmyTutoController armyTutoController = Wire.Add<ArmyTutoController>(armyTuto, "_intros", GameAssets.ArmyIntros);
 
             Animation resultScreen = Screen(canvas, "WinResult");
             RankBarController rankBar = Wire.Child<RankBarController>(resultScreen.gameObject, "RankBar", "_rankController", ranks);
@@ -168,6 +178,13 @@ namespace Host
             Wire.Add<ShopController>(shopScreen.gameObject, "_packPrefab", Assets.ShopPack, "_itemPrefab", Assets.ShopCrown, "_skinSetPrefab", Assets.ShopSkinSet,
                 "_videoIap", Assets.ShopVideo, "_iapTab", Wire.Anim(Wire.Go("IapTab", shopScreen.gameObject)).gameObject,
                 "_itemTab", Wire.Anim(Wire.Go("ItemTab", shopScreen.gameObject)).gameObject, "_selectedTab", new Color(1f, 0.8f, 0.2f), "_unselectedTab", new Color(1f, 1f, 1f));
+
+            ShopController shop = shopScreen.GetComponent<ShopController>();
+            foreach (string tab in new[] { "_iapButton", "_itemButton" })
+            {
+                Button button = (Button)Wire.Get(shop, tab);
+                button.targetGraphic = button.gameObject.AddComponent<Image>();
+            }
 
             Animation challengeScreen = Screen(canvas, "Challenge");
 
@@ -190,6 +207,8 @@ namespace Host
             ((Toggle)Wire.Get(settings, "_perfToggle")).onValueChanged.AddListener(settings.ToggleOptmizedPerfomance);
             Wire.Add<Logout>(((Button)Wire.Get(settings, "_logout")).gameObject);
             Wire.Child<MailTo>(settingsScreen.gameObject, "ContactSupport", "_to", "support@example.com", "_subject", "Support", "_addVersion", true, "_addUserId", true);
+            Wire.Child<OpenNativeAchievement>(settingsScreen.gameObject, "Achievements");
+            Wire.Child<OpenURL>(settingsScreen.gameObject, "Website", "url", "https://example.com/");
 
             Animation trainingScreen = Screen(canvas, "Difficulty");
 
@@ -198,6 +217,7 @@ namespace Host
 
             GameObject backButton = Wire.Go("BackButton", canvas);
             Wire.Anim(backButton);
+            Wire.Add<AndroidBackButton>(backButton).GetComponent<Button>().onClick.AddListener(() => menuFlow[0].OnBackClick());
             GameObject loading = Wire.Go("Loading", canvas);
             menuFlow[0] = Wire.Add<MenuFlowController>(Wire.Go("MenuFlow", canvas), "_resultView", result, "_backButton", backButton,
                 "_loading", Wire.Add<LoadingBase>(loading), "_loginMenuAnimation", loginScreen, "_mainMenuAnimation", mainScreen, "_armyMenuAnimation", armyScreen,

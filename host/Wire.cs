@@ -168,7 +168,7 @@ namespace Host
 
         static bool Serialized(FieldInfo f)
         {
-            return !f.IsStatic && !f.IsNotSerialized && !f.IsInitOnly
+            return !f.IsStatic && f.GetCustomAttributes(typeof(NonSerializedAttribute), false).Length == 0 && !f.IsInitOnly
                 && (f.IsPublic || f.GetCustomAttributes(typeof(SerializeField), false).Length > 0);
         }
 

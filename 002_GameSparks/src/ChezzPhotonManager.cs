@@ -120,6 +120,7 @@ public class ChezzPhotonManager : MonoBehaviour
         yield return StartCoroutine(ConnectToServer(region));
 
         param.IsOffline = false;
+        param.IsFake = false;
         param.IsRanked = ranked;
         param.IsPrivate = true;
         param.IsStoryMode = false;
@@ -149,6 +150,7 @@ public class ChezzPhotonManager : MonoBehaviour
         PhotonNetwork.offlineMode = false;
         yield return StartCoroutine(ConnectToServer());
         param.IsOffline = false;
+        param.IsFake = false;
         param.IsRanked = ranked;
         param.IsPrivate = true;
         param.IsStoryMode = false;

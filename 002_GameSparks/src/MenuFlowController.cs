@@ -320,6 +320,7 @@ public class MenuFlowController : MonoBehaviour {
 
             g.LevelData = levelData;
             g.IsStoryMode = false;
+            g.IsFake = false;
             m.StartOfflineMode();
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for the GameSparks SDK's GS class, written from the game's calls: it connects through
 // the platform's socket to the backend stand-in, sends each request as one JSON line with a
 // requestId, and hands every answer and message to the main thread (UnityEngine.Engine.Post).
-// Available is true while connected; without a server it stays false and a retry runs every few
+// Available turns true in the platform's Update once connected, and false when the connection goes;
+// without a server it stays false and a retry runs every few
 // seconds. Every Send calls back: with an "error" object when not connected, on a lost connection
 // or after RequestTimeout.
 using System;
@@ -22,6 +23,7 @@ namespace GameSparks.Core
         static IGameSparksWebSocket _socket;
         static IGameSparksTimer _timer;
         static bool _connecting;
+        static bool _opened;
         static DateTime _lastAttempt;
         static string _authToken;
         static int _nextRequestId;
@@ -197,6 +199,7 @@ namespace GameSparks.Core
             IGameSparksWebSocket socket = _socket;
             _socket = null;
             _connecting = false;
+            _opened = false;
             Available = false;
             FailPending("connection", "CLOSED");
             if (socket != null) socket.Close();
@@ -215,7 +218,17 @@ namespace GameSparks.Core
                 if (socket != _socket) return;
                 _connecting = false;
                 if (_registration != null && !SendLine(_registration)) return;
-                Available = true;
+                _opened = true;
+            }
+        }
+
+        // As in the SDK, the game sees the connection come up on the main thread, in the platform's Update.
+        internal static void Update()
+        {
+            lock (_lock)
+            {
+                if (_opened) Available = true;
+                _opened = false;
             }
         }
 
@@ -226,6 +239,7 @@ namespace GameSparks.Core
                 if (socket != _socket) return;
                 _socket = null;
                 _connecting = false;
+                _opened = false;
                 Available = false;
                 FailPending("connection", "CLOSED");
             }

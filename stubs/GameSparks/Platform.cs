@@ -137,6 +137,11 @@ namespace GameSparks.Platforms
             GameSparks.Core.GS.Initialise(this);
         }
 
+        protected virtual void Update()
+        {
+            GameSparks.Core.GS.Update();
+        }
+
         protected virtual void OnDestroy()
         {
             GameSparks.Core.GS.ShutDown(this);

@@ -261,7 +261,7 @@ namespace StandInServer
                     ["id"] = id,
                     [field] = value,
                     ["displayName"] = null,
-                    ["currency1"] = 0,
+                    ["currency1"] = 50, // a new player starts with the pawns the game's new profile has (UserProfile.PawnCount)
                     ["virtualGoods"] = new JObject(),
                     ["externalIds"] = new JObject(),
                     ["xp"] = 0,

@@ -78,8 +78,16 @@ namespace StandInServer
                     return Script(script);
                 }
                 case "UDPATE_RATING":
+                {
                     Game(request)["rating"] = new JObject { ["OpponentId"] = request["OpponentId"], ["Win"] = request["Win"], ["by"] = player["id"] };
+                    // One call moves both ratings (plain Elo, K 32); a bot opponent has no record.
+                    JObject opponent = Player((string)request["OpponentId"]);
+                    int mine = Rating(player), theirs = opponent == null ? DefaultRating : Rating(opponent);
+                    int change = (int)Math.Round(32 * (((string)request["Win"] == "win" ? 1 : 0) - 1 / (1 + Math.Pow(10, (theirs - mine) / 400.0))));
+                    PlayerData(player, true)["rating"] = mine + change;
+                    if (opponent != null) PlayerData(opponent, true)["rating"] = theirs - change;
                     return Script(new JObject());
+                }
                 case "UDPATE_CHALLENGE":
                 {
                     JObject challenge = _db["challenges"][(string)request["challengeInstanceId"] ?? ""] as JObject;

@@ -42,9 +42,11 @@ namespace UnityEngine
             try
             {
                 Time.Advance(deltaTime);
+                // Start comes first: in Unity the SDKs hand network results to the game from their
+                // own Update, after the frame's Start calls.
+                Lifecycle.StartNew();
                 Action post;
                 while (s_Posts.TryDequeue(out post)) Lifecycle.Run(post);
-                Lifecycle.StartNew();
                 Lifecycle.SendAll("Update");
                 coroutinePhaseStarted = true;
                 Coroutine.ResumeReady(false);

@@ -1,0 +1,142 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The Settings screen: audio toggles, language, Facebook connect, logout and contact support.
+public class SettingsTests
+{
+    private const string Strings = "key\tenglish\tfrench\titalian\tspanish\tgerman\trussian\tchineseTraditional\tchineseSimplified\n"
+        + "txt_hello\tHello\tBonjour\tCiao\tHola\tHallo\tPrivet\tNi hao\tNi hao!\n"
+        + "txt_lines\tOne\\nTwo\tUne\tUna\tUna\tEins\tOdin\tYi\tYi!";
+
+    private static SettingsController OpenSettings()
+    {
+        MenuFlowController.Instance.GoToSubMenu(SubMenu.Settings);
+        Engine.Run(1);
+        return Object.FindObjectOfType<SettingsController>();
+    }
+
+    [Fact]
+    public void AudioTogglesAreKeptInPlayerPrefsAndShownOnTheNextVisit()
+    {
+        using (var world = new ExtrasWorld())
+        {
+            world.Launch();
+            OpenSettings();
+            // Signed in with the device only: Facebook can be connected, there is nothing to log out of.
+            Assert.True(ExtrasWorld.Find("Canvas/Settings/facebookLoginButton").activeSelf);
+            Assert.False(ExtrasWorld.Find("Canvas/Settings/logout").activeSelf);
+
+            ExtrasWorld.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn = true;
+            ExtrasWorld.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn = true;
+            Assert.Equal(1, PlayerPrefs.GetInt("MuteMusic"));
+            Assert.Equal(1, PlayerPrefs.GetInt("MuteSFX"));
+
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.MainMenu);
+            Engine.Run(1);
+            PlayerPrefs.SetInt("MuteSFX", 0);
+            OpenSettings();
+            Assert.True(ExtrasWorld.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn);
+            Assert.False(ExtrasWorld.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn);
+        }
+    }
+
+    [Fact]
+    public void ChoosingALanguageReloadsTheMenuInThatColumn()
+    {
+        using (var world = new ExtrasWorld())
+        {
+            world.Launch(() => Host.Assets.Strings = new TextAsset(Strings));
+            Assert.Equal("Hello", "txt_hello".Localize());
+            MenuFlowController before = MenuFlowController.Instance;
+
+            OpenSettings().SetLanguage((int)Language.french);
+
+            Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && ExtrasWorld.InMainMenu(), 10));
+            Assert.Equal("Bonjour", "txt_hello".Localize());
+            Assert.Equal(Language.french, StringDatabase.Instance.GetLanguage());
+        }
+    }
+
+    [Fact]
+    public void LogoutClearsPlayerPrefsAndSignsInAgainWithTheDevice()
+    {
+        using (var world = new ExtrasWorld())
+        {
+            world.Launch();
+            string id = UserDataManager.Instance.UserProfile.Id;
+            OpenSettings().ToggleMusic(true);
+
+            ExtrasWorld.Find("Canvas/Settings/logout").GetComponent<Logout>().OnLogoutClick();
+            Assert.False(PlayerPrefs.HasKey("MuteMusic"));
+            Assert.False(PlayerPrefs.HasKey("SerializedProfile"));
+            Assert.False(UserDataManager.Instance.ProfileLoaded);
+
+            Assert.True(Engine.RunUntil(ExtrasWorld.InMainMenu, 30));
+            Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
+            Assert.False(PlayerPrefs.HasKey("MuteMusic"));
+            Assert.True(PlayerPrefs.HasKey("autologinDevice"));
+        }
+    }
+
+    [Fact]
+    public void ConnectingFacebookFallsBackToTheDeviceWhenTheLoginIsCancelled()
+    {
+        using (var world = new ExtrasWorld())
+        {
+            world.Launch();
+            string id = UserDataManager.Instance.UserProfile.Id;
+
+            OpenSettings().OnLoginFacebook();
+
+            Assert.True(Engine.RunUntil(() => UserDataManager.Instance.ProfileLoaded && ExtrasWorld.InMainMenu(), 30));
+            Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
+            Assert.False(PlayerPrefs.HasKey("autologinFB"));
+            Assert.True(PlayerPrefs.HasKey("autologinDevice"));
+        }
+    }
+
+    [Fact]
+    public void ContactSupportWritesAMailWithTheVersionAndThePlayersIds()
+    {
+        using (var world = new ExtrasWorld())
+        {
+            world.Launch();
+            PlayerPrefs.SetString("OLD_DEVICE_ID", "old-7");
+            OpenSettings();
+            TextWriter console = System.Console.Out;
+            var output = new StringWriter();
+            System.Console.SetOut(output);
+            try
+            {
+                ExtrasWorld.Find("Canvas/Settings/ContactSupport").GetComponent<MailTo>().Send();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            Assert.Contains("mailto:support@example.com?subject=Support&body=(" + Application.version + ")(GS-" + UserDataManager.Instance.UserProfile.Id
+                + ")(NdId-" + world.DeviceId + ") (OdId-old-7)", output.ToString());
+        }
+    }
+
+    [Fact]
+    public void StringsComeFromTheChosenLanguagesColumnAndMissingKeysShowTheKey()
+    {
+        Engine.Reset();
+        PlayerPrefs.StoragePath = null;
+        GameObject asset = Engine.CreateAsset("Strings");
+        typeof(StringDatabase).GetField("_stringsFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(asset.AddComponent<StringDatabase>(), new TextAsset(Strings));
+        Object.Instantiate(asset);
+
+        // The system language (English here) is the first run's choice.
+        Assert.Equal((int)Language.english, PlayerPrefs.GetInt("language"));
+        Assert.Equal("One\nTwo", "txt_lines".Localize());
+        StringDatabase.Instance.SetLanguage(Language.chineseSimplified);
+        Assert.Equal("Ni hao!", "txt_hello".Localize());
+        Assert.Equal("txt_missing 3", "txt_missing {0}".Localize(3));
+        Engine.Reset();
+    }
+}
