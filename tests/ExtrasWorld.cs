@@ -71,11 +71,16 @@ internal sealed class ExtrasWorld : IDisposable
         return t.gameObject;
     }
 
-    /// <summary>The collector's line for an event, once it has arrived.</summary>
+    /// <summary>The collector's line for an event, running frames until it has arrived (or 5 s have passed).</summary>
     public string Line(string start, string contains = "")
     {
-        string line = null;
-        System.Threading.SpinWait.SpinUntil(() => (line = Collector.Lines.FirstOrDefault(l => l.StartsWith(start + " ") && l.Contains(contains))) != null, 5000);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        string line;
+        while ((line = Collector.Lines.FirstOrDefault(l => l.StartsWith(start + " ") && l.Contains(contains))) == null && clock.ElapsedMilliseconds < 5000)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
         return line;
     }
 

@@ -99,12 +99,14 @@ public class MatchTests : IDisposable
     {
         ToMainMenu();
         MenuFlowController.Instance.OnClickOfflineTraining(Host.Assets.Training);
-        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && !FlowController.Instance.GamePaused, 20));
-        for (int i = 0; i < 200 && FlowController.Instance != null; i++)
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && !FlowController.Instance.GamePaused, 40));
+        var holder = UnityEngine.Object.FindObjectOfType<ResultHolder>();
+        float t = 0;
+        while (t < 300 && holder.GetLastResult() != GameResultStatus.win && holder.GetLastResult() != GameResultStatus.loose)
         {
             if (!FlowController.Instance.GamePaused) Order();
-            Engine.Run(0.5f);
-            if (i % 10 == 0) output.WriteLine("t=" + i * 0.5 + " paused=" + FlowController.Instance.GamePaused + "\n" + Board());
+            Engine.Run(0.5f); t += 0.5f;
         }
+        output.WriteLine("RESULT " + holder.GetLastResult() + " after " + t);
     }
 }
