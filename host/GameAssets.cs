@@ -17,8 +17,9 @@ namespace Host
         {
             HowToPlay = Wire.List(Intro("Intro_Move"), Intro("Intro_Capture"), Intro("Intro_Cooldown"));
             ArmyIntros = Wire.List(Intro("Intro_Army"));
-            Assets.Training.Intros = HowToPlay;
-            Assets.Training.ShowTutoButton = true;
+            LevelData first = Assets.Story.Chapters[0].Levels[0];
+            first.Intros = HowToPlay;
+            first.ShowTutoButton = true;
 
             // The beginner tutorial: the two kings only, no AI; the steps spawn the rest. It ends
             // after its steps as one lost round (TutorialBeginner), so one round finishes it.
@@ -33,7 +34,7 @@ namespace Host
         {
             GameObject intro = Wire.Prefab(name);
             Wire.Child<Text>(intro, "Text").text = "txt_" + name.ToLower();
-            Wire.Anim(intro, "IntroIdle").clip.length = 20f;
+            Wire.Anim(intro, "IntroIdle").clip.length = 8f;
             return Wire.Add<InGameIntro>(intro, "anim", intro.GetComponent<Animation>(), "animIn", "IntroIn", "animIdle", "IntroIdle",
                 "animOut", "IntroOut", "useBlur", true).gameObject;
         }

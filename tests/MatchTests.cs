@@ -1,70 +1,125 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
-public class MatchTests : IDisposable
+/// <summary>
+/// The player's side of a match, through the host's scenes: a backend to sign in to, the main
+/// menu, levels laid out on a board, and touches on pieces and cells.
+/// </summary>
+public sealed class Play : IDisposable
 {
-    private readonly ITestOutputHelper output;
-    private readonly string dataFile = Path.GetTempFileName();
-    private readonly Backend backend;
+    private static readonly string[] Settings = { "GAMESPARKS_URL", "DEVICE_ID" };
+    private readonly string[] saved = Settings.Select(System.Environment.GetEnvironmentVariable).ToArray();
+    public readonly string DataFile = Path.GetTempFileName();
+    public Backend Backend;
 
-    public MatchTests(ITestOutputHelper output)
+    public Play(bool server = true)
     {
-        this.output = output;
         Engine.Reset();
         PlayerPrefs.StoragePath = null;
-        File.Delete(dataFile);
-        backend = Backend.Start(0, dataFile);
-        System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + backend.Port + "/");
+        File.Delete(DataFile);
         System.Environment.SetEnvironmentVariable("DEVICE_ID", "match-test-" + Guid.NewGuid());
+        Backend = server ? Backend.Start(0, DataFile) : null;
+        System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + (server ? Backend.Port : 1) + "/");
     }
 
     public void Dispose()
     {
         Engine.Reset();
-        backend.Dispose();
-        File.Delete(dataFile);
+        if (Backend != null)
+        {
+            Backend.Dispose();
+        }
+        File.Delete(DataFile);
+        for (int i = 0; i < Settings.Length; i++)
+        {
+            System.Environment.SetEnvironmentVariable(Settings[i], saved[i]);
+        }
     }
 
-    private static void ToMainMenu()
+    public static bool InMenu(SubMenu menu)
+    {
+        return MenuFlowController.Instance != null && MenuFlowController.Instance.CurrentSubMenu == menu && UserDataManager.Instance.ProfileLoaded;
+    }
+
+    /// <summary>Launches the host's start scene and waits for the main menu.</summary>
+    public void ToMainMenu()
     {
         Host.Scenes.Register();
         SceneManager.LoadScene(Host.Scenes.Launch);
-        // Frames at about the wall clock's pace until the socket is up, as the login waits 10 s for it.
-        Assert.True(Engine.RunUntil(() => { System.Threading.Thread.Sleep(20); return GameSparks.Core.GS.Available; }, 9));
-        Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != null && MenuFlowController.Instance.CurrentSubMenu == SubMenu.MainMenu && UserDataManager.Instance.ProfileLoaded, 20));
+        // Frames at about the wall clock's pace while the socket connects: the login waits 10 s for it.
+        Engine.RunUntil(() => { System.Threading.Thread.Sleep(20); return GameSparks.Core.GS.Available; }, Backend != null ? 9 : 0);
+        Assert.True(Engine.RunUntil(() => InMenu(SubMenu.MainMenu), 20));
     }
 
-    private string Board()
+    /// <summary>Picks the level on the Training screen and waits for the countdown's end.</summary>
+    public static void Start(LevelData level)
     {
-        var b = UnityEngine.Object.FindObjectOfType<Board>();
-        var sb = new System.Text.StringBuilder();
-        for (int y = 7; y >= 0; y--)
-        {
-            for (int x = 0; x < 8; x++)
-            {
-                var p = b.BoardCells[x, y].OccupyingPiece;
-                sb.Append(p == null ? "." : PieceChar(p.GetComponent<PieceBase>()));
-            }
-            sb.Append('\n');
-        }
-        return sb.ToString();
+        MenuFlowController.Instance.OnClickOfflineTraining(level);
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit && !FlowController.Instance.GamePaused, 30));
     }
 
-    private static string PieceChar(PieceBase p)
+    /// <summary>
+    /// A level without AI: "K40" is a white king on x=4, y=0, lower case is black (P T N B Q K).
+    /// </summary>
+    public static LevelData Level(GameObjective objective, int winCount, params string[] pieces)
     {
-        string c = p.Type == PieceType.Knight ? "n" : p.Type.ToString().Substring(0, 1).ToLower();
-        return p.IsWhite ? c.ToUpper() : c;
+        var types = new Dictionary<char, PieceType> { { 'p', PieceType.Pawn }, { 't', PieceType.Tower }, { 'n', PieceType.Knight },
+            { 'b', PieceType.Bishop }, { 'q', PieceType.Queen }, { 'k', PieceType.King } };
+        LevelData level = ScriptableObject.CreateInstance<LevelData>();
+        level.Name = "Test";
+        level.objective = objective;
+        level.WinCountToFinish = winCount;
+        level.AISkin = Host.Assets.DefaultSkinSet.SkinAway;
+        level.Parameters = pieces.Select(p => new PieceParameterData { Type = types[char.ToLower(p[0])], IsWhite = char.IsUpper(p[0]), X = p[1] - '0', Y = p[2] - '0' }).ToList();
+        return level;
     }
 
-    /// <summary>One player order: a free white piece takes the most valuable enemy in reach, else
-    /// the most forward move is played.</summary>
-    private static void Order()
+    public static BoardCell Cell(int x, int y)
+    {
+        return UnityEngine.Object.FindObjectOfType<Board>().BoardCells[x, y];
+    }
+
+    public static PieceBase At(int x, int y)
+    {
+        GameObject piece = Cell(x, y).OccupyingPiece;
+        return piece == null ? null : piece.GetComponent<PieceBase>();
+    }
+
+    /// <summary>The cells a piece may go to, as "xy" words in board order.</summary>
+    public static string Moves(int x, int y)
+    {
+        List<BoardCell> cells = UnityEngine.Object.FindObjectOfType<Board>().GetPossibleMoves(At(x, y), Cell(x, y));
+        return string.Join(" ", cells.Select(c => "" + c.x + c.y).OrderBy(c => c));
+    }
+
+    /// <summary>The player taps the piece on (x, y), then the cell (toX, toY).</summary>
+    public static void Move(int x, int y, int toX, int toY)
+    {
+        At(x, y).OnClick();
+        Cell(toX, toY).OnClick();
+    }
+
+    public static ResultHolder Result
+    {
+        get { return UnityEngine.Object.FindObjectOfType<ResultHolder>(); }
+    }
+
+    public static bool Ended
+    {
+        get { return Result.GetLastResult() == GameResultStatus.win || Result.GetLastResult() == GameResultStatus.loose; }
+    }
+
+    /// <summary>
+    /// One player order: of the free white pieces, the one that takes the most valuable enemy in
+    /// reach (the king first), else the most forward move.
+    /// </summary>
+    public static void Order()
     {
         PieceBase best = null;
         BoardCell bestCell = null;
@@ -82,7 +137,9 @@ public class MatchTests : IDisposable
                 float score = enemy == null ? c.y : enemy.IsWhite ? float.MinValue : enemy.Type == PieceType.King ? 1000 : 100;
                 if (score > bestScore)
                 {
-                    best = piece; bestCell = c; bestScore = score;
+                    best = piece;
+                    bestCell = c;
+                    bestScore = score;
                 }
             }
             piece.OnClick();
@@ -94,19 +151,248 @@ public class MatchTests : IDisposable
         }
     }
 
-    [Fact]
-    public void Diag()
+    /// <summary>The player gives orders until the match has a result.</summary>
+    public static void PlayToResult()
     {
-        ToMainMenu();
-        MenuFlowController.Instance.OnClickOfflineTraining(Host.Assets.Training);
-        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && !FlowController.Instance.GamePaused, 40));
-        var holder = UnityEngine.Object.FindObjectOfType<ResultHolder>();
-        float t = 0;
-        while (t < 300 && holder.GetLastResult() != GameResultStatus.win && holder.GetLastResult() != GameResultStatus.loose)
+        Assert.True(Engine.RunUntil(() =>
         {
-            if (!FlowController.Instance.GamePaused) Order();
-            Engine.Run(0.5f); t += 0.5f;
-        }
-        output.WriteLine("RESULT " + holder.GetLastResult() + " after " + t);
+            if (!FlowController.Instance.GamePaused)
+            {
+                Order();
+            }
+            Engine.Run(0.3f);
+            return Ended;
+        }, 400));
+    }
+
+    /// <summary>The player leaves the outro; the game goes back to the menu.</summary>
+    public static void QuitOutro(SubMenu menu)
+    {
+        Assert.True(Engine.RunUntil(() =>
+        {
+            var outro = UnityEngine.Object.FindObjectOfType<InGameObjectiveController>();
+            if (outro != null)
+            {
+                outro.OnQuitOutro();
+            }
+            return outro == null;
+        }, 20));
+        Assert.True(Engine.RunUntil(() => InMenu(menu), 10));
+    }
+}
+
+public class MatchTests : IDisposable
+{
+    private readonly Play play = new Play();
+
+    public void Dispose()
+    {
+        play.Dispose();
+    }
+
+    [Fact]
+    public void TrainingAgainstTheAIIsPlayedToAWinAndTheMenuComesBack()
+    {
+        play.ToMainMenu();
+        MenuFlowController.Instance.OnClickOfflineTraining(Host.Assets.Training);
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit, 20));
+        Assert.True(FlowController.Instance.GamePaused);
+        Assert.Equal("Tower Knight Bishop Queen King Bishop Knight Tower", string.Join(" ", Enumerable.Range(0, 8).Select(x => Play.At(x, 0).Type)));
+        Assert.All(Enumerable.Range(0, 8), x => Assert.True(Play.At(x, 1).IsWhite && !Play.At(x, 6).IsWhite && Play.At(x, 7).Type == Play.At(x, 0).Type));
+
+        // The countdown ends, then the AI moves its pieces while the player gives orders.
+        Assert.True(Engine.RunUntil(() => !FlowController.Instance.GamePaused, 5));
+        Assert.True(Engine.RunUntil(() => FlowController.Instance.RemotePlayer.ActiveSet.AllPieces.Any(p => p.IsMoving), 5));
+        Play.PlayToResult();
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+        Assert.Equal(0, Play.Result.XpDifference + Play.Result.PawnDifference + Play.Result.RatingDifference);
+
+        Play.QuitOutro(SubMenu.MainMenu);
+    }
+
+    [Fact]
+    public void RetryRestartsTheMatchAndAbandonLosesIt()
+    {
+        play.ToMainMenu();
+        Play.Start(Host.Assets.Training);
+        FlowController flow = FlowController.Instance;
+        Play.PlayToResult();
+
+        flow.RetryGame();
+        Assert.Equal(GameResultStatus.none, Play.Result.GetLastResult());
+        Assert.True(Engine.RunUntil(() => !flow.GamePaused, 15));
+        Assert.Same(flow, FlowController.Instance);
+        Assert.Equal(16, flow.LocalPlayer.ActiveSet.AllPieces.Count);
+        Assert.Equal(16, flow.RemotePlayer.ActiveSet.AllPieces.Count);
+
+        flow.AbandonGame();
+        Assert.Equal(GameResultStatus.loose, Play.Result.GetLastResult());
+        Assert.True(Engine.RunUntil(() => Play.InMenu(SubMenu.MainMenu), 10));
+    }
+
+    [Fact]
+    public void EachPieceTypeMovesAndCapturesByItsRule()
+    {
+        play.ToMainMenu();
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T70", "Q33", "N10", "B62", "P11", "P75", "k47", "p36", "n22", "b55", "p03"));
+        Assert.Equal("30 31 41 50 51", Play.Moves(4, 0));
+        Assert.Equal("50 60 71 72 73 74", Play.Moves(7, 0));
+        Assert.Equal("03 06 13 15 22 23 24 30 31 32 34 35 36 42 43 44 51 53 55 60 63 73", Play.Moves(3, 3));
+        Assert.Equal("02 22 31", Play.Moves(1, 0));
+        Assert.Equal("17 26 35 44 51 53 71 73", Play.Moves(6, 2));
+        Assert.Equal("12 13 22", Play.Moves(1, 1));
+        Assert.Equal("37 46 56 57", Play.Moves(4, 7));
+        Assert.Equal("34 35", Play.Moves(3, 6));
+        Assert.Equal("01 10 14 30 34 41 43", Play.Moves(2, 2));
+        Assert.Equal("33 37 44 46 64 66 73 77", Play.Moves(5, 5));
+
+        // A cell that a piece is heading to is no one's move; a capture removes the piece taken.
+        Play.Move(3, 3, 4, 4);
+        Assert.Equal("51 53 71 73", Play.Moves(6, 2));
+        Play.Move(1, 0, 2, 2);
+        Assert.True(Engine.RunUntil(() => Play.At(2, 2) != null && Play.At(2, 2).IsWhite, 3));
+        Assert.Equal(4, FlowController.Instance.RemotePlayer.ActiveSet.AllPieces.Count);
+        Assert.True(Play.At(2, 2).IsCoolingDown());
+    }
+
+    [Fact]
+    public void TheKingCastlesWithAnUnmovedTowerAndAPawnOnTheLastRowBecomesAQueen()
+    {
+        play.ToMainMenu();
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T70", "T00", "P16", "k47"));
+        Play.At(4, 0).OnClick();
+        Assert.Contains(Play.Cell(7, 0), Play.At(4, 0).PossibleMoves);
+        Assert.Contains(Play.Cell(0, 0), Play.At(4, 0).PossibleMoves);
+        Play.At(7, 0).OnClick();
+        Assert.True(Engine.RunUntil(() => Play.At(6, 0) != null && Play.At(5, 0) != null, 3));
+        Assert.Equal(PieceType.King, Play.At(6, 0).Type);
+        Assert.Equal(PieceType.Tower, Play.At(5, 0).Type);
+        Assert.Null(Play.At(4, 0));
+
+        Play.Move(1, 6, 1, 7);
+        Assert.True(Engine.RunUntil(() => Play.At(1, 7) != null, 3));
+        Assert.Equal(PieceType.Queen, Play.At(1, 7).Type);
+        Assert.Equal(GameDataManager.Instance.GetPieceSpeed(PieceType.Queen), Play.At(1, 7).Speed);
+    }
+
+    [Fact]
+    public void AnEnemyOnTheWayInterceptsALineMoveButNotAKnightsJump()
+    {
+        play.ToMainMenu();
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K70", "T00", "N30", "k77", "t14", "p31", "p41"));
+        Board board = UnityEngine.Object.FindObjectOfType<Board>();
+        Play.Move(0, 0, 0, 7);
+        board.RpcMovePieceToCell(0, 4, "Tower0black", FlowController.Instance.LogicScaledTime);
+        Play.Move(3, 0, 4, 2);
+        Assert.True(Engine.RunUntil(() => Play.At(0, 4) != null && Play.At(0, 4).IsWhite && Play.At(4, 2) != null, 5));
+        Engine.Run(1);
+        Assert.Null(Play.At(0, 7));
+        Assert.Equal(PieceType.Knight, Play.At(4, 2).Type);
+        Assert.Equal(new[] { "Pawn0black", "Pawn1black", "King0black" }.OrderBy(i => i), FlowController.Instance.RemotePlayer.ActiveSet.AllPieces.Select(p => p.LogicId).OrderBy(i => i));
+    }
+
+    [Fact]
+    public void APieceRestsForItsCooldownAfterEachMoveAtTheSpeedOfItsUpgrades()
+    {
+        play.ToMainMenu();
+        UserDataManager.Instance.UserProfile.SetPieceSpeed(PieceType.Tower, 2);
+        UserDataManager.Instance.UserProfile.SetPieceCooldown(PieceType.Tower, 1);
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
+        PieceBase tower = Play.At(0, 0);
+        Assert.Equal(360f, tower.Speed);
+        Assert.Equal(3.6f, tower.Cooldown, 3);
+        Assert.Equal(150f, Play.At(4, 7).Speed);
+
+        Play.Move(0, 0, 0, 3);
+        Assert.True(Engine.RunUntil(() => Play.At(0, 3) == tower, 2));
+        Assert.True(tower.IsCoolingDown());
+        Play.Move(0, 3, 0, 5);
+        Engine.Run(3.4f);
+        Assert.Same(tower, Play.At(0, 3));
+        Assert.True(Engine.RunUntil(() => !tower.IsCoolingDown(), 0.4f));
+        Play.Move(0, 3, 0, 5);
+        Assert.True(Engine.RunUntil(() => Play.At(0, 5) == tower, 2));
+    }
+
+    [Fact]
+    public void RoundsAndTheMatchEndOnEachObjective()
+    {
+        play.ToMainMenu();
+
+        // Take the king, first to two rounds: the king and the taker are back on their cells for round two.
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "Q33", "k37"));
+        Play.Move(3, 3, 3, 7);
+        Assert.True(Engine.RunUntil(() => FlowController.Instance.GamePaused, 3));
+        Assert.True(Engine.RunUntil(() => !FlowController.Instance.GamePaused, 15));
+        Assert.Equal(PieceType.King, Play.At(3, 7).Type);
+        Assert.Equal(PieceType.Queen, Play.At(3, 3).Type);
+        Assert.False(Play.Ended);
+        Play.Move(3, 3, 3, 7);
+        Assert.True(Engine.RunUntil(() => Play.Ended, 3));
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+        Play.QuitOutro(SubMenu.MainMenu);
+
+        // Destruction: the side left with no piece loses; a king is a piece like any other.
+        Play.Start(Play.Level(GameObjective.Destruction, 1, "T00", "p06"));
+        Play.Move(0, 0, 0, 6);
+        Assert.True(Engine.RunUntil(() => Play.Ended, 3));
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+        Play.QuitOutro(SubMenu.MainMenu);
+
+        // Survival: taking the black king does nothing; white wins each round by lasting the time.
+        LevelData survival = Play.Level(GameObjective.Survival, 2, "K40", "Q33", "k37");
+        survival.objectiveValue = 3;
+        Play.Start(survival);
+        Play.Move(3, 3, 3, 7);
+        Engine.Run(2.5f);
+        Assert.False(FlowController.Instance.GamePaused);
+        Assert.True(Engine.RunUntil(() => FlowController.Instance.GamePaused, 1));
+        Assert.False(Play.Ended);
+        Assert.True(Engine.RunUntil(() => Play.Ended, 20));
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+    }
+
+    [Fact]
+    public void TheAIOnlyPlaysLegalMoves()
+    {
+        play.ToMainMenu();
+        Play.Start(Host.Assets.Training);
+        var legal = new Dictionary<PieceBase, string>();
+        int checkedMoves = 0;
+        Engine.RunUntil(() =>
+        {
+            foreach (PieceBase piece in FlowController.Instance.RemotePlayer.ActiveSet.AllPieces)
+            {
+                BoardCell cell = piece.GetComponentInParent<BoardCell>();
+                if (!piece.IsMoving)
+                {
+                    legal[piece] = Play.Moves(cell.x, cell.y);
+                }
+                else if (legal.ContainsKey(piece))
+                {
+                    Assert.Contains("" + cell.x + cell.y, legal[piece].Split(' '));
+                    legal.Remove(piece);
+                    checkedMoves++;
+                }
+            }
+            Engine.Frame();
+            return checkedMoves >= 5;
+        }, 30);
+        Assert.True(checkedMoves >= 5);
+    }
+
+    [Fact]
+    public void LevelsAndUpgradesAreLookedUpInTheirTables()
+    {
+        play.ToMainMenu();
+        GameDataManager data = GameDataManager.Instance;
+        Assert.Equal(new[] { 0, 1, 2, 19, 20 }, new[] { 299, 300, 700, 50049, 50050 }.Select(xp => data.GetLevelForXp(xp)));
+        Assert.Equal(new[] { 0f, 300f, 600f, 32400f, 50050f }, new[] { 299, 300, 700, 50049, 50050 }.Select(xp => data.GetLevelXpForXp(xp)));
+        Assert.Equal(new[] { 300f, 600f, 900f, 50050f, -1f }, new[] { 299, 300, 700, 50049, 50050 }.Select(xp => data.GetNextLevelXpForXp(xp)));
+
+        PieceData pawn = Host.Assets.Pieces[0];
+        Assert.Equal(new[] { 300f, 330f, 390f, 390f }, new[] { 0, 1, 3, 9 }.Select(pawn.GetSpeedForLevel));
+        Assert.Equal(new[] { 4f, 3.6f, 2.8f }, new[] { 0, 1, 3 }.Select(l => (float)Math.Round(pawn.GetCooldownForLevel(l), 3)));
+        Assert.Equal(4, data.GetPieceMaxSpeed(PieceType.Pawn));
     }
 }

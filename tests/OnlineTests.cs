@@ -152,6 +152,7 @@ public class OnlineTests : IDisposable
             // Ana was first in the queue, so she creates the room, is the master and plays white.
             Assert.True(Paced(() => FlowController.Instance != null && FlowController.Instance.IsInit, 30));
             Assert.True(PhotonNetwork.isMasterClient);
+            Assert.True(Paced(() => FlowController.Instance.RemotePlayer.DisplayName == "Ben", 5));
             Board board = UnityEngine.Object.FindObjectOfType<Board>();
             Func<bool> knightMoved = () => UnityEngine.Object.FindObjectsOfType<PieceBase>()
                 .Any(p => p.Type == PieceType.Knight && !p.IsWhite && board.GetPiecePosition(p) != null && board.GetPiecePosition(p).y == 5);
