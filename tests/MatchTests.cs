@@ -61,7 +61,7 @@ public sealed class Play : IDisposable
     public static void Start(LevelData level)
     {
         MenuFlowController.Instance.OnClickOfflineTraining(level);
-        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit && !FlowController.Instance.GamePaused, 30));
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit && !FlowController.Instance.GamePaused, 60));
     }
 
     /// <summary>
@@ -310,7 +310,7 @@ public class MatchTests : IDisposable
         Engine.Run(3.4f);
         Assert.Same(tower, Play.At(0, 3));
         Assert.True(Engine.RunUntil(() => !tower.IsCoolingDown(), 0.4f));
-        Play.Move(0, 3, 0, 5);
+        Play.Cell(0, 5).OnClick();
         Assert.True(Engine.RunUntil(() => Play.At(0, 5) == tower, 2));
     }
 

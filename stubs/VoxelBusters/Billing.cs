@@ -20,6 +20,16 @@ namespace VoxelBusters.NativePlugins
 
         internal const string Unavailable = "The store is not available";
 
+        static Billing()
+        {
+            // A reset world starts with no listeners, as a new process would.
+            Engine.Resetting += () =>
+            {
+                DidFinishRequestForBillingProductsEvent = null;
+                DidFinishProductPurchaseEvent = null;
+            };
+        }
+
         public void RequestForBillingProducts(BillingProduct[] products)
         {
             Engine.Post(() =>

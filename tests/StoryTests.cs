@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+// Story mode: the map from the profile, a level played from its node, the progression saved.
+public class StoryTests
+{
+    /// <summary>The state each node of the map shows: unlocked, locked or completed.</summary>
+    private static string Map()
+    {
+        return string.Join(" ", UnityEngine.Object.FindObjectsOfType<StoryMapNodeView>().OrderBy(n => n.transform.parent.name)
+            .Select(n => n.transform.Cast<Transform>().Single(c => c.gameObject.activeSelf && c.name.EndsWith("locked") || c.gameObject.activeSelf && c.name == "completed").name));
+    }
+
+    /// <summary>Opens the map, starts the level of the node and wins it.</summary>
+    private static void WinLevel(int node)
+    {
+        MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
+        Engine.Run(1);
+        UnityEngine.Object.FindObjectsOfType<StoryMapNodeView>().Single(n => n.transform.parent.name == "Node" + node).OnClickStartLevel();
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit && !FlowController.Instance.GamePaused, 60));
+        Play.PlayToResult();
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+    }
+
+    [Fact]
+    public void WinningTheCurrentLevelUnlocksTheNextAndSavesTheProgression()
+    {
+        using (var play = new Play())
+        {
+            play.ToMainMenu();
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
+            Engine.Run(1);
+            Assert.Equal("unlocked locked locked", Map());
+
+            WinLevel(0);
+            Assert.True(Engine.RunUntil(() => Play.InMenu(SubMenu.StoryMode) || UnityEngine.Object.FindObjectOfType<InGameObjectiveController>() != null
+                && Do(UnityEngine.Object.FindObjectOfType<InGameObjectiveController>().OnQuitOutro), 60));
+            Assert.Equal(1, UserDataManager.Instance.UserProfile.CurrentLevel);
+            Assert.Equal("completed unlocked locked", Map());
+            Assert.False(PlayerPrefs.HasKey("UseLocalProfile"));
+            Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(play.DataFile)).SelectTokens("$..currentLevel").Single());
+        }
+    }
+
+    [Fact]
+    public void OfflineAWinSavesTheLocalProfileAndGivesTheLocalRewards()
+    {
+        using (var play = new Play(server: false))
+        {
+            PlayerPrefs.SetString("SerializedProfile", "{\"DisplayName\":\"Saved player\",\"HasSetupUserName\":true,\"CurrentLevel\":2}");
+            play.ToMainMenu();
+            UserProfile profile = UserDataManager.Instance.UserProfile;
+            int xp = profile.xp, pawns = profile.PawnCount;
+
+            WinLevel(2);
+            Assert.Equal(3, profile.CurrentLevel);
+            Assert.Equal(3, (int)JObject.Parse(PlayerPrefs.GetString("SerializedProfile"))["CurrentLevel"]);
+            Assert.True(PlayerPrefs.HasKey("UseLocalProfile"));
+            Assert.Equal(xp + Chezz.Constants.kXpReward, profile.xp);
+            Assert.Equal(pawns + Chezz.Constants.kPawnReward, profile.PawnCount);
+            Assert.Contains(Host.Assets.Crown2.Id, profile.Inventory);
+            Assert.Equal(new[] { Host.Assets.Crown2.Id }, Play.Result.NewItems);
+        }
+    }
+
+    private static bool Do(Action action)
+    {
+        action();
+        return false;
+    }
+}
