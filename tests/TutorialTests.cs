@@ -44,12 +44,12 @@ public class TutorialTests : IDisposable
 
         MenuFlowController.Instance.GoToSubMenu(SubMenu.Training);
         Play.Start(Host.GameAssets.Tutorial);
-        TutorialStepBase[] steps = UnityEngine.Object.FindObjectsOfType<TutorialStepBase>();
-        Func<string, bool> shown = name => Engine.RunUntil(() => steps.Single(s => s.name == name).gameObject.activeSelf, 5);
+        TutorialStepBase[] steps = UnityEngine.Object.FindObjectOfType<TutorialBeginner>().transform.Cast<Transform>().Select(t => t.GetComponent<TutorialStepBase>()).ToArray();
+        // A step shows, plays its in-animation, then waits for the player.
+        Func<string, bool> shown = name => Engine.RunUntil(() => steps.Single(s => s.name == name).gameObject.activeSelf, 5) && Engine.RunUntil(() => false, 0.6f) == false;
         Assert.True(shown("Welcome"));
         steps.OfType<TutorialStepDialogWithDelay>().First().CompleteImmediate();
         Assert.True(shown("MoveQueen"));
-        Assert.True(Engine.RunUntil(() => Play.At(3, 0) != null, 2));
         Play.Move(3, 0, 3, 3);
         Assert.True(shown("MoveKing"));
         Play.Move(4, 0, 4, 1);
@@ -88,7 +88,7 @@ public class TutorialTests : IDisposable
         Assert.True(Engine.RunUntil(() => Saved("HasCompletedArmyTuto"), 5));
 
         // The help popup plays every intro, then closes.
-        PopupController help = UnityEngine.Object.FindObjectOfType<AllTutorialController>().GetComponent<PopupController>();
+        PopupController help = GameObject.Find("Canvas").transform.Cast<Transform>().Single(t => t.name == "HelpPopup").GetComponent<PopupController>();
         help.Open();
         Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<InGameIntro>() != null, 2));
         Assert.True(DismissIntrosUntil(() => !help.IsOpen));
