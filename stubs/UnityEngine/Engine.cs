@@ -111,6 +111,7 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             Input.Reset();
+            Random.Reset();
             Time.Reset();
             frameCount = 0;
             QuitRequested = false;
