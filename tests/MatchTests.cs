@@ -256,6 +256,52 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void APieceDraggedAndDroppedOnACellMovesThereAndDroppedOffTheBoardStays()
+    {
+        play.ToMainMenu();
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
+        PieceBase tower = Play.At(0, 0);
+
+        Input.SimulateMouse(tower.transform.position, true);
+        tower.OnDrag(null);
+        Input.SimulateMouse(Play.Cell(0, 1).transform.position + new Vector3(10, 0, 0), true);
+        Engine.Frame();
+        Input.SimulateMouse(Play.Cell(0, 1).transform.position + new Vector3(10, 0, 0), false);
+        Engine.Frame();
+        Assert.False(tower.IsMoving);
+
+        tower.OnDrag(null);
+        Input.SimulateMouse(Play.Cell(0, 3).transform.position, true);
+        Engine.Frame();
+        Input.SimulateMouse(Play.Cell(0, 3).transform.position, false);
+        Engine.Frame();
+        Assert.True(tower.IsMoving);
+        Assert.True(Engine.RunUntil(() => Play.At(0, 3) == tower, 3));
+    }
+
+    [Fact]
+    public void TheCommanderCrownLetsACoolingPieceTakeOneOrderThatRunsWhenItIsReady()
+    {
+        play.ToMainMenu();
+        UserDataManager.Instance.UserProfile.Inventory.Add(Host.Assets.Crown2.Id);
+        UserDataManager.Instance.UserProfile.KingEquippedCrown = Host.Assets.Crown2.Id;
+        Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
+        Assert.Equal(Skill.Commander, SkillController.Instance.CurrentSkill);
+        PieceBase tower = Play.At(0, 0);
+        Play.Move(0, 0, 0, 2);
+        Assert.True(Engine.RunUntil(() => Play.At(0, 2) == tower && !tower.IsMoving, 5));
+        Engine.Run(0.5f);
+        Assert.True(tower.IsCoolingDown());
+
+        Play.Move(0, 2, 0, 5);
+        Play.At(0, 2).OnClick();
+        Play.Move(0, 2, 0, 4);
+        Engine.Run(0.5f);
+        Assert.Equal(tower, Play.At(0, 2));
+        Assert.True(Engine.RunUntil(() => Play.At(0, 5) == tower, 30));
+    }
+
+    [Fact]
     public void TheKingCastlesWithAnUnmovedTowerAndAPawnOnTheLastRowBecomesAQueen()
     {
         play.ToMainMenu();

@@ -1,6 +1,6 @@
-// Stands in for Unity's Input. There is no device: no button is held and no finger touches.
-// The host or a test presses keys with Input.SimulateKeyDown; the engine's frame loop calls
-// Input.NextFrame at the end of each frame.
+// Stands in for Unity's Input. There is no device and no finger touches: a test presses keys with
+// Input.SimulateKeyDown and holds the mouse button with Input.SimulateMouse; the engine's frame
+// loop calls Input.NextFrame at the end of each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,13 +23,23 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        static Vector3 pointer;
+        static bool held;
+
+        public static Vector3 mousePosition { get { return pointer; } }
 
         public static int touchCount { get { return 0; } }
 
         public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 
-        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == 0 && held; }
+
+        // Stand-in: the left button pressed (or released) with the pointer at a screen position.
+        public static void SimulateMouse(Vector3 position, bool pressed)
+        {
+            pointer = position;
+            held = pressed;
+        }
 
         public static bool GetKeyDown(KeyCode key) { lock (down) return down.Contains(key); }
 
@@ -58,6 +68,7 @@ namespace UnityEngine
                 down.Clear();
                 up.Clear();
             }
+            held = false;
         }
     }
 }
