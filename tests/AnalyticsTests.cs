@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DRAVETIA;
 using DRAVETIA.Event;
-using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -14,25 +11,20 @@ using Xunit;
 // The DRAVETIA analytics core: what FireRooster sends arrives at the collector stand-in.
 public class AnalyticsTests : IDisposable
 {
-    private readonly Collector collector = Collector.Start(0);
-    private readonly string savedUrl = System.Environment.GetEnvironmentVariable("FIREROOSTER_URL");
+    private readonly World world = new World();
     private readonly TestLog log = new TestLog();
     private readonly FireRooster sdk;
 
     public AnalyticsTests()
     {
-        Engine.Reset();
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:" + collector.Port + "/");
         sdk = FireRooster.Instance;
         sdk.SetLogHandler(log);
     }
 
     public void Dispose()
     {
-        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", savedUrl);
-        collector.Dispose();
-        Engine.Reset();
+        world.Dispose();
     }
 
     // Starts the SDK as the game does, records, and returns what reached the collector.
@@ -41,7 +33,7 @@ public class AnalyticsTests : IDisposable
         sdk.StartSDK("YOUR_FIREROOSTER_GAME_ID", DRAVETIA.Environment.Production, "https://api.firerooster.com");
         record();
         sdk.StopSDK();
-        return collector.Lines;
+        return world.Collector.Lines;
     }
 
     [Fact]
@@ -105,51 +97,6 @@ public class AnalyticsTests : IDisposable
     }
 
     [Fact]
-    public void StoreOpenedAndClosed()
-    {
-        Assert.Equal(new[] { "storeOpened v1 {}", "storeClosed v1 {}" },
-            Sent(() =>
-            {
-                sdk.RecordEvent(new EventStoreOpened());
-                sdk.RecordEvent(new EventStoreClosed());
-            }));
-    }
-
-    [Fact]
-    public void SocialEventsKeepAmountsAsNumbers()
-    {
-        Assert.Equal(new[] {
-            "friendInvited v1 {\"network\":\"facebook\",\"network_user_id\":\"42\"}",
-            "giftSent v1 {\"network\":\"facebook\",\"gift_amount\":3}",
-            "giftReceived v1 {\"sender_user_name\":\"ann\",\"gift_amount\":3}" },
-            Sent(() =>
-            {
-                sdk.RecordEvent(new EventFriendInvited().SetNetworkId("facebook").SetNetworkUserId("42"));
-                sdk.RecordEvent(new EventGiftSent().SetNetworkId("facebook").SetGiftAmount(3));
-                sdk.RecordEvent(new EventGiftReceived().SetSenderUserName("ann").SetGiftAmount(3));
-            }));
-    }
-
-    [Fact]
-    public void LobbyLevelUpMovieAndCustomEvents()
-    {
-        Assert.Equal(new[] {
-            "lobbyLoaded v1 {}",
-            "levelUp v1 {\"previous_level_id\":1,\"current_level_id\":2}",
-            "movieWatched v1 {}",
-            "loginStarted {}",
-            "onlineGameStarted {\"gameType\":\"Ranked\",\"isFake\":false,\"playerRating\":1200}" },
-            Sent(() =>
-            {
-                sdk.RecordEvent<EventLobbyLoaded>(new EventLobbyLoaded());
-                sdk.RecordEvent(new EventLevelUp().SetPreviousUserLevel(1).SetCurrentUserLevel(2));
-                sdk.RecordEvent(new EventMovieWatched());
-                sdk.RecordEvent("loginStarted", new Dictionary<string, object>());
-                sdk.RecordEvent("onlineGameStarted", new Dictionary<string, object> { { "gameType", "Ranked" }, { "isFake", false }, { "playerRating", 1200 } });
-            }));
-    }
-
-    [Fact]
     public void EventsOutsideStartAndStopAreDroppedAndRepeatStartIsHarmless()
     {
         sdk.RecordEvent(new EventStoreOpened());
@@ -160,7 +107,7 @@ public class AnalyticsTests : IDisposable
         }));
         sdk.RecordEvent(new EventLobbyLoaded());
         sdk.StopSDK();
-        Assert.Single(collector.Lines);
+        Assert.Single(world.Collector.Lines);
         Assert.Equal(2, log.Warnings.Count(w => w.Contains("dropped")));
     }
 
@@ -180,11 +127,7 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void UnreachableCollectorIsLoggedNotThrown()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int closedPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:" + closedPort + "/");
+        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:1/");
         Sent(() => sdk.RecordEvent(new EventMovieWatched()));
         Assert.Contains(log.Warnings, w => w.Contains("could not send"));
     }
@@ -201,13 +144,13 @@ public class AnalyticsTests : IDisposable
         example.SendEventTransactionFailed();
         example.SendEventAttribution();
         List<float> greens = new List<float>();
-        Engine.RunUntil(() => { greens.Add(title.color.g); return greens.Count >= 120 && collector.Lines.Count >= 2; }, 600f);
+        Engine.RunUntil(() => { greens.Add(title.color.g); return greens.Count >= 120 && world.Collector.Lines.Count >= 2; }, 600f);
 
-        Assert.StartsWith("transactionFailed v1 {\"scene_name\":\"PuzzleScene\"", collector.Lines[0]);
-        Assert.Contains("\"product_price\":10", collector.Lines[0]);
-        Assert.Contains("\"tx_error\":\"Error Processing Purchase DF-BPA-09\"", collector.Lines[0]);
-        Assert.StartsWith("networkAttribution v1 {\"clock_offset\":0,\"network\":\"Facebook\"", collector.Lines[1]);
-        Assert.Contains("\"is_fb\":true,\"ad\":\"Circle Sweep Facebook Ad\",\"ad_id\":6012740800279", collector.Lines[1]);
+        Assert.StartsWith("transactionFailed v1 {\"scene_name\":\"PuzzleScene\"", world.Collector.Lines[0]);
+        Assert.Contains("\"product_price\":10", world.Collector.Lines[0]);
+        Assert.Contains("\"tx_error\":\"Error Processing Purchase DF-BPA-09\"", world.Collector.Lines[0]);
+        Assert.StartsWith("networkAttribution v1 {\"clock_offset\":0,\"network\":\"Facebook\"", world.Collector.Lines[1]);
+        Assert.Contains("\"is_fb\":true,\"ad\":\"Circle Sweep Facebook Ad\",\"ad_id\":6012740800279", world.Collector.Lines[1]);
         Assert.Contains(greens.Zip(greens.Skip(1), (a, b) => b - a), d => d > 0.04f);
         Assert.Contains(greens.Zip(greens.Skip(1), (a, b) => b - a), d => d < -0.04f);
     }

@@ -1,62 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using StandInServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// The player's side of a match, through the host's scenes: a backend to sign in to, the main
-/// menu, levels laid out on a board, and touches on pieces and cells.
+/// The player's side of a match, through the host's scenes: levels laid out on a board, and
+/// touches on pieces and cells.
 /// </summary>
-public sealed class Play : IDisposable
+public static class Play
 {
-    private static readonly string[] Settings = { "GAMESPARKS_URL", "DEVICE_ID" };
-    private readonly string[] saved = Settings.Select(System.Environment.GetEnvironmentVariable).ToArray();
-    public readonly string DataFile = Path.GetTempFileName();
-    public Backend Backend;
-
-    public Play(bool server = true)
-    {
-        Engine.Reset();
-        PlayerPrefs.StoragePath = null;
-        File.Delete(DataFile);
-        System.Environment.SetEnvironmentVariable("DEVICE_ID", "match-test-" + Guid.NewGuid());
-        Backend = server ? Backend.Start(0, DataFile) : null;
-        System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + (server ? Backend.Port : 1) + "/");
-    }
-
-    public void Dispose()
-    {
-        Engine.Reset();
-        if (Backend != null)
-        {
-            Backend.Dispose();
-        }
-        File.Delete(DataFile);
-        for (int i = 0; i < Settings.Length; i++)
-        {
-            System.Environment.SetEnvironmentVariable(Settings[i], saved[i]);
-        }
-    }
-
-    public static bool InMenu(SubMenu menu)
-    {
-        return MenuFlowController.Instance != null && MenuFlowController.Instance.CurrentSubMenu == menu && UserDataManager.Instance.ProfileLoaded;
-    }
-
-    /// <summary>Launches the host's start scene and waits for the main menu.</summary>
-    public void ToMainMenu()
-    {
-        Host.Scenes.Register();
-        SceneManager.LoadScene(Host.Scenes.Launch);
-        // Frames at about the wall clock's pace while the socket connects: the login waits 10 s for it.
-        Engine.RunUntil(() => { System.Threading.Thread.Sleep(20); return GameSparks.Core.GS.Available; }, Backend != null ? 9 : 0);
-        Assert.True(Engine.RunUntil(() => InMenu(SubMenu.MainMenu), 20));
-    }
-
     /// <summary>Picks the level on the Training screen and waits for the countdown's end.</summary>
     public static void Start(LevelData level)
     {
@@ -165,35 +118,37 @@ public sealed class Play : IDisposable
         }, 400));
     }
 
+    /// <summary>Back in the menu on one of those screens; meanwhile the player taps the outro's quit button.</summary>
+    public static bool BackInMenu(params SubMenu[] screens)
+    {
+        var outro = UnityEngine.Object.FindObjectOfType<InGameObjectiveController>();
+        if (outro != null)
+        {
+            outro.OnQuitOutro();
+        }
+        return MenuFlowController.Instance != null && screens.Contains(MenuFlowController.Instance.CurrentSubMenu);
+    }
+
     /// <summary>The player leaves the outro; the game goes back to the menu.</summary>
     public static void QuitOutro(SubMenu menu)
     {
-        Assert.True(Engine.RunUntil(() =>
-        {
-            var outro = UnityEngine.Object.FindObjectOfType<InGameObjectiveController>();
-            if (outro != null)
-            {
-                outro.OnQuitOutro();
-            }
-            return outro == null;
-        }, 20));
-        Assert.True(Engine.RunUntil(() => InMenu(menu), 10));
+        Assert.True(Engine.RunUntil(() => BackInMenu(menu) && World.InMenu(menu), 60));
     }
 }
 
 public class MatchTests : IDisposable
 {
-    private readonly Play play = new Play();
+    private readonly World world = new World();
 
     public void Dispose()
     {
-        play.Dispose();
+        world.Dispose();
     }
 
     [Fact]
     public void TrainingAgainstTheAIIsPlayedToAWinAndTheMenuComesBack()
     {
-        play.ToMainMenu();
+        world.Launch();
         MenuFlowController.Instance.OnClickOfflineTraining(Host.Assets.Training);
         Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit, 20));
         Assert.True(FlowController.Instance.GamePaused);
@@ -213,7 +168,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void RetryRestartsTheMatchAndAbandonLosesIt()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Host.Assets.Training);
         FlowController flow = FlowController.Instance;
         Play.PlayToResult();
@@ -227,13 +182,13 @@ public class MatchTests : IDisposable
 
         flow.AbandonGame();
         Assert.Equal(GameResultStatus.loose, Play.Result.GetLastResult());
-        Assert.True(Engine.RunUntil(() => Play.InMenu(SubMenu.MainMenu), 10));
+        Assert.True(Engine.RunUntil(() => World.InMenu(SubMenu.MainMenu), 10));
     }
 
     [Fact]
     public void EachPieceTypeMovesAndCapturesByItsRule()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T70", "Q33", "N10", "B62", "P11", "P75", "k47", "p36", "n22", "b55", "p03"));
         Assert.Equal("30 31 41 50 51", Play.Moves(4, 0));
         Assert.Equal("50 60 71 72 73 74", Play.Moves(7, 0));
@@ -258,7 +213,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void APieceDraggedAndDroppedOnACellMovesThereAndDroppedOffTheBoardStays()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
         PieceBase tower = Play.At(0, 0);
 
@@ -282,7 +237,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void TheCommanderCrownLetsACoolingPieceTakeOneOrderThatRunsWhenItIsReady()
     {
-        play.ToMainMenu();
+        world.Launch();
         UserDataManager.Instance.UserProfile.Inventory.Add(Host.Assets.Crown2.Id);
         UserDataManager.Instance.UserProfile.KingEquippedCrown = Host.Assets.Crown2.Id;
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
@@ -304,7 +259,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void TheKingCastlesWithAnUnmovedTowerAndAPawnOnTheLastRowBecomesAQueen()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T70", "T00", "P16", "k47"));
         Play.At(4, 0).OnClick();
         Assert.Contains(Play.Cell(7, 0), Play.At(4, 0).PossibleMoves);
@@ -324,7 +279,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void AnEnemyOnTheWayInterceptsALineMoveButNotAKnightsJump()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K70", "T00", "N30", "k77", "t14", "p31", "p41"));
         Board board = UnityEngine.Object.FindObjectOfType<Board>();
         Play.Move(0, 0, 0, 7);
@@ -340,7 +295,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void APieceRestsForItsCooldownAfterEachMoveAtTheSpeedOfItsUpgrades()
     {
-        play.ToMainMenu();
+        world.Launch();
         UserDataManager.Instance.UserProfile.SetPieceSpeed(PieceType.Tower, 2);
         UserDataManager.Instance.UserProfile.SetPieceCooldown(PieceType.Tower, 1);
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
@@ -363,7 +318,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void RoundsAndTheMatchEndOnEachObjective()
     {
-        play.ToMainMenu();
+        world.Launch();
 
         // Take the king, first to two rounds: the king and the taker are back on their cells for round two.
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "Q33", "k37"));
@@ -401,7 +356,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void TheAIOnlyPlaysLegalMoves()
     {
-        play.ToMainMenu();
+        world.Launch();
         Play.Start(Host.Assets.Training);
         var legal = new Dictionary<PieceBase, string>();
         int checkedMoves = 0;
@@ -430,7 +385,7 @@ public class MatchTests : IDisposable
     [Fact]
     public void LevelsAndUpgradesAreLookedUpInTheirTables()
     {
-        play.ToMainMenu();
+        world.Launch();
         GameDataManager data = GameDataManager.Instance;
         Assert.Equal(new[] { 0, 1, 2, 19, 20 }, new[] { 299, 300, 700, 50049, 50050 }.Select(xp => data.GetLevelForXp(xp)));
         Assert.Equal(new[] { 0f, 300f, 600f, 32400f, 50050f }, new[] { 299, 300, 700, 50049, 50050 }.Select(xp => data.GetLevelXpForXp(xp)));

@@ -1,117 +1,51 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
-using Newtonsoft.Json;
-using StandInServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 // The menus as the host builds scn_menu: a player seeded in the backend's data file signs in with
 // the device, then the test works the screens as a player's touches would.
-public abstract class MenuWorld : IDisposable
+public abstract class MenuTestBase : IDisposable
 {
-    private static readonly string[] Settings = { "GAMESPARKS_URL", "FIREROOSTER_URL", "PHOTON_SERVER", "DEVICE_ID" };
-    private readonly string[] saved = Settings.Select(System.Environment.GetEnvironmentVariable).ToArray();
-    protected readonly string DataFile = Path.GetTempFileName();
-    protected Backend Backend;
-    protected Collector Collector;
-    private Relay relay;
-
-    protected MenuWorld()
-    {
-        Engine.Reset();
-        PlayerPrefs.StoragePath = null;
-    }
+    protected World world;
 
     public void Dispose()
     {
-        Engine.Reset();
-        foreach (IDisposable server in new IDisposable[] { Backend, Collector, relay })
-        {
-            if (server != null) server.Dispose();
-        }
-        for (int i = 0; i < Settings.Length; i++)
-        {
-            System.Environment.SetEnvironmentVariable(Settings[i], saved[i]);
-        }
-        File.Delete(DataFile);
+        if (world != null) world.Dispose();
     }
 
     protected static MenuFlowController Flow { get { return MenuFlowController.Instance; } }
 
     protected static UserProfile Profile { get { return UserDataManager.Instance.UserProfile; } }
 
-    /// <summary>Seeds one player (backend data file format), starts the servers and signs in.</summary>
+    /// <summary>Seeds one player, starts the servers and signs in.</summary>
     protected void Launch(long pawns = 0, long xp = 0, int rating = 1000, params string[] goods)
     {
-        string device = "menu-test-" + Guid.NewGuid();
-        var player = new Dictionary<string, object>
-        {
-            { "id", "p1" }, { "deviceId", device }, { "displayName", "Tester" }, { "currency1", pawns }, { "externalIds", new object() }, { "xp", xp },
-            { "virtualGoods", new[] { "crown_wood", "skinset_classic" }.Concat(goods).ToDictionary(g => g, g => 1) },
-            { "playerData", new Dictionary<string, object> { { "HasUserNameSetup", "True" }, { "rating", rating },
-                { "PublicData", "{\"HasCompletedBeginnerTuto\":true,\"HasCompletedArmyTuto\":true,\"FirstTimeLoginSeen\":true}" } } }
-        };
-        File.WriteAllText(DataFile, JsonConvert.SerializeObject(new { players = new Dictionary<string, object> { { "p1", player } } }));
-        Backend = Backend.Start(0, DataFile);
-        Collector = Collector.Start(0);
-        relay = Relay.Start(0);
-        System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + Backend.Port + "/");
-        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:" + Collector.Port + "/");
-        System.Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relay.Port);
-        System.Environment.SetEnvironmentVariable("DEVICE_ID", device);
+        world = new World(World.Players(World.Player("p1", "Tester", World.Seasoned + ",rating:" + rating, World.Device, pawns, xp, goods)));
         Start();
     }
 
     /// <summary>Quits and starts the game again (PlayerPrefs in memory are gone: the profile comes from the server).</summary>
-    protected static void Start()
+    protected void Start()
     {
         Engine.Reset();
-        Host.Scenes.Register();
-        SceneManager.LoadScene(Host.Scenes.Launch);
-        Assert.True(Engine.RunUntil(() => Flow != null && Flow.CurrentSubMenu == SubMenu.MainMenu && UserDataManager.Instance.ProfileLoaded, 60));
+        world.Launch();
         Engine.Run(1);
-    }
-
-    protected static T Field<T>(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new ArgumentException(name);
-    }
-
-    protected static GameObject Screen(string field)
-    {
-        return Field<Animation>(Flow, field).gameObject;
-    }
-
-    protected bool Recorded(string eventName)
-    {
-        return System.Threading.SpinWait.SpinUntil(() => Collector.Lines.Any(l => l.StartsWith(eventName + " ")), 5000);
-    }
-
-    protected static PointerEventData Drag(float dx)
-    {
-        return new PointerEventData(EventSystem.current) { delta = new Vector2(dx, 0) };
     }
 }
 
-public class MenuTests : MenuWorld
+public class MenuTests : MenuTestBase
 {
     [Fact]
     public void GoToSubMenuSwitchesScreensAndTellsThemTheyAreEnteredAndLeft()
     {
         Launch();
         Flow.GoToSubMenu("Shop");
-        Assert.True(Recorded("storeOpened"));
+        Assert.NotNull(world.Line("storeOpened"));
         Assert.Equal("txt_pawnshop_caps".Localize(), Field<Text>(TopBarController.Instance, "_menuName").text);
         Assert.True(Field<GameObject>(Flow, "_backButton").activeSelf);
         Engine.Run(1);
@@ -119,7 +53,7 @@ public class MenuTests : MenuWorld
         Assert.False(Screen("_mainMenuAnimation").activeSelf);
 
         Flow.GoToSubMenu(SubMenu.Settings);
-        Assert.True(Recorded("storeClosed"));
+        Assert.NotNull(world.Line("storeClosed"));
         int switches = Field<Stack<SubMenu>>(Flow, "_menuStack").Count;
         Flow.GoToSubMenu(SubMenu.Settings);
         Assert.Equal(switches, Field<Stack<SubMenu>>(Flow, "_menuStack").Count);
@@ -130,7 +64,7 @@ public class MenuTests : MenuWorld
 
         Flow.OnBackClick();
         Assert.Equal(SubMenu.MainMenu, Flow.CurrentSubMenu);
-        Assert.True(Recorded("backToLobby"));
+        Assert.NotNull(world.Line("backToLobby"));
         Engine.Run(1);
         Assert.False(Field<GameObject>(Flow, "_backButton").activeSelf);
     }
@@ -325,6 +259,16 @@ public class MenuTests : MenuWorld
     private static string Text<T>() where T : Component
     {
         return UnityEngine.Object.FindObjectOfType<T>().GetComponent<Text>().text;
+    }
+
+    private static GameObject Screen(string field)
+    {
+        return Field<Animation>(Flow, field).gameObject;
+    }
+
+    private static PointerEventData Drag(float dx)
+    {
+        return new PointerEventData(EventSystem.current) { delta = new Vector2(dx, 0) };
     }
 
     private static ArmyController FindArmy()

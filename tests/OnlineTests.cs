@@ -9,10 +9,9 @@ using System.Threading;
 using Chezz;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using StandInServer;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static World;
 
 // Ranked matchmaking, online matches and friend challenges, from the game's own classes to the
 // backend and relay stand-ins. The other player is a second host process or a client of the test's
@@ -20,54 +19,24 @@ using Xunit;
 public class OnlineTests : IDisposable
 {
     private const string Ana = "ana000000000000000000000", Ben = "ben000000000000000000000", Cara = "cara00000000000000000000";
-    private static readonly string[] Settings = { "GAMESPARKS_URL", "FIREROOSTER_URL", "PHOTON_SERVER", "DEVICE_ID" };
-    private readonly string[] saved = Settings.Select(System.Environment.GetEnvironmentVariable).ToArray();
-    private readonly string dataFile = Path.GetTempFileName();
-    private readonly List<IDisposable> servers = new List<IDisposable>();
-    private readonly Backend backend;
-    private readonly Relay relay;
+    private readonly World world;
 
     public OnlineTests()
     {
-        Engine.Reset();
-        PlayerPrefs.StoragePath = null;
-        Host.Scenes.Register();
-        var players = new JObject();
-        foreach (string[] p in new[] { new[] { Ana, "Ana" }, new[] { Ben, "Ben" }, new[] { Cara, "Cara" } })
-        {
-            players[p[0]] = new JObject
-            {
-                ["id"] = p[0], ["deviceId"] = p[0], ["displayName"] = p[1], ["currency1"] = 100, ["xp"] = 0, ["externalIds"] = new JObject(),
-                ["virtualGoods"] = new JObject { [Host.Assets.DefaultCrown.Id] = 1, [Host.Assets.DefaultSkinSet.Id] = 1 },
-                ["playerData"] = new JObject { ["HasUserNameSetup"] = "True", ["PublicData"] = "{\"HasCompletedBeginnerTuto\":true,\"HasCompletedArmyTuto\":true,\"FirstTimeLoginSeen\":true}" }
-            };
-        }
+        JObject data = World.Players(World.Player(Ana, "Ana", World.Seasoned, pawns: 100),
+            World.Player(Ben, "Ben", World.Seasoned, Ben, 100), World.Player(Cara, "Cara", World.Seasoned, Cara, 100));
         // Ana waits for Cara's answer to a challenge; Cara has challenged Ana.
-        var challenges = new JObject
+        data["challenges"] = new JObject
         {
             ["issued"] = Challenge("issued", Ana, Cara, "room-ana"),
             ["received"] = Challenge("received", Cara, Ana, "room-cara")
         };
-        File.WriteAllText(dataFile, new JObject { ["players"] = players, ["challenges"] = challenges }.ToString());
-        backend = Backend.Start(0, dataFile);
-        relay = Relay.Start(0);
-        Collector collector = Collector.Start(0);
-        servers.AddRange(new IDisposable[] { backend, relay, collector });
-        System.Environment.SetEnvironmentVariable("GAMESPARKS_URL", "ws://127.0.0.1:" + backend.Port + "/");
-        System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:" + collector.Port + "/");
-        System.Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + relay.Port);
-        System.Environment.SetEnvironmentVariable("DEVICE_ID", Ana);
+        world = new World(data);
     }
 
     public void Dispose()
     {
-        Engine.Reset();
-        servers.ForEach(s => s.Dispose());
-        for (int i = 0; i < Settings.Length; i++)
-        {
-            System.Environment.SetEnvironmentVariable(Settings[i], saved[i]);
-        }
-        File.Delete(dataFile);
+        world.Dispose();
     }
 
     private static JObject Challenge(string id, string from, string to, string room)
@@ -80,12 +49,10 @@ public class OnlineTests : IDisposable
     }
 
     // Ana signs in on this engine and reaches the main menu.
-    private static void SignIn()
+    private void SignIn()
     {
-        SceneManager.LoadScene(Host.Scenes.Launch);
-        Assert.True(Engine.RunUntil(() => UserDataManager.Instance != null && UserDataManager.Instance.ProfileLoaded
-            && MenuFlowController.Instance != null && MenuFlowController.Instance.CurrentSubMenu == SubMenu.MainMenu
-            && (bool)Field(ChezzPhotonManager.Instance, "_updatedRegion"), 60));
+        world.Launch();
+        Assert.True(Engine.RunUntil(() => Field<bool>(ChezzPhotonManager.Instance, "_updatedRegion"), 60));
     }
 
     // Frames paced to the wall clock, as the host runs them, while another process plays.
@@ -106,7 +73,7 @@ public class OnlineTests : IDisposable
 
     private JObject Data()
     {
-        return JObject.Parse(File.ReadAllText(dataFile));
+        return JObject.Parse(File.ReadAllText(world.DataFile));
     }
 
     private static int Pawns { get { return UserDataManager.Instance.UserProfile.PawnCount; } }
@@ -119,21 +86,10 @@ public class OnlineTests : IDisposable
         MenuFlowController.Instance.OnClickQuickMatch();
     }
 
-    // Back in the menu on that screen; meanwhile the player taps the outro's quit button.
-    private static bool BackInMenu(params SubMenu[] screens)
-    {
-        InGameObjectiveController outro = UnityEngine.Object.FindObjectOfType<InGameObjectiveController>();
-        if (outro != null)
-        {
-            outro.OnQuitOutro();
-        }
-        return MenuFlowController.Instance != null && screens.Contains(MenuFlowController.Instance.CurrentSubMenu);
-    }
-
     [Fact]
     public void RankedQuickMatchBetweenTwoHostsPlaysToTheResultScreen()
     {
-        backend.MatchmakingWait = TimeSpan.FromSeconds(60);
+        world.Backend.MatchmakingWait = TimeSpan.FromSeconds(60);
         SignIn();
         QuickMatch();
         Assert.True(Matchmaker.Instance.IsInQueue);
@@ -165,7 +121,7 @@ public class OnlineTests : IDisposable
             Assert.True(Paced(knightMoved, 20));
 
             ben.Send("FlowController.AbandonGame");
-            Assert.True(Paced(() => BackInMenu(SubMenu.WinResult), 30));
+            Assert.True(Paced(() => Play.BackInMenu(SubMenu.WinResult), 30));
             Assert.True(Paced(() => ben.Saw("lose game"), 15));
         }
         JObject data = Data();
@@ -182,9 +138,9 @@ public class OnlineTests : IDisposable
     [Fact]
     public void ADeclinedTimedOutOrCancelledMatchUpGivesTheFeeBack()
     {
-        backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
+        world.Backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
         SignIn();
-        using (var ben = new Line(backend.Port))
+        using (var ben = new Line(world.Backend.Port))
         {
             ben.SignIn(Ben);
             Func<JObject> queue = () => ben.Request(".MatchmakingRequest", new JObject
@@ -225,20 +181,29 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
-    public void WithNoOpponentTheBotMatchIsPlayedAndReported()
+    public void WithNoOpponentTheBotMatchIsPlayedReportedAndRecorded()
     {
-        backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
+        world.Backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
         SignIn();
         QuickMatch();
+        Assert.Equal("onlineGameRequestStarted {}", world.Line("onlineGameRequestStarted"));
         Assert.True(Paced(() => Matchmaker.Instance.MatchFound == false && Card.PlayerName.text.StartsWith("Guest"), 5));
         Matchmaker.Instance.Controller.OnAcceptClick();
         Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit, 20));
         Assert.True(PhotonNetwork.offlineMode);
         Assert.True(FlowController.Instance.IsFakeRanked);
         Assert.True(Engine.RunUntil(() => Pawns == 100 - Constants.kEntryPrice && Data()["games"].Count() == 1, 5));
+        JObject started = world.Params("onlineGameStarted");
+        Assert.Equal("Ranked", (string)started["gameType"]);
+        Assert.True((bool)started["isFake"]);
+        Assert.Equal("crown_wood", (string)started["equippedCrown"]);
+        Assert.Equal(1000, (int)started["playerRating"]);
 
         FlowController.Instance.AbandonGame();
-        Assert.True(Engine.RunUntil(() => BackInMenu(SubMenu.WinResult), 20));
+        Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.WinResult), 20));
+        JObject ended = world.Params("onlineGameEnded");
+        Assert.Equal((string)started["gameID"], (string)ended["gameID"]);
+        Assert.Equal("lose", (string)ended["gameResult"]);
         JObject game = (JObject)((JObject)Data()["games"]).Properties().Single().Value;
         Assert.Equal("Ranked", (string)game["GameMode"]);
         Assert.Equal(Host.Assets.FakeRanked.AIBackEndId, (string)game["rating"]["OpponentId"]);
@@ -252,19 +217,14 @@ public class OnlineTests : IDisposable
     {
         SignIn();
         Assert.True(Engine.RunUntil(() => Entries().Length == 1, 5));
-        Assert.Equal("Cara", Text(Entries()[0], "_name"));
+        Assert.Equal("Cara", Field<UnityEngine.UI.Text>(Entries()[0], "_name").text);
 
         // Cara challenges again: the challenge is pushed, and her room is open on the relay.
-        using (var cara = new Line(backend.Port))
-        using (var room = new Line(relay.Port))
+        using (var cara = new Line(world.Backend.Port))
+        using (var room = new Line(world.Relay.Port))
         {
             cara.SignIn(Cara);
-            room.Send(new JObject
-            {
-                ["op"] = "create", ["room"] = "room-cara-2", ["max"] = 2, ["visible"] = false, ["name"] = "Cara",
-                ["props"] = new JObject { ["paramIndex"] = new JObject { ["i"] = 0 }, ["paramBgIndex"] = new JObject { ["i"] = -1 } },
-                ["pprops"] = new JObject { [Constants.kIsWhiteAttribute] = true, [Constants.kUserId] = Cara, [Constants.kSceneLoaded] = true }
-            });
+            CreateRoom(room, "room-cara-2", "Cara", Cara);
             string second = (string)cara.Request(".CreateChallengeRequest", new JObject
             {
                 ["challengeShortCode"] = "FRIEND", ["usersToChallenge"] = new JArray(Ana),
@@ -273,7 +233,7 @@ public class OnlineTests : IDisposable
             Assert.True(Engine.RunUntil(() => Entries().Length == 2, 5));
 
             // Declining the first removes it and tells the backend.
-            Entries().Single(e => Field(e, "_challengeId") as string == "received").OnChallengeDeclined();
+            Entries().Single(e => Field<string>(e, "_challengeId") == "received").OnChallengeDeclined();
             Assert.True(Engine.RunUntil(() => Entries().Length == 1 && (string)Data()["challenges"]["received"]["state"] == "DECLINED", 5));
 
             // Accepting the second joins Cara's room and starts the match; Cara leaving is Ana's win.
@@ -282,7 +242,7 @@ public class OnlineTests : IDisposable
             Assert.Equal(second, UnityEngine.Object.FindObjectOfType<GameParameter>().ChallengeId);
             Assert.Equal("RUNNING", (string)Data()["challenges"][second]["state"]);
             room.Send(new JObject { ["op"] = "leave" });
-            Assert.True(Engine.RunUntil(() => BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
+            Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
             Assert.Equal("win", (string)Data()["challenges"][second]["results"][Ana]["Win"]);
             Assert.Equal(Cara, (string)Data()["challenges"][second]["results"][Ana]["OpponentId"]);
         }
@@ -295,24 +255,18 @@ public class OnlineTests : IDisposable
     [Fact]
     public void ALoserWhoIsNotTheMasterLeavesTheRatingToTheMasterAlsoAfterABotMatch()
     {
-        backend.MatchmakingWait = TimeSpan.FromSeconds(30);
+        world.Backend.MatchmakingWait = TimeSpan.FromSeconds(30);
         SignIn();
         UnityEngine.Object.FindObjectOfType<GameParameter>().IsFake = true;
-        using (var ben = new Line(backend.Port))
-        using (var room = new Line(relay.Port))
+        using (var ben = new Line(world.Backend.Port))
+        using (var room = new Line(world.Relay.Port))
         {
             // Ben asks first, so he is the match's first participant: his room, his master client.
             ben.SignIn(Ben);
             ben.Request(".MatchmakingRequest", new JObject { ["matchShortCode"] = "RANKED_MATCH", ["matchGroup"] = Application.version.Replace(".", string.Empty) });
             QuickMatch();
             Assert.True(Paced(() => ben.Has(m => (string)m["@class"] == ".MatchFoundMessage"), 5));
-            room.Send(new JObject
-            {
-                ["op"] = "create", ["room"] = (string)ben.First(m => (string)m["@class"] == ".MatchFoundMessage")["matchId"],
-                ["max"] = 2, ["visible"] = false, ["name"] = "Ben",
-                ["props"] = new JObject { ["paramIndex"] = new JObject { ["i"] = 0 }, ["paramBgIndex"] = new JObject { ["i"] = -1 } },
-                ["pprops"] = new JObject { [Constants.kIsWhiteAttribute] = true, [Constants.kUserId] = Ben, [Constants.kSceneLoaded] = true }
-            });
+            CreateRoom(room, (string)ben.First(m => (string)m["@class"] == ".MatchFoundMessage")["matchId"], "Ben", Ben);
             Assert.True(Engine.RunUntil(() => Matchmaker.Instance.MatchFound && Card.PlayerName.text == "Ben", 5));
             Matchmaker.Instance.Controller.OnAcceptClick();
             ben.Event("ReadyForRanked", new JObject { ["OpponentId"] = Ana, ["Accept"] = "true" });
@@ -320,7 +274,7 @@ public class OnlineTests : IDisposable
             Assert.False(PhotonNetwork.isMasterClient);
 
             FlowController.Instance.AbandonGame();
-            Assert.True(Engine.RunUntil(() => BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
+            Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
         }
         JObject[] games = ((JObject)Data()["games"]).Properties().Select(p => (JObject)p.Value).ToArray();
         Assert.Contains(games, g => (string)g["result"] == "lose");
@@ -345,20 +299,22 @@ public class OnlineTests : IDisposable
         Assert.Equal(Enumerable.Range(2, 13), levels.OrderBy(l => l));
     }
 
+    // The other player's room on the relay: private, for two, the creator white with the scene loaded.
+    private static void CreateRoom(Line room, string name, string player, string userId)
+    {
+        room.Send(new JObject
+        {
+            ["op"] = "create", ["room"] = name, ["max"] = 2, ["visible"] = false, ["name"] = player,
+            ["props"] = new JObject { ["paramIndex"] = new JObject { ["i"] = 0 }, ["paramBgIndex"] = new JObject { ["i"] = -1 } },
+            ["pprops"] = new JObject { [Constants.kIsWhiteAttribute] = true, [Constants.kUserId] = userId, [Constants.kSceneLoaded] = true }
+        });
+    }
+
     private static FriendChallengeEntry[] Entries()
     {
         return UnityEngine.Object.FindObjectsOfType<FriendChallengeEntry>();
     }
 
-    private static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
-    private static string Text(object target, string name)
-    {
-        return ((UnityEngine.UI.Text)Field(target, name)).text;
-    }
 
     // A client of the test's own: JSON lines over TCP, as the backend and the relay speak them.
     private sealed class Line : IDisposable

@@ -20,16 +20,16 @@ public class SettingsTests
     [Fact]
     public void AudioTogglesAreKeptInPlayerPrefsAndShownOnTheNextVisit()
     {
-        using (var world = new ExtrasWorld())
+        using (var world = new World())
         {
             world.Launch();
             OpenSettings();
             // Signed in with the device only: Facebook can be connected, there is nothing to log out of.
-            Assert.True(ExtrasWorld.Find("Canvas/Settings/facebookLoginButton").activeSelf);
-            Assert.False(ExtrasWorld.Find("Canvas/Settings/logout").activeSelf);
+            Assert.True(World.Find("Canvas/Settings/facebookLoginButton").activeSelf);
+            Assert.False(World.Find("Canvas/Settings/logout").activeSelf);
 
-            ExtrasWorld.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn = true;
-            ExtrasWorld.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn = true;
+            World.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn = true;
+            World.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn = true;
             Assert.Equal(1, PlayerPrefs.GetInt("MuteMusic"));
             Assert.Equal(1, PlayerPrefs.GetInt("MuteSFX"));
 
@@ -37,15 +37,15 @@ public class SettingsTests
             Engine.Run(1);
             PlayerPrefs.SetInt("MuteSFX", 0);
             OpenSettings();
-            Assert.True(ExtrasWorld.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn);
-            Assert.False(ExtrasWorld.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn);
+            Assert.True(World.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn);
+            Assert.False(World.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn);
         }
     }
 
     [Fact]
     public void ChoosingALanguageReloadsTheMenuInThatColumn()
     {
-        using (var world = new ExtrasWorld())
+        using (var world = new World())
         {
             world.Launch(() => Host.Assets.Strings = new TextAsset(Strings));
             Assert.Equal("Hello", "txt_hello".Localize());
@@ -53,7 +53,7 @@ public class SettingsTests
 
             OpenSettings().SetLanguage((int)Language.french);
 
-            Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && ExtrasWorld.InMainMenu(), 10));
+            Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && World.InMainMenu(), 10));
             Assert.Equal("Bonjour", "txt_hello".Localize());
             Assert.Equal(Language.french, StringDatabase.Instance.GetLanguage());
         }
@@ -62,18 +62,18 @@ public class SettingsTests
     [Fact]
     public void LogoutClearsPlayerPrefsAndSignsInAgainWithTheDevice()
     {
-        using (var world = new ExtrasWorld())
+        using (var world = new World())
         {
             world.Launch();
             string id = UserDataManager.Instance.UserProfile.Id;
             OpenSettings().ToggleMusic(true);
 
-            ExtrasWorld.Find("Canvas/Settings/logout").GetComponent<Logout>().OnLogoutClick();
+            World.Find("Canvas/Settings/logout").GetComponent<Logout>().OnLogoutClick();
             Assert.False(PlayerPrefs.HasKey("MuteMusic"));
             Assert.False(PlayerPrefs.HasKey("SerializedProfile"));
             Assert.False(UserDataManager.Instance.ProfileLoaded);
 
-            Assert.True(Engine.RunUntil(ExtrasWorld.InMainMenu, 30));
+            Assert.True(Engine.RunUntil(World.InMainMenu, 30));
             Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
             Assert.False(PlayerPrefs.HasKey("MuteMusic"));
             Assert.True(PlayerPrefs.HasKey("autologinDevice"));
@@ -83,14 +83,14 @@ public class SettingsTests
     [Fact]
     public void ConnectingFacebookFallsBackToTheDeviceWhenTheLoginIsCancelled()
     {
-        using (var world = new ExtrasWorld())
+        using (var world = new World())
         {
             world.Launch();
             string id = UserDataManager.Instance.UserProfile.Id;
 
             OpenSettings().OnLoginFacebook();
 
-            Assert.True(Engine.RunUntil(() => UserDataManager.Instance.ProfileLoaded && ExtrasWorld.InMainMenu(), 30));
+            Assert.True(Engine.RunUntil(() => UserDataManager.Instance.ProfileLoaded && World.InMainMenu(), 30));
             Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
             Assert.False(PlayerPrefs.HasKey("autologinFB"));
             Assert.True(PlayerPrefs.HasKey("autologinDevice"));
@@ -100,7 +100,7 @@ public class SettingsTests
     [Fact]
     public void ContactSupportWritesAMailWithTheVersionAndThePlayersIds()
     {
-        using (var world = new ExtrasWorld())
+        using (var world = new World())
         {
             world.Launch();
             PlayerPrefs.SetString("OLD_DEVICE_ID", "old-7");
@@ -110,33 +110,33 @@ public class SettingsTests
             System.Console.SetOut(output);
             try
             {
-                ExtrasWorld.Find("Canvas/Settings/ContactSupport").GetComponent<MailTo>().Send();
+                World.Find("Canvas/Settings/ContactSupport").GetComponent<MailTo>().Send();
             }
             finally
             {
                 System.Console.SetOut(console);
             }
             Assert.Contains("mailto:support@example.com?subject=Support&body=(" + Application.version + ")(GS-" + UserDataManager.Instance.UserProfile.Id
-                + ")(NdId-" + world.DeviceId + ") (OdId-old-7)", output.ToString());
+                + ")(NdId-" + World.Device + ") (OdId-old-7)", output.ToString());
         }
     }
 
     [Fact]
     public void StringsComeFromTheChosenLanguagesColumnAndMissingKeysShowTheKey()
     {
-        Engine.Reset();
-        PlayerPrefs.StoragePath = null;
-        GameObject asset = Engine.CreateAsset("Strings");
-        typeof(StringDatabase).GetField("_stringsFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-            .SetValue(asset.AddComponent<StringDatabase>(), new TextAsset(Strings));
-        Object.Instantiate(asset);
+        using (new World())
+        {
+            GameObject asset = Engine.CreateAsset("Strings");
+            typeof(StringDatabase).GetField("_stringsFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(asset.AddComponent<StringDatabase>(), new TextAsset(Strings));
+            Object.Instantiate(asset);
 
-        // The system language (English here) is the first run's choice.
-        Assert.Equal((int)Language.english, PlayerPrefs.GetInt("language"));
-        Assert.Equal("One\nTwo", "txt_lines".Localize());
-        StringDatabase.Instance.SetLanguage(Language.chineseSimplified);
-        Assert.Equal("Ni hao!", "txt_hello".Localize());
-        Assert.Equal("txt_missing 3", "txt_missing {0}".Localize(3));
-        Engine.Reset();
+            // The system language (English here) is the first run's choice.
+            Assert.Equal((int)Language.english, PlayerPrefs.GetInt("language"));
+            Assert.Equal("One\nTwo", "txt_lines".Localize());
+            StringDatabase.Instance.SetLanguage(Language.chineseSimplified);
+            Assert.Equal("Ni hao!", "txt_hello".Localize());
+            Assert.Equal("txt_missing 3", "txt_missing {0}".Localize(3));
+        }
     }
 }

@@ -3,10 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 // The shop, the rewarded video and the double-XP offer, from the host's scn_menu and scn_game
 // against the backend stand-in.
-public class ShopTests : MenuWorld
+public class ShopTests : MenuTestBase
 {
     private static QuickPurchaseController Popup { get { return QuickPurchaseController.Instance; } }
 
@@ -39,8 +40,8 @@ public class ShopTests : MenuWorld
         Assert.True(Engine.RunUntil(() => !Popup.gameObject.activeSelf, 5));
         Engine.Run(1);
         Assert.Equal(30, Profile.PawnCount);
-        Assert.True(Recorded("transactionInitiated"));
-        Assert.DoesNotContain(Collector.Lines, l => l.StartsWith("transactionCompleted"));
+        Assert.NotNull(world.Line("transactionInitiated"));
+        Assert.DoesNotContain(world.Collector.Lines, l => l.StartsWith("transactionCompleted"));
     }
 
     [Fact]
@@ -57,8 +58,8 @@ public class ShopTests : MenuWorld
         Flow.OnBackClick();
         OpenShop();
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>());
-        Assert.True(Recorded("resourceConsumed"));
-        Assert.Contains(Collector.Lines, l => l.StartsWith("resourceObtained") && l.Contains("crown_commander"));
+        Assert.NotNull(world.Line("resourceConsumed"));
+        Assert.Contains(world.Collector.Lines, l => l.StartsWith("resourceObtained") && l.Contains("crown_commander"));
     }
 
     [Fact]
@@ -87,7 +88,7 @@ public class ShopTests : MenuWorld
         video.ShowRewardedAd();
         Assert.True(Engine.RunUntil(() => Profile.PawnCount == 15, 5));
         Assert.True(Profile.videoAdsTimestamp > (DateTime.UtcNow - DateTime.UnixEpoch).TotalMilliseconds);
-        Assert.True(Recorded("movieWatched"));
+        Assert.NotNull(world.Line("movieWatched"));
 
         video.ShowRewardedAd();
         Text error = Field<Text>(ErrorPopupController.Instance, "text");

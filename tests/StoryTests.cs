@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -29,30 +28,29 @@ public class StoryTests
     [Fact]
     public void WinningTheCurrentLevelUnlocksTheNextAndSavesTheProgression()
     {
-        using (var play = new Play())
+        using (var world = new World())
         {
-            play.ToMainMenu();
+            world.Launch();
             MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
             Engine.Run(1);
             Assert.Equal("unlocked locked locked", Map());
 
             WinLevel(0);
-            Assert.True(Engine.RunUntil(() => Play.InMenu(SubMenu.StoryMode) || UnityEngine.Object.FindObjectOfType<InGameObjectiveController>() != null
-                && Do(UnityEngine.Object.FindObjectOfType<InGameObjectiveController>().OnQuitOutro), 60));
+            Play.QuitOutro(SubMenu.StoryMode);
             Assert.Equal(1, UserDataManager.Instance.UserProfile.CurrentLevel);
             Assert.Equal("completed unlocked locked", Map());
             Assert.False(PlayerPrefs.HasKey("UseLocalProfile"));
-            Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(play.DataFile)).SelectTokens("$..currentLevel").Single());
+            Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(world.DataFile)).SelectTokens("$..currentLevel").Single());
         }
     }
 
     [Fact]
     public void OfflineAWinSavesTheLocalProfileAndGivesTheLocalRewards()
     {
-        using (var play = new Play(server: false))
+        using (var world = new World(server: false))
         {
             PlayerPrefs.SetString("SerializedProfile", "{\"DisplayName\":\"Saved player\",\"HasSetupUserName\":true,\"CurrentLevel\":2}");
-            play.ToMainMenu();
+            world.Launch();
             UserProfile profile = UserDataManager.Instance.UserProfile;
             int xp = profile.xp, pawns = profile.PawnCount;
 
@@ -65,11 +63,5 @@ public class StoryTests
             Assert.Contains(Host.Assets.Crown2.Id, profile.Inventory);
             Assert.Equal(new[] { Host.Assets.Crown2.Id }, Play.Result.NewItems);
         }
-    }
-
-    private static bool Do(Action action)
-    {
-        action();
-        return false;
     }
 }

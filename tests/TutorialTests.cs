@@ -8,17 +8,17 @@ using Xunit;
 // The first-login flow, the scripted beginner tutorial, the army tutorial and the how-to-play intros.
 public class TutorialTests : IDisposable
 {
-    private readonly Play play = new Play();
+    private readonly World world = new World();
 
     public void Dispose()
     {
-        play.Dispose();
+        world.Dispose();
     }
 
     /// <summary>The flag as the backend stores it in the player's public data.</summary>
     private bool Saved(string flag)
     {
-        JToken data = File.Exists(play.DataFile) ? JObject.Parse(File.ReadAllText(play.DataFile)).SelectTokens("$..PublicData").FirstOrDefault() : null;
+        JToken data = File.Exists(world.DataFile) ? JObject.Parse(File.ReadAllText(world.DataFile)).SelectTokens("$..PublicData").FirstOrDefault() : null;
         return data != null && (bool)JObject.Parse((string)data)[flag];
     }
 
@@ -38,7 +38,7 @@ public class TutorialTests : IDisposable
     [Fact]
     public void TheFirstLoginPointsToTrainingAndTheBeginnerTutorialRunsToItsEnd()
     {
-        play.ToMainMenu();
+        world.Launch();
         Assert.True(GameObject.Find("firstLoginTrainingArrow").activeInHierarchy);
         Assert.True(Engine.RunUntil(() => Saved("FirstTimeLoginSeen"), 5));
 
@@ -77,14 +77,14 @@ public class TutorialTests : IDisposable
     [Fact]
     public void TheArmyTutorialAndTheHowToPlayIntrosShowAndClose()
     {
-        play.ToMainMenu();
+        world.Launch();
 
         // With a point to spend, the main menu plays the army tutorial once, then opens the Army screen.
         UserDataManager.Instance.UserProfile.level = 1;
         MenuFlowController.Instance.GoToSubMenu(SubMenu.Training);
         MenuFlowController.Instance.GoToSubMenu(SubMenu.MainMenu);
         Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<InGameIntro>() != null, 2));
-        Assert.True(DismissIntrosUntil(() => Play.InMenu(SubMenu.Army)));
+        Assert.True(DismissIntrosUntil(() => World.InMenu(SubMenu.Army)));
         Assert.True(Engine.RunUntil(() => Saved("HasCompletedArmyTuto"), 5));
 
         // The help popup plays every intro, then closes.

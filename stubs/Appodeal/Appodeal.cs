@@ -9,16 +9,13 @@ namespace AppodealAds.Unity.Common
     public interface IInterstitialAdListener
     {
         void onInterstitialLoaded();
-        void onInterstitialFailedToLoad();
         void onInterstitialShown();
         void onInterstitialClosed();
-        void onInterstitialClicked();
     }
 
     public interface ISkippableVideoAdListener
     {
         void onSkippableVideoLoaded();
-        void onSkippableVideoFailedToLoad();
         void onSkippableVideoShown();
         void onSkippableVideoClosed();
         void onSkippableVideoFinished();
@@ -27,7 +24,6 @@ namespace AppodealAds.Unity.Common
     public interface IRewardedVideoAdListener
     {
         void onRewardedVideoLoaded();
-        void onRewardedVideoFailedToLoad();
         void onRewardedVideoShown();
         void onRewardedVideoClosed();
         void onRewardedVideoFinished(int amount, string name);
@@ -35,8 +31,6 @@ namespace AppodealAds.Unity.Common
 
     public interface IPermissionGrantedListener
     {
-        void writeExternalStorageResponse(int result);
-        void accessCoarseLocationResponse(int result);
     }
 }
 

@@ -51,7 +51,6 @@ namespace GameSparks.Core
                 MatchNotFoundMessage.Listener = null;
                 ScriptMessage.Listener = null;
                 ChallengeIssuedMessage.Listener = null;
-                ChallengeDeclinedMessage.Listener = null;
             };
         }
 
@@ -89,8 +88,7 @@ namespace GameSparks.Core
             lock (_lock)
             {
                 _authToken = null;
-                Drop();
-                if (_platform != null) Connect();
+                Reconnect();
             }
         }
 
@@ -236,12 +234,7 @@ namespace GameSparks.Core
         {
             lock (_lock)
             {
-                if (socket != _socket) return;
-                _socket = null;
-                _connecting = false;
-                _opened = false;
-                Available = false;
-                FailPending("connection", "CLOSED");
+                if (socket == _socket) Drop();
             }
         }
 
@@ -295,7 +288,6 @@ namespace GameSparks.Core
             { ".MatchNotFoundMessage", d => new MatchNotFoundMessage(d) },
             { ".ScriptMessage", d => new ScriptMessage(d) },
             { ".ChallengeIssuedMessage", d => new ChallengeIssuedMessage(d) },
-            { ".ChallengeDeclinedMessage", d => new ChallengeDeclinedMessage(d) },
         };
 
         // A message goes to the generated class registered for its extCode, if any, and to its own class.

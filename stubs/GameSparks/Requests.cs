@@ -1,6 +1,5 @@
 // Stand-in for the GameSparks SDK's request classes that the game (and its friend-challenge code)
 // sends, written from the callers: each setter adds one field of the JSON request.
-using System.Collections.Generic;
 using GameSparks.Api.Responses;
 using GameSparks.Core;
 using UnityEngine;
@@ -23,7 +22,6 @@ namespace GameSparks.Api.Requests
         public LogChallengeEventRequest SetEventKey(string eventKey) { request.AddString("eventKey", eventKey); return this; }
         public LogChallengeEventRequest SetChallengeInstanceId(string challengeInstanceId) { request.AddString("challengeInstanceId", challengeInstanceId); return this; }
         public LogChallengeEventRequest SetEventAttribute(string key, string value) { request.AddString(key, value); return this; }
-        public LogChallengeEventRequest SetEventAttribute(string key, long value) { request.AddNumber(key, value); return this; }
     }
 
     // Signs in with this device's id (SystemInfo.deviceUniqueIdentifier, the DEVICE_ID setting).
@@ -106,23 +104,11 @@ namespace GameSparks.Api.Requests
     }
 
     // Friend challenges: the requests the friend-challenge code sends.
-    public class CreateChallengeRequest : GSTypedRequest<CreateChallengeRequest, CreateChallengeResponse>
-    {
-        public CreateChallengeRequest() : base("CreateChallengeRequest") { }
-        protected override GSTypedResponse BuildResponse(GSObject response) { return new CreateChallengeResponse(response); }
-        public CreateChallengeRequest SetChallengeShortCode(string challengeShortCode) { request.AddString("challengeShortCode", challengeShortCode); return this; }
-        public CreateChallengeRequest SetChallengeMessage(string challengeMessage) { request.AddString("challengeMessage", challengeMessage); return this; }
-        public CreateChallengeRequest SetUsersToChallenge(List<string> usersToChallenge) { request.AddStringList("usersToChallenge", usersToChallenge); return this; }
-        public CreateChallengeRequest SetCurrency1Wager(long currency1Wager) { request.AddNumber("currency1Wager", currency1Wager); return this; }
-    }
-
     public class ListChallengeRequest : GSTypedRequest<ListChallengeRequest, ListChallengeResponse>
     {
         public ListChallengeRequest() : base("ListChallengeRequest") { }
         protected override GSTypedResponse BuildResponse(GSObject response) { return new ListChallengeResponse(response); }
-        public ListChallengeRequest SetShortCode(string shortCode) { request.AddString("shortCode", shortCode); return this; }
         public ListChallengeRequest SetState(string state) { request.AddString("state", state); return this; }
-        public ListChallengeRequest SetEntryCount(long entryCount) { request.AddNumber("entryCount", entryCount); return this; }
     }
 
     public class AcceptChallengeRequest : GSTypedRequest<AcceptChallengeRequest, AcceptChallengeResponse>
@@ -130,7 +116,6 @@ namespace GameSparks.Api.Requests
         public AcceptChallengeRequest() : base("AcceptChallengeRequest") { }
         protected override GSTypedResponse BuildResponse(GSObject response) { return new AcceptChallengeResponse(response); }
         public AcceptChallengeRequest SetChallengeInstanceId(string challengeInstanceId) { request.AddString("challengeInstanceId", challengeInstanceId); return this; }
-        public AcceptChallengeRequest SetMessage(string message) { request.AddString("message", message); return this; }
     }
 
     public class DeclineChallengeRequest : GSTypedRequest<DeclineChallengeRequest, DeclineChallengeResponse>
@@ -138,7 +123,6 @@ namespace GameSparks.Api.Requests
         public DeclineChallengeRequest() : base("DeclineChallengeRequest") { }
         protected override GSTypedResponse BuildResponse(GSObject response) { return new DeclineChallengeResponse(response); }
         public DeclineChallengeRequest SetChallengeInstanceId(string challengeInstanceId) { request.AddString("challengeInstanceId", challengeInstanceId); return this; }
-        public DeclineChallengeRequest SetMessage(string message) { request.AddString("message", message); return this; }
     }
 
     public class WithdrawChallengeRequest : GSTypedRequest<WithdrawChallengeRequest, WithdrawChallengeResponse>
@@ -146,6 +130,5 @@ namespace GameSparks.Api.Requests
         public WithdrawChallengeRequest() : base("WithdrawChallengeRequest") { }
         protected override GSTypedResponse BuildResponse(GSObject response) { return new WithdrawChallengeResponse(response); }
         public WithdrawChallengeRequest SetChallengeInstanceId(string challengeInstanceId) { request.AddString("challengeInstanceId", challengeInstanceId); return this; }
-        public WithdrawChallengeRequest SetMessage(string message) { request.AddString("message", message); return this; }
     }
 }

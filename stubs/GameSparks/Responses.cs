@@ -13,10 +13,8 @@ namespace GameSparks.Api.Responses
     public class AuthenticationResponse : GSTypedResponse
     {
         public AuthenticationResponse(GSData data) : base(data) { }
-        public string AuthToken { get { return response.GetString("authToken"); } }
         public string UserId { get { return response.GetString("userId"); } }
         public string DisplayName { get { return response.GetString("displayName"); } }
-        public bool? NewPlayer { get { return response.GetBoolean("newPlayer"); } }
     }
 
     public class ChangeUserDetailsResponse : GSTypedResponse { public ChangeUserDetailsResponse(GSData data) : base(data) { } }
@@ -24,7 +22,6 @@ namespace GameSparks.Api.Responses
     public class AccountDetailsResponse : GSTypedResponse
     {
         public AccountDetailsResponse(GSData data) : base(data) { }
-        public string UserId { get { return response.GetString("userId"); } }
         public string DisplayName { get { return response.GetString("displayName"); } }
         public long? Currency1 { get { return response.GetNumber("currency1"); } }
         public GSData ExternalIds { get { return response.GetGSData("externalIds"); } }
@@ -44,9 +41,6 @@ namespace GameSparks.Api.Responses
         public class _LeaderboardData : GSTypedResponse
         {
             public _LeaderboardData(GSData data) : base(data) { }
-            public string UserId { get { return response.GetString("userId"); } }
-            public string UserName { get { return response.GetString("userName"); } }
-            public long? Rank { get { return response.GetNumber("rank"); } }
         }
     }
 
@@ -64,7 +58,6 @@ namespace GameSparks.Api.Responses
             public _LeaderboardData(GSData data) : base(data) { }
             public string UserId { get { return response.GetString("userId"); } }
             public string UserName { get { return response.GetString("userName"); } }
-            public long? Rank { get { return response.GetNumber("rank"); } }
         }
     }
 
@@ -86,12 +79,6 @@ namespace GameSparks.Api.Responses
         }
     }
 
-    public class CreateChallengeResponse : GSTypedResponse
-    {
-        public CreateChallengeResponse(GSData data) : base(data) { }
-        public string ChallengeInstanceId { get { return response.GetString("challengeInstanceId"); } }
-    }
-
     public class ListChallengeResponse : GSTypedResponse
     {
         public ListChallengeResponse(GSData data) : base(data) { }
@@ -106,8 +93,6 @@ namespace GameSparks.Api.Responses
             public _Challenge(GSData data) : base(data) { }
             public string ChallengeId { get { return response.GetString("challengeId"); } }
             public string ChallengeMessage { get { return response.GetString("challengeMessage"); } }
-            public string ShortCode { get { return response.GetString("shortCode"); } }
-            public string State { get { return response.GetString("state"); } }
             public long? Currency1Wager { get { return response.GetNumber("currency1Wager"); } }
             public _PlayerDetail Challenger
             {
@@ -117,30 +102,17 @@ namespace GameSparks.Api.Responses
             public class _PlayerDetail : GSTypedResponse
             {
                 public _PlayerDetail(GSData data) : base(data) { }
-                public string Id { get { return response.GetString("id"); } }
                 public string Name { get { return response.GetString("name"); } }
                 public GSData ExternalIds { get { return response.GetGSData("externalIds"); } }
             }
         }
     }
 
-    public class AcceptChallengeResponse : GSTypedResponse
-    {
-        public AcceptChallengeResponse(GSData data) : base(data) { }
-        public string ChallengeInstanceId { get { return response.GetString("challengeInstanceId"); } }
-    }
+    public class AcceptChallengeResponse : GSTypedResponse { public AcceptChallengeResponse(GSData data) : base(data) { } }
 
-    public class DeclineChallengeResponse : GSTypedResponse
-    {
-        public DeclineChallengeResponse(GSData data) : base(data) { }
-        public string ChallengeInstanceId { get { return response.GetString("challengeInstanceId"); } }
-    }
+    public class DeclineChallengeResponse : GSTypedResponse { public DeclineChallengeResponse(GSData data) : base(data) { } }
 
-    public class WithdrawChallengeResponse : GSTypedResponse
-    {
-        public WithdrawChallengeResponse(GSData data) : base(data) { }
-        public string ChallengeInstanceId { get { return response.GetString("challengeInstanceId"); } }
-    }
+    public class WithdrawChallengeResponse : GSTypedResponse { public WithdrawChallengeResponse(GSData data) : base(data) { } }
 }
 
 namespace GameSparks.Api.Messages
@@ -162,7 +134,6 @@ namespace GameSparks.Api.Messages
         public static Action<ScriptMessage> Listener;
         public ScriptMessage(GSData data) : base(data) { }
         public string ExtCode { get { return response.GetString("extCode"); } }
-        public GSData Data { get { return response.GetGSData("data"); } }
         public override void NotifyListeners() { if (Listener != null) Listener(this); }
     }
 
@@ -171,7 +142,6 @@ namespace GameSparks.Api.Messages
         public static Action<MatchFoundMessage> Listener;
         public MatchFoundMessage(GSData data) : base(data) { }
         public string MatchId { get { return response.GetString("matchId"); } }
-        public string MatchShortCode { get { return response.GetString("matchShortCode"); } }
         public GSEnumerable<_Participant> Participants
         {
             get { return new GSEnumerable<_Participant>(response.GetObjectList("participants"), d => new _Participant(d)); }
@@ -203,18 +173,4 @@ namespace GameSparks.Api.Messages
             get { GSData d = response.GetGSData("challenge"); return d == null ? null : new ListChallengeResponse._Challenge(d); }
         }
         public override void NotifyListeners() { if (Listener != null) Listener(this); }
-    }
-
-    // Sent to the challenger when a challenged player declines.
-    public class ChallengeDeclinedMessage : GSMessage
-    {
-        public static Action<ChallengeDeclinedMessage> Listener;
-        public ChallengeDeclinedMessage(GSData data) : base(data) { }
-        public ListChallengeResponse._Challenge Challenge
-        {
-            get { GSData d = response.GetGSData("challenge"); return d == null ? null : new ListChallengeResponse._Challenge(d); }
-        }
-        public string Who { get { return response.GetString("who"); } }
-        public override void NotifyListeners() { if (Listener != null) Listener(this); }
-    }
-}
+    }}

@@ -203,7 +203,6 @@ namespace StandInServer
                 case ".AccountDetailsRequest":
                     return new JObject
                     {
-                        ["userId"] = playerId,
                         ["displayName"] = player["displayName"],
                         ["currency1"] = player["currency1"],
                         ["externalIds"] = player["externalIds"],
@@ -219,7 +218,7 @@ namespace StandInServer
                     return Error("verificationError", "UNPAID");
                 case ".PushRegistrationRequest":
                     player["pushId"] = request["pushId"];
-                    return new JObject { ["registrationId"] = playerId };
+                    return new JObject();
                 case ".ListGameFriendsRequest":
                     // Game friends come from a social network's friend list; with no sign-in service
                     // there is none, so the list is empty.
@@ -246,7 +245,6 @@ namespace StandInServer
         {
             if (string.IsNullOrEmpty(value)) return Error(field, "REQUIRED");
             JObject player = Players.Properties().Select(p => (JObject)p.Value).FirstOrDefault(p => (string)p[field] == value);
-            bool newPlayer = false;
             if (player == null && Player(linkTo) != null)
             {
                 player = Player(linkTo);
@@ -254,7 +252,6 @@ namespace StandInServer
             }
             if (player == null)
             {
-                newPlayer = true;
                 string id = NewId();
                 player = new JObject
                 {
@@ -276,8 +273,7 @@ namespace StandInServer
             {
                 ["authToken"] = playerId,
                 ["userId"] = playerId,
-                ["displayName"] = player["displayName"],
-                ["newPlayer"] = newPlayer
+                ["displayName"] = player["displayName"]
             };
         }
 
@@ -295,12 +291,7 @@ namespace StandInServer
             player["currency1"] = balance - cost;
             JObject goods = (JObject)player["virtualGoods"];
             goods[shortCode] = ((long?)goods[shortCode] ?? 0) + quantity;
-            return new JObject
-            {
-                ["boughtItems"] = new JArray(new JObject { ["shortCode"] = shortCode, ["quantity"] = quantity }),
-                ["currencyConsumed"] = cost,
-                ["currencyType"] = 1
-            };
+            return new JObject();
         }
     }
 }

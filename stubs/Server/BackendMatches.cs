@@ -36,8 +36,6 @@ namespace StandInServer
                 {
                     ["@class"] = ".MatchFoundMessage",
                     ["matchId"] = NewId(),
-                    ["matchShortCode"] = request["matchShortCode"],
-                    ["matchGroup"] = request["matchGroup"],
                     ["participants"] = new JArray(Participant(Player(waiting.PlayerId)), Participant(player))
                 };
                 Push(waiting.PlayerId, found);
@@ -54,7 +52,7 @@ namespace StandInServer
                     if (!_queue.TryGetValue(queueKey, out current) || current != waiting) return;
                     _queue.Remove(queueKey);
                     waiting.Timer.Dispose();
-                    Push(playerId, new JObject { ["@class"] = ".MatchNotFoundMessage", ["matchShortCode"] = request["matchShortCode"], ["matchGroup"] = request["matchGroup"] });
+                    Push(playerId, new JObject { ["@class"] = ".MatchNotFoundMessage" });
                 }
             }, null, MatchmakingWait, Timeout.InfiniteTimeSpan);
             _queue[queueKey] = waiting;
@@ -96,11 +94,10 @@ namespace StandInServer
                 {
                     ["userId"] = ranked[i]["id"],
                     ["userName"] = ranked[i]["displayName"],
-                    ["rank"] = i + 1,
                     ["Rating"] = Rating(ranked[i])
                 });
             }
-            return new JObject { ["leaderboardShortCode"] = "RatingLeaderboard", ["data"] = data };
+            return new JObject { ["data"] = data };
         }
 
         JObject Challenges { get { return (JObject)_db["challenges"]; } }
@@ -112,16 +109,12 @@ namespace StandInServer
             JObject view = new JObject
             {
                 ["challengeId"] = challenge["id"],
-                ["shortCode"] = challenge["shortCode"],
                 ["challengeMessage"] = challenge["challengeMessage"],
-                ["state"] = challenge["state"],
                 ["challenger"] = new JObject
                 {
-                    ["id"] = challenge["challenger"],
                     ["name"] = challenger == null ? null : challenger["displayName"],
                     ["externalIds"] = challenger == null ? new JObject() : challenger["externalIds"].DeepClone()
-                },
-                ["challenged"] = challenge["challenged"].DeepClone()
+                }
             };
             if (challenge["currency1Wager"] != null) view["currency1Wager"] = challenge["currency1Wager"];
             return view;
@@ -135,7 +128,6 @@ namespace StandInServer
             JObject challenge = new JObject
             {
                 ["id"] = id,
-                ["shortCode"] = request["challengeShortCode"],
                 ["challengeMessage"] = request["challengeMessage"],
                 ["challenger"] = player["id"],
                 ["challenged"] = users.DeepClone(),
@@ -150,22 +142,14 @@ namespace StandInServer
             return new JObject { ["challengeInstanceId"] = id };
         }
 
-        // States as the client asks for them: RECEIVED (issued to me, waiting), ISSUED (issued by me,
-        // waiting), or a challenge's own state (RUNNING, DECLINED, WITHDRAWN) among those I am part of.
+        // The waiting challenges, as the client asks for them: ISSUED (issued by me) or RECEIVED (issued to me).
         JObject ListChallenges(JObject player, JObject request)
         {
             string me = (string)player["id"];
-            string state = (string)request["state"];
-            string shortCode = (string)request["shortCode"];
-            int count = (int?)request["entryCount"] ?? 50;
-            IEnumerable<JObject> all = Challenges.Properties().Select(p => (JObject)p.Value)
-                .Where(c => shortCode == null || (string)c["shortCode"] == shortCode);
-            bool received(JObject c) => c["challenged"].Any(u => (string)u == me);
-            bool issued(JObject c) => (string)c["challenger"] == me;
-            if (state == "RECEIVED") all = all.Where(c => received(c) && (string)c["state"] == "ISSUED");
-            else if (state == "ISSUED") all = all.Where(c => issued(c) && (string)c["state"] == "ISSUED");
-            else all = all.Where(c => (received(c) || issued(c)) && (state == null || (string)c["state"] == state));
-            return new JObject { ["challengeInstances"] = new JArray(all.Take(count).Select(ChallengeView)) };
+            bool issued = (string)request["state"] == "ISSUED";
+            IEnumerable<JObject> waiting = Challenges.Properties().Select(p => (JObject)p.Value)
+                .Where(c => (string)c["state"] == "ISSUED" && (issued ? (string)c["challenger"] == me : c["challenged"].Any(u => (string)u == me)));
+            return new JObject { ["challengeInstances"] = new JArray(waiting.Select(ChallengeView)) };
         }
 
         // Accept and decline are the challenged player's, withdraw the challenger's; only a waiting
@@ -179,17 +163,7 @@ namespace StandInServer
                 (newState == "WITHDRAWN" ? (string)challenge["challenger"] == me : challenge["challenged"].Any(u => (string)u == me));
             if (!allowed) return Error("challengeInstanceId", "INVALID");
             challenge["state"] = newState;
-            if (newState == "DECLINED")
-            {
-                Push((string)challenge["challenger"], new JObject
-                {
-                    ["@class"] = ".ChallengeDeclinedMessage",
-                    ["challenge"] = ChallengeView(challenge),
-                    ["who"] = player["displayName"],
-                    ["message"] = request["message"]
-                });
-            }
-            return new JObject { ["challengeInstanceId"] = id };
+            return new JObject();
         }
     }
 }

@@ -33,12 +33,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { Bools[name] = value; }
 
-        public bool GetBool(string name)
-        {
-            bool value;
-            return Bools.TryGetValue(name, out value) && value;
-        }
-
         // The trigger stays set until a state consumes it, as in Unity.
         public void SetTrigger(string name) { Triggers.Add(name); }
 

@@ -1,5 +1,5 @@
 // Stands in for Unity's AudioClip and AudioSource. Nothing is heard: a source counts as playing
-// for its clip's length of simulated time (a looping source until it is stopped).
+// for its clip's length of simulated time.
 namespace UnityEngine
 {
     public class AudioClip : Object
@@ -11,13 +11,10 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         [SerializeField] private AudioClip m_Clip;
-        [SerializeField] private bool m_Loop;
 
         private AudioClip _playing;
         private float _time;
 
-        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
-        public bool loop { get { return m_Loop; } set { m_Loop = value; } }
         public bool mute { get; set; }
 
         public bool isPlaying { get { return _playing != null; } }
@@ -39,7 +36,7 @@ namespace UnityEngine
         {
             if (_playing == null) return;
             _time += Time.deltaTime;
-            if (_time >= _playing.length && !(m_Loop && _playing == m_Clip)) _playing = null;
+            if (_time >= _playing.length) _playing = null;
         }
 
         private void OnDisable()

@@ -56,8 +56,6 @@ namespace UnityEngine
             _routine = routine;
         }
 
-        internal MonoBehaviour Owner { get { return _owner; } }
-
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine coroutine = new Coroutine(owner, routine);

@@ -22,7 +22,6 @@ namespace UnityEngine
         internal Transform root { get { return parentT == null ? this : parentT.root; } }
 
         public Vector3 localPosition { get { return localPositionV; } set { localPositionV = value; } }
-        public Quaternion localRotation { get { return localRotationQ; } set { localRotationQ = value; } }
         public Vector3 localScale { get { return localScaleV; } set { localScaleV = value; } }
 
         public Vector3 position
