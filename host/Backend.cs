@@ -1,6 +1,6 @@
 // What a GameSparks backend holds from the game's configuration, which the host hands to the
-// backend stand-in: the shop items' prices, the ranked entry fee, the XP table and the video ad
-// timer (GS.RegisterGameData, sent on every connection).
+// backend stand-in: the shop items' prices, the ranked entry fee, the XP table, the video ad
+// timer and the story rewards (GS.RegisterGameData, sent on every connection).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,8 @@ namespace Host
             }
             // The XP table is GameDataManager's own constant, read from a bare instance.
             var data = (GameDataManager)Activator.CreateInstance(typeof(GameDataManager), true);
-            GS.RegisterGameData(prices, new Dictionary<string, long> { { "Ranked", Constants.kEntryPrice } }, data.XpPerLevel, Constants.kVideoTimer);
+            GS.RegisterGameData(prices, new Dictionary<string, long> { { "Ranked", Constants.kEntryPrice } }, data.XpPerLevel, Constants.kVideoTimer,
+                Constants.kXpReward, Constants.kPawnReward, Assets.Rewards.ToDictionary(r => r.LevelIndex.ToString(), r => r.Item));
         }
     }
 }

@@ -35,9 +35,16 @@ public class StoryTests
             Engine.Run(1);
             Assert.Equal("unlocked locked locked", Map());
 
+            UserProfile profile = UserDataManager.Instance.UserProfile;
+            int xp = profile.xp, pawns = profile.PawnCount;
+
             WinLevel(0);
-            Play.QuitOutro(SubMenu.StoryMode);
+            Play.QuitOutro(SubMenu.WinResult);
             Assert.Equal(1, UserDataManager.Instance.UserProfile.CurrentLevel);
+            Assert.Equal(xp + Chezz.Constants.kXpReward, UserDataManager.Instance.UserProfile.xp);
+            Assert.Equal(pawns + Chezz.Constants.kPawnReward, UserDataManager.Instance.UserProfile.PawnCount);
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
+            Engine.Run(1);
             Assert.Equal("completed unlocked locked", Map());
             Assert.False(PlayerPrefs.HasKey("UseLocalProfile"));
             Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(world.DataFile)).SelectTokens("$..currentLevel").Single());

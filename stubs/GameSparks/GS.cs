@@ -104,7 +104,8 @@ namespace GameSparks.Core
         // Stand-in only, not the SDK's: the host hands over the values of the game's data that the
         // backend needs (virtual good prices, entry fees by game mode, the XP table, the video ad
         // timer); they are sent first on every connection. See /work/notes/requests.md.
-        public static void RegisterGameData(IDictionary<string, long> prices, IDictionary<string, long> entryFees, int[] xpPerLevel, double videoTimer)
+        public static void RegisterGameData(IDictionary<string, long> prices, IDictionary<string, long> entryFees, int[] xpPerLevel, double videoTimer,
+            int storyXp, int storyPawns, IDictionary<string, string> storyItems)
         {
             GSRequestData data = new GSRequestData();
             data.AddString("@class", ".StandInRegisterRequest");
@@ -114,6 +115,11 @@ namespace GameSparks.Core
             if (xpPerLevel != null) foreach (int x in xpPerLevel) xp.Add((double)x);
             data.BaseData["xpPerLevel"] = xp;
             data.AddNumber("videoTimer", videoTimer);
+            data.AddNumber("storyXp", storyXp);
+            data.AddNumber("storyPawns", storyPawns);
+            GSRequestData items = new GSRequestData();
+            if (storyItems != null) foreach (KeyValuePair<string, string> kv in storyItems) items.AddString(kv.Key, kv.Value);
+            data.AddObject("storyItems", items);
             lock (_lock)
             {
                 _registration = data;

@@ -178,7 +178,7 @@ namespace StandInServer
             switch (type)
             {
                 case ".StandInRegisterRequest":
-                    foreach (string key in new[] { "prices", "entryFees", "xpPerLevel", "videoTimer" })
+                    foreach (string key in new[] { "prices", "entryFees", "xpPerLevel", "videoTimer", "storyXp", "storyPawns", "storyItems" })
                     {
                         if (request[key] != null) Registered[key] = request[key];
                     }

@@ -48,7 +48,18 @@ namespace StandInServer
                     if ((string)request["isNewProfile"] == "True" && data != null && (data["currentLevel"] != null || data["currentStory"] != null))
                         return Error("error", "conflict");
                     data = PlayerData(player, true);
+                    int reached = (int?)data["currentLevel"] ?? 0;
                     if (request["currentLevel"] != null) data["currentLevel"] = request["currentLevel"];
+                    // Each level newly reached gives the story rewards of the game's data, as the
+                    // game itself grants them when the save can't reach the server.
+                    for (int level = reached + 1; level <= ((int?)data["currentLevel"] ?? 0); level++)
+                    {
+                        player["xp"] = (long)player["xp"] + ((long?)Registered["storyXp"] ?? 0);
+                        player["currency1"] = (long)player["currency1"] + ((long?)Registered["storyPawns"] ?? 0);
+                        string item = Registered["storyItems"] is JObject ? (string)Registered["storyItems"][level.ToString()] : null;
+                        JObject goods = (JObject)player["virtualGoods"];
+                        if (item != null) goods[item] = ((long?)goods[item] ?? 0) + 1;
+                    }
                     if (request["currentStory"] != null) data["currentStory"] = request["currentStory"];
                     JObject script = Levels(player);
                     script["pawns"] = player["currency1"];
