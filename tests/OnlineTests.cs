@@ -132,6 +132,7 @@ public class OnlineTests : IDisposable
         Assert.Equal("win", (string)rating["Win"]);
         Assert.Equal(1016, (int)data["players"][Ana]["playerData"]["rating"]);
         Assert.Equal(984, (int)data["players"][Ben]["playerData"]["rating"]);
+        Assert.Equal(new[] { 1000, 1016 }, data["players"][Ana]["playerData"]["ratingHistory"].Select(r => (int)r));
         Assert.Equal(16, UnityEngine.Object.FindObjectOfType<ResultHolder>().RatingDifference);
     }
 

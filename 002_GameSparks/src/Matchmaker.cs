@@ -263,6 +263,7 @@ public class Matchmaker : MonoBehaviour
 			}
 
 			Controller.Hide();
+			RemoveListeners();
 
             Analytics.CustomEvent("OnlineGameCancel");
 

@@ -95,8 +95,8 @@ namespace StandInServer
                     JObject opponent = Player((string)request["OpponentId"]);
                     int mine = Rating(player), theirs = opponent == null ? DefaultRating : Rating(opponent);
                     int change = (int)Math.Round(32 * (((string)request["Win"] == "win" ? 1 : 0) - 1 / (1 + Math.Pow(10, (theirs - mine) / 400.0))));
-                    PlayerData(player, true)["rating"] = mine + change;
-                    if (opponent != null) PlayerData(opponent, true)["rating"] = theirs - change;
+                    SetRating(player, mine + change);
+                    if (opponent != null) SetRating(opponent, theirs - change);
                     return Script(new JObject());
                 }
                 case "UDPATE_CHALLENGE":
@@ -159,6 +159,17 @@ namespace StandInServer
         {
             if (!(player["playerData"] is JObject) && create) player["playerData"] = new JObject();
             return player["playerData"] as JObject;
+        }
+
+        // The new rating joins the last ten kept for the profile's graph, as the result screen keeps them.
+        static void SetRating(JObject player, int rating)
+        {
+            JObject data = PlayerData(player, true);
+            JArray history = data["ratingHistory"] as JArray ?? new JArray(Rating(player));
+            history.Add(rating);
+            while (history.Count > 10) history.RemoveAt(0);
+            data["ratingHistory"] = history;
+            data["rating"] = rating;
         }
 
         static int Rating(JObject player)
