@@ -173,6 +173,9 @@ public class OnlineTests : IDisposable
             Matchmaker.Instance.Controller.OnCancelClick();
             Assert.Equal(100, Pawns);
             Assert.False(Matchmaker.Instance.IsInQueue);
+            // The withdrawn request hears no more: a later search handles each message once.
+            Assert.Null(GameSparks.Api.Messages.MatchFoundMessage.Listener);
+            Assert.Null(GameSparks.Api.Messages.MatchNotFoundMessage.Listener);
             Thread.Sleep(200);
             int found = ben.Count(m => (string)m["@class"] == ".MatchFoundMessage");
             queue();
