@@ -1,6 +1,6 @@
 // Stands in for Photon PUN Classic: PhotonHandler, the object PhotonNetwork keeps alive across
 // scenes (made on the first connect). Its Update sends the OnPhotonSerializeView streams of the
-// views this client owns, at PhotonNetwork's send rate. It also holds the best region that the
+// views this client owns, at PhotonNetwork's send rate, and at the end of a frame that made new ones. It also holds the best region that the
 // region probe found, kept in PlayerPrefs.
 using System;
 using UnityEngine;
@@ -26,6 +26,13 @@ public class PhotonHandler : MonoBehaviour
         _sinceSerialize += Time.deltaTime;
         if (_sinceSerialize < 1f / PhotonNetwork.SendRateOnSerialize) return;
         _sinceSerialize = 0f;
+        PhotonNetwork.SendSerializeViews();
+    }
+
+    private void LateUpdate()
+    {
+        if (!PhotonNetwork.s_Instantiated) return;
+        PhotonNetwork.s_Instantiated = false;
         PhotonNetwork.SendSerializeViews();
     }
 }

@@ -245,8 +245,13 @@ public static class PhotonNetwork
             { "pos", new JArray(position.x, position.y, position.z) },
             { "rot", new JArray(rotation.x, rotation.y, rotation.z, rotation.w) }
         });
+        s_Instantiated = true;
         return Spawn(prefab, position, rotation, ids, s_Player);
     }
+
+    // Set when this client made network objects in the frame: their first streams go out at the
+    // frame's end, with the instantiation, so no other client sees them without their state.
+    internal static bool s_Instantiated;
 
     public static void Destroy(GameObject targetGo)
     {
