@@ -31,8 +31,6 @@ public class PhotonHandler : MonoBehaviour
 
     private void LateUpdate()
     {
-        if (!PhotonNetwork.s_Instantiated) return;
-        PhotonNetwork.s_Instantiated = false;
-        PhotonNetwork.SendSerializeViews();
+        PhotonNetwork.SendHeld();
     }
 }

@@ -245,13 +245,18 @@ public static class PhotonNetwork
             { "pos", new JArray(position.x, position.y, position.z) },
             { "rot", new JArray(rotation.x, rotation.y, rotation.z, rotation.w) }
         });
-        s_Instantiated = true;
+        s_Connection.Holding = true;
         return Spawn(prefab, position, rotation, ids, s_Player);
     }
 
-    // Set when this client made network objects in the frame: their first streams go out at the
-    // frame's end, with the instantiation, so no other client sees them without their state.
-    internal static bool s_Instantiated;
+    // At the end of a frame that made network objects: their first streams, then all that the
+    // frame sent, in one go, so no other client sees the objects without their state.
+    internal static void SendHeld()
+    {
+        if (s_Connection == null || !s_Connection.Holding) return;
+        SendSerializeViews();
+        s_Connection.Flush();
+    }
 
     public static void Destroy(GameObject targetGo)
     {

@@ -117,13 +117,13 @@ internal sealed class PhotonConnection
             NetworkStream stream = _tcp.GetStream();
             lock (_writeLock) _writer = new StreamWriter(stream, new UTF8Encoding(false));
             Send(new JObject { { "op", "hello" }, { "c", Environment.TickCount } });
-            StreamReader reader = new StreamReader(stream, Encoding.UTF8);
-            string line;
-            while (!_closed && (line = reader.ReadLine()) != null)
+            // What arrived together is handled in one frame.
+            LineBatches.Read(stream, lines =>
             {
-                JObject message = JObject.Parse(line);
-                Engine.Post(() => PhotonNetwork.Receive(this, message));
-            }
+                if (_closed) return;
+                List<JObject> messages = lines.ConvertAll(JObject.Parse);
+                Engine.Post(() => messages.ForEach(message => PhotonNetwork.Receive(this, message)));
+            });
         }
         catch (Exception e)
         {
@@ -131,6 +131,10 @@ internal sealed class PhotonConnection
         }
         Engine.Post(() => PhotonNetwork.Lost(this));
     }
+
+    // Set while a frame makes network objects: what is sent waits for the frame's end, so the new
+    // objects and their first streams reach the other client together.
+    internal bool Holding;
 
     internal void Send(JObject message)
     {
@@ -140,6 +144,21 @@ internal sealed class PhotonConnection
             try
             {
                 _writer.WriteLine(message.ToString(Formatting.None));
+                if (!Holding) _writer.Flush();
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
+        }
+    }
+
+    internal void Flush()
+    {
+        lock (_writeLock)
+        {
+            Holding = false;
+            if (_writer == null || _closed) return;
+            try
+            {
                 _writer.Flush();
             }
             catch (IOException) { }

@@ -74,20 +74,23 @@ namespace StandInServer
         {
             try
             {
-                StreamReader reader = new StreamReader(peer.Tcp.GetStream(), Encoding.UTF8);
-                string line;
-                while ((line = reader.ReadLine()) != null)
+                // What a client sent in one go is passed on in one go.
+                LineBatches.Read(peer.Tcp.GetStream(), lines =>
                 {
-                    try
+                    foreach (string line in lines)
                     {
-                        JObject message = JObject.Parse(line);
-                        lock (_lock) Handle(peer, message);
+                        try
+                        {
+                            JObject message = JObject.Parse(line);
+                            lock (_lock) Handle(peer, message);
+                        }
+                        catch (Exception e) when (e is JsonException || e is InvalidCastException || e is NullReferenceException)
+                        {
+                            Console.WriteLine("relay: bad message " + line + ": " + e.Message);
+                        }
                     }
-                    catch (Exception e) when (e is JsonException || e is InvalidCastException || e is NullReferenceException)
-                    {
-                        Console.WriteLine("relay: bad message " + line + ": " + e.Message);
-                    }
-                }
+                    FlushAll();
+                });
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
@@ -96,6 +99,7 @@ namespace StandInServer
                 Leave(peer);
                 _peers.Remove(peer);
             }
+            FlushAll();
             peer.Tcp.Close();
         }
 
@@ -219,6 +223,11 @@ namespace StandInServer
         }
 
         // The master passes to the first member left; an empty room is gone.
+        private void FlushAll()
+        {
+            lock (_lock) foreach (RelayPeer peer in _peers) peer.Flush();
+        }
+
         private void Leave(RelayPeer peer)
         {
             RelayRoom room = peer.Room;
@@ -278,13 +287,23 @@ namespace StandInServer
             return new JObject { { "id", Actor }, { "name", Name }, { "props", Properties } };
         }
 
-        // Called under the relay's lock. A peer that can't be written to is being closed.
+        // Called under the relay's lock; Flush sends what was written. A peer that can't be
+        // written to is being closed.
         public void Send(JObject message)
+        {
+            Write(() => _writer.WriteLine(message.ToString(Formatting.None)));
+        }
+
+        public void Flush()
+        {
+            Write(_writer.Flush);
+        }
+
+        private static void Write(Action write)
         {
             try
             {
-                _writer.WriteLine(message.ToString(Formatting.None));
-                _writer.Flush();
+                write();
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
