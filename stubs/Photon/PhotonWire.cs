@@ -138,28 +138,27 @@ internal sealed class PhotonConnection
 
     internal void Send(JObject message)
     {
-        lock (_writeLock)
+        Write(() =>
         {
-            if (_writer == null || _closed) return;
-            try
-            {
-                _writer.WriteLine(message.ToString(Formatting.None));
-                if (!Holding) _writer.Flush();
-            }
-            catch (IOException) { }
-            catch (ObjectDisposedException) { }
-        }
+            _writer.WriteLine(message.ToString(Formatting.None));
+            if (!Holding) _writer.Flush();
+        });
     }
 
     internal void Flush()
     {
+        lock (_writeLock) Holding = false;
+        Write(() => _writer.Flush());
+    }
+
+    private void Write(Action write)
+    {
         lock (_writeLock)
         {
-            Holding = false;
             if (_writer == null || _closed) return;
             try
             {
-                _writer.Flush();
+                write();
             }
             catch (IOException) { }
             catch (ObjectDisposedException) { }
