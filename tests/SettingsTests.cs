@@ -47,14 +47,14 @@ public class SettingsTests
     {
         using (var world = new World())
         {
-            world.Launch(() => Host.Assets.Strings = new TextAsset(Strings));
-            Assert.Equal("Hello", "txt_hello".Localize());
+            world.Launch();
+            Assert.Equal("SETTINGS", "txt_settings_caps".Localize());
             MenuFlowController before = MenuFlowController.Instance;
 
             OpenSettings().SetLanguage((int)Language.french);
 
             Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && World.InMainMenu(), 10));
-            Assert.Equal("Bonjour", "txt_hello".Localize());
+            Assert.Equal("PARAMÈTRES", "txt_settings_caps".Localize());
             Assert.Equal(Language.french, StringDatabase.Instance.GetLanguage());
         }
     }
