@@ -112,19 +112,6 @@ public class AnalyticsTests : IDisposable
     }
 
     [Fact]
-    public void UnwritableParametersAreLoggedNotThrown()
-    {
-        Dictionary<string, object> loop = new Dictionary<string, object>();
-        loop["self"] = loop;
-        Assert.Equal(new[] { "storeClosed v1 {}" }, Sent(() =>
-        {
-            sdk.RecordEvent("broken", loop);
-            sdk.RecordEvent(new EventStoreClosed());
-        }));
-        Assert.Contains(log.Warnings, w => w.Contains("broken dropped"));
-    }
-
-    [Fact]
     public void UnreachableCollectorIsLoggedNotThrown()
     {
         System.Environment.SetEnvironmentVariable("FIREROOSTER_URL", "http://127.0.0.1:1/");

@@ -98,16 +98,7 @@ namespace DRAVETIA
                 body["version"] = version.Value;
             body["environment"] = environment.ToString();
             body["params"] = parameters;
-            string json;
-            try
-            {
-                json = JsonConvert.SerializeObject(body);
-            }
-            catch (JsonException e)
-            {
-                logger.LogWarning(LOG_TAG, "event " + name + " dropped, its parameters can't be written: " + e.Message);
-                return;
-            }
+            string json = JsonConvert.SerializeObject(body);
             if (settings.DebugMode)
                 logger.Log(LOG_TAG, "sending " + json);
             string url = collectorUrl;
