@@ -23,6 +23,8 @@ public class SettingsTests
         using (var world = new World())
         {
             world.Launch();
+            AudioSource music = World.Find("Canvas/MainMusic").GetComponent<AudioSource>();
+            Assert.True(music.isPlaying);
             OpenSettings();
             // Signed in with the device only: Facebook can be connected, there is nothing to log out of.
             Assert.True(World.Find("Canvas/Settings/facebookLoginButton").activeSelf);
@@ -32,13 +34,21 @@ public class SettingsTests
             World.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn = true;
             Assert.Equal(1, PlayerPrefs.GetInt("MuteMusic"));
             Assert.Equal(1, PlayerPrefs.GetInt("MuteSFX"));
+            Assert.False(music.isPlaying);
 
             MenuFlowController.Instance.GoToSubMenu(SubMenu.MainMenu);
             Engine.Run(1);
+            Assert.False(music.isPlaying);
             PlayerPrefs.SetInt("MuteSFX", 0);
             OpenSettings();
             Assert.True(World.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn);
             Assert.False(World.Find("Canvas/Settings/sfxToggle").GetComponent<Toggle>().isOn);
+
+            World.Find("Canvas/Settings/musicToggle").GetComponent<Toggle>().isOn = false;
+            Assert.True(music.isPlaying);
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
+            Assert.False(music.isPlaying);
+            Assert.True(World.Find("Canvas/SecondaryMusic").GetComponent<AudioSource>().isPlaying);
         }
     }
 
