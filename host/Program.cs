@@ -3,6 +3,7 @@
 // lines on standard input that stand in for touches:
 //   <object or component>.<Method> [args]   calls that handler on a live, active object
 //   wait <seconds>                          runs frames before the next line is read
+//   key <KeyCode>                           taps a key (Escape is Android's back key)
 //   quit                                    ends (also when standard input closes)
 using System;
 using System.Collections.Concurrent;
@@ -91,7 +92,7 @@ namespace Host
         /// <summary>
         /// Handles one typed line; returns the seconds of frames to run before the next line.
         /// </summary>
-        static float Handle(string line)
+        public static float Handle(string line)
         {
             if (line.Length == 0 || line.StartsWith("#"))
             {
@@ -113,11 +114,22 @@ namespace Host
                 Console.WriteLine("usage: wait <seconds>");
                 return 0;
             }
+            if (words[0] == "key")
+            {
+                KeyCode key;
+                if (words.Length == 2 && Enum.TryParse(words[1], true, out key))
+                {
+                    Input.SimulateKeyDown(key);
+                    return 0;
+                }
+                Console.WriteLine("usage: key <KeyCode>");
+                return 0;
+            }
 
             int dot = words[0].LastIndexOf('.');
             if (dot <= 0)
             {
-                Console.WriteLine("usage: <object or component>.<Method> [args] | wait <seconds> | quit");
+                Console.WriteLine("usage: <object or component>.<Method> [args] | wait <seconds> | key <KeyCode> | quit");
                 return 0;
             }
             Call(words[0].Substring(0, dot), words[0].Substring(dot + 1), words.Skip(1).ToArray());
@@ -180,7 +192,7 @@ namespace Host
                 }
                 yield break;
             }
-            foreach (MonoBehaviour b in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+            foreach (Behaviour b in UnityEngine.Object.FindObjectsOfType<Behaviour>().OrderBy(x => !(x is MonoBehaviour)))
             {
                 if (b.gameObject.name == name && b.gameObject.activeInHierarchy)
                 {

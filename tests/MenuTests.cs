@@ -75,13 +75,13 @@ public class MenuTests : MenuTestBase
         Launch();
         Flow.GoToSubMenu(SubMenu.Army);
         Engine.Run(1);
-        Input.SimulateKeyDown(KeyCode.Escape);
+        Host.Program.Handle("key Escape");
         Engine.Run(0.2f);
         Assert.Equal(SubMenu.MainMenu, Flow.CurrentSubMenu);
         Assert.False(Engine.QuitRequested);
 
         Engine.Run(1);
-        Input.SimulateKeyDown(KeyCode.Escape);
+        Host.Program.Handle("key Escape");
         Engine.Run(0.2f);
         Assert.True(Engine.QuitRequested);
     }
