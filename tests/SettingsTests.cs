@@ -1,4 +1,5 @@
 using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -94,6 +95,40 @@ public class SettingsTests
             Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
             Assert.False(PlayerPrefs.HasKey("autologinFB"));
             Assert.True(PlayerPrefs.HasKey("autologinDevice"));
+        }
+    }
+
+    [Fact]
+    public void ConnectingFacebookLinksTheAccountAndItsLogoutGoesBackToTheDevice()
+    {
+        string account = System.Environment.GetEnvironmentVariable("FACEBOOK_USER");
+        System.Environment.SetEnvironmentVariable("FACEBOOK_USER", "fb-7");
+        try
+        {
+            using (var world = new World())
+            {
+                world.Launch();
+                string id = UserDataManager.Instance.UserProfile.Id;
+
+                OpenSettings().OnLoginFacebook();
+
+                Assert.True(Engine.RunUntil(() => PlayerPrefs.HasKey("autologinFB") && World.InMainMenu(), 30));
+                Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
+                Assert.Equal("fb-7", (string)JObject.Parse(File.ReadAllText(world.DataFile))["players"][id]["externalIds"]["FB"]);
+                OpenSettings();
+                GameObject logout = World.Find("Canvas/Settings/logout");
+                Assert.True(logout.activeSelf);
+                logout.GetComponent<Logout>().OnLogoutClick();
+
+                Assert.False(Facebook.Unity.FB.IsLoggedIn);
+                Assert.True(Engine.RunUntil(World.InMainMenu, 30));
+                Assert.Equal(id, UserDataManager.Instance.UserProfile.Id);
+                Assert.True(PlayerPrefs.HasKey("autologinDevice"));
+            }
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("FACEBOOK_USER", account);
         }
     }
 

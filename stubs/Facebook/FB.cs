@@ -1,7 +1,10 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): Facebook sign-in can't be had here.
-// Init calls back, the player is never logged in, a login answers cancelled (the game then signs in
-// by device) and Graph API calls answer with an error. Callbacks arrive on the main thread at the
-// start of the next frame, as the SDK's would.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): there is no Facebook here. Init calls
+// back; the login dialog answers signed in as the account the FACEBOOK_USER setting names, its
+// access token being that account's id (the backend stand-in takes it as the Facebook id), and
+// answers cancelled when the setting is unset (the game then signs in by device). Logged in, until
+// LogOut, a Graph API call answers a blank picture; else an error. Callbacks arrive on the main
+// thread at the start of the next frame, as the SDK's would.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,10 +36,15 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        /// <summary>Never set: nobody signs in to Facebook here.</summary>
-        public static AccessToken CurrentAccessToken { get; private set; }
+        static AccessToken()
+        {
+            // A reset world starts with no Facebook session, as a new process would.
+            Engine.Resetting += () => CurrentAccessToken = null;
+        }
 
-        public string TokenString { get; private set; }
+        public static AccessToken CurrentAccessToken { get; internal set; }
+
+        public string TokenString { get; internal set; }
     }
 
     public static class FB
@@ -64,19 +72,25 @@ namespace Facebook.Unity
         {
         }
 
-        /// <summary>The login dialog can't be shown here: it answers as if the player cancelled it.</summary>
+        /// <summary>The player signs in as FACEBOOK_USER in the dialog, or cancels it when that is unset.</summary>
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
-            Answer(callback, new Result(null, true));
+            string account = Environment.GetEnvironmentVariable("FACEBOOK_USER");
+            Engine.Post(() =>
+            {
+                AccessToken.CurrentAccessToken = string.IsNullOrEmpty(account) ? null : new AccessToken { TokenString = account };
+                Answer(callback, new Result(null, !IsLoggedIn, null));
+            });
         }
 
         public static void LogOut()
         {
+            AccessToken.CurrentAccessToken = null;
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback)
         {
-            Answer(callback, new Result("Facebook is not available: not logged in", false));
+            Answer(callback, IsLoggedIn ? new Result(null, false, new Texture2D(300, 300)) : new Result("Facebook is not available: not logged in", false, null));
         }
 
         static void Answer<T>(FacebookDelegate<T> callback, T result) where T : IResult
@@ -89,15 +103,16 @@ namespace Facebook.Unity
 
         class Result : ILoginResult, IGraphResult
         {
-            public Result(string error, bool cancelled)
+            public Result(string error, bool cancelled, Texture2D texture)
             {
                 Error = error;
                 Cancelled = cancelled;
+                Texture = texture;
             }
 
             public string Error { get; private set; }
             public bool Cancelled { get; private set; }
-            public Texture2D Texture { get { return null; } }
+            public Texture2D Texture { get; private set; }
         }
     }
 }

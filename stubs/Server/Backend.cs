@@ -184,9 +184,10 @@ namespace StandInServer
                     }
                     return new JObject();
                 case ".DeviceAuthenticationRequest":
-                    return Authenticate(connection, "deviceId", (string)request["deviceId"], null);
+                    return Authenticate(connection, p => p, "deviceId", (string)request["deviceId"], null);
                 case ".FacebookConnectRequest":
-                    return Authenticate(connection, "facebookToken", (string)request["accessToken"], (string)request["authToken"]);
+                    // The Facebook stand-in's access token is the account's id, kept as the external id "FB".
+                    return Authenticate(connection, p => (JObject)p["externalIds"], "FB", (string)request["accessToken"], (string)request["authToken"]);
             }
 
             JObject player = Player((string)request["authToken"]);
@@ -220,8 +221,8 @@ namespace StandInServer
                     player["pushId"] = request["pushId"];
                     return new JObject();
                 case ".ListGameFriendsRequest":
-                    // Game friends come from a social network's friend list; with no sign-in service
-                    // there is none, so the list is empty.
+                    // Game friends come from a social network's friend list; the Facebook stand-in
+                    // has none, so the list is empty.
                     return new JObject { ["friends"] = new JArray() };
                 case ".MatchmakingRequest":
                     return Matchmaking(player, request);
@@ -241,22 +242,18 @@ namespace StandInServer
             return Error("@class", "UNKNOWN");
         }
 
-        JObject Authenticate(Connection connection, string field, string value, string linkTo)
+        // Signs in as the player whose record (or part of it, found by "within") holds the value
+        // under that field, else links it to the signed-in player, else to a new one.
+        JObject Authenticate(Connection connection, Func<JObject, JObject> within, string field, string value, string linkTo)
         {
             if (string.IsNullOrEmpty(value)) return Error(field, "REQUIRED");
-            JObject player = Players.Properties().Select(p => (JObject)p.Value).FirstOrDefault(p => (string)p[field] == value);
-            if (player == null && Player(linkTo) != null)
-            {
-                player = Player(linkTo);
-                player[field] = value;
-            }
+            JObject player = Players.Properties().Select(p => (JObject)p.Value).FirstOrDefault(p => (string)within(p)[field] == value) ?? Player(linkTo);
             if (player == null)
             {
                 string id = NewId();
                 player = new JObject
                 {
                     ["id"] = id,
-                    [field] = value,
                     ["displayName"] = null,
                     ["currency1"] = 50, // a new player starts with the pawns the game's new profile has (UserProfile.PawnCount)
                     ["virtualGoods"] = new JObject(),
@@ -266,6 +263,7 @@ namespace StandInServer
                 };
                 Players[id] = player;
             }
+            within(player)[field] = value;
             string playerId = (string)player["id"];
             connection.PlayerId = playerId;
             _online[playerId] = connection;
