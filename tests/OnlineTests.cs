@@ -217,6 +217,37 @@ public class OnlineTests : IDisposable
     }
 
     [Fact]
+    public void ARankedWinReportsItsAchievementsWhichTheAchievementsScreenShows()
+    {
+        world.Backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
+        SignIn();
+        QuickMatch();
+        Assert.True(Paced(() => Matchmaker.Instance.MatchFound == false && Card.PlayerName.text.StartsWith("Guest"), 5));
+        Matchmaker.Instance.Controller.OnAcceptClick();
+        Assert.True(Engine.RunUntil(() => FlowController.Instance != null && FlowController.Instance.IsInit, 20));
+        Play.PlayToResult();
+        Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+        Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.WinResult), 20));
+
+        MenuFlowController.Instance.GoToSubMenu(SubMenu.Settings);
+        Engine.Run(1);
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            World.Find("Canvas/Settings/Achievements").GetComponent<OpenNativeAchievement>().Open();
+            Engine.Run(0.1f);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Contains("Achievement Champion: 100% completed", output.ToString());
+        Assert.Contains("Closed achievements UI.", output.ToString());
+    }
+
+    [Fact]
     public void FriendChallengesAreListedAnsweredPlayedAndWithdrawn()
     {
         SignIn();
