@@ -34,6 +34,20 @@ public class HostStartTests
     }
 
     [Fact]
+    public void TheDevicesPushTokenIsRegisteredWithThePlayerOnceSignedIn()
+    {
+        using (var world = new World())
+        {
+            world.Launch();
+            // The launch's registration answers before the connection; every load of scn_menu (after a
+            // match, say) registers again.
+            UnityEngine.SceneManagement.SceneManager.LoadScene("scn_menu");
+            Assert.True(Engine.RunUntil(() => PlayerPrefs.HasKey("pushRegistered"), 10));
+            Assert.Equal("push-" + World.Device, (string)JObject.Parse(File.ReadAllText(world.DataFile))["players"][UserDataManager.Instance.UserProfile.Id]["pushId"]);
+        }
+    }
+
+    [Fact]
     public void WithoutTheServerTheSavedProfileStartsOfflineAfterTenSeconds()
     {
         using (new World(server: false))

@@ -1,7 +1,8 @@
 // Stand-in for VoxelBusters Native Plugins' NotificationService (push notifications): there is no
-// push service here. The calls are accepted and registration never completes, so its event is
-// never raised.
+// push service here. Clearing and the notification types are accepted; registration completes at
+// the start of the next frame, on the main thread, with a device token made from the device id.
 using System;
+using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
@@ -17,6 +18,12 @@ namespace VoxelBusters.NativePlugins
 
         public static event RegisterForRemoteNotificationCompletion DidFinishRegisterForRemoteNotificationEvent;
 
+        static NotificationService()
+        {
+            // A reset world starts with no listeners, as a new process would.
+            Engine.Resetting += () => DidFinishRegisterForRemoteNotificationEvent = null;
+        }
+
         public void ClearNotifications()
         {
         }
@@ -27,6 +34,14 @@ namespace VoxelBusters.NativePlugins
 
         public void RegisterForRemoteNotifications()
         {
+            string token = "push-" + SystemInfo.deviceUniqueIdentifier;
+            Engine.Post(() =>
+            {
+                if (DidFinishRegisterForRemoteNotificationEvent != null)
+                {
+                    DidFinishRegisterForRemoteNotificationEvent(token, null);
+                }
+            });
         }
     }
 }
