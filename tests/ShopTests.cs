@@ -23,7 +23,7 @@ public class ShopTests : MenuTestBase
     }
 
     [Fact]
-    public void APawnPackGoesThroughBillingWhichAnswersUnpaidSoNothingIsCreditedAndThePopupCloses()
+    public void APawnPackGoesThroughBillingWhichAnswersUnpaidSoTheFailureIsRecordedNothingIsCreditedAndThePopupCloses()
     {
         Launch(pawns: 30);
         OpenShop();
@@ -40,7 +40,8 @@ public class ShopTests : MenuTestBase
         Assert.True(Engine.RunUntil(() => !Popup.gameObject.activeSelf, 5));
         Engine.Run(1);
         Assert.Equal(30, Profile.PawnCount);
-        Assert.NotNull(world.Line("transactionInitiated"));
+        string product = (string)world.Params("transactionInitiated")["product_id"];
+        Assert.Equal(product, (string)world.Params("transactionFailed")["product_id"]);
         Assert.DoesNotContain(world.Collector.Lines, l => l.StartsWith("transactionCompleted"));
     }
 

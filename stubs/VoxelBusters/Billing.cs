@@ -1,7 +1,8 @@
 // Stand-in for VoxelBusters Native Plugins' Billing (in-app purchases): there is no store here,
 // so billing answers unpaid. The product list request finds no products, and every purchase
-// finishes with an error and no product id, so the game credits nothing. Only a test's own call
-// to BillingStandIn.CompleteNextPurchase makes the next purchase of that product go through.
+// finishes with an error, its product id and no receipt, so the game credits nothing. Only a
+// test's own call to BillingStandIn.CompleteNextPurchase makes the next purchase of that product
+// go through.
 // Results arrive on the main thread at the start of the next frame.
 using System;
 using UnityEngine;
@@ -92,11 +93,10 @@ namespace VoxelBusters.NativePlugins
 
         internal static BillingTransaction TakePurchase(BillingProduct product)
         {
-            var transaction = new BillingTransaction { TransactionDateUTC = DateTime.UtcNow };
+            var transaction = new BillingTransaction { TransactionDateUTC = DateTime.UtcNow, ProductIdentifier = product == null ? null : product.ProductIdentifier };
             if (product != null && _nextPurchase != null && product.ProductIdentifier == _nextPurchase)
             {
                 _nextPurchase = null;
-                transaction.ProductIdentifier = product.ProductIdentifier;
                 transaction.TransactionIdentifier = Guid.NewGuid().ToString();
                 transaction.RawPurchaseData = Newtonsoft.Json.JsonConvert.SerializeObject(new
                 {
