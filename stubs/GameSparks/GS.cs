@@ -103,7 +103,8 @@ namespace GameSparks.Core
 
         // Stand-in only, not the SDK's: the host hands over the values of the game's data that the
         // backend needs (virtual good prices, entry fees by game mode, the XP table, the video ad
-        // timer); they are sent first on every connection. See /work/notes/requests.md.
+        // timer); they are sent first on every connection, as the StandInRegisterRequest that
+        // stubs/Server/Backend.cs takes.
         public static void RegisterGameData(IDictionary<string, long> prices, IDictionary<string, long> entryFees, int[] xpPerLevel, double videoTimer,
             int storyXp, int storyPawns, IDictionary<string, string> storyItems)
         {

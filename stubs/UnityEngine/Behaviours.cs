@@ -1,5 +1,5 @@
 // Stands in for Unity's engine: Behaviour, MonoBehaviour, ScriptableObject and
-// StateMachineBehaviour. The engine (Lifecycle.cs) sends the messages these classes declare.
+// StateMachineBehaviour. The engine (Lifecycle, in Engine.cs) sends the messages these classes declare.
 using System;
 using System.Collections;
 
