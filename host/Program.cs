@@ -174,9 +174,9 @@ namespace Host
                 {
                     t = t == null ? null : t.Cast<Transform>().FirstOrDefault(c => c.gameObject.name == child);
                 }
-                foreach (MonoBehaviour b in t == null ? new MonoBehaviour[0] : Behaviours(t.gameObject))
+                foreach (Component c in t == null ? new Component[0] : Wire.Components(t.gameObject))
                 {
-                    yield return b;
+                    yield return c;
                 }
                 yield break;
             }
@@ -199,11 +199,6 @@ namespace Host
                     }
                 }
             }
-        }
-
-        static IEnumerable<MonoBehaviour> Behaviours(GameObject go)
-        {
-            return Wire.Components(go).OfType<MonoBehaviour>();
         }
 
         static Type FindType(string name)

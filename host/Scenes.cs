@@ -76,6 +76,21 @@ namespace Host
             return e;
         }
 
+        /// <summary>A static label showing a strings key, which its LocalizeText turns into the chosen language's text.</summary>
+        static void Label(GameObject parent, string name, string key)
+        {
+            Text text = Wire.Child<Text>(parent, name);
+            text.text = key;
+            Wire.Add<LocalizeText>(text.gameObject);
+        }
+
+        /// <summary>A button with a sound: its PlaySfx plays the clip on each click, after the button's action.</summary>
+        static void ClickSound(GameObject button, string clip)
+        {
+            PlaySfx sfx = Wire.Add<PlaySfx>(button, "_sfx", new[] { new AudioClip { name = clip, length = 0.3f } });
+            button.GetComponent<Button>().onClick.AddListener(() => sfx.PlayButtonSfx(0));
+        }
+
         static void BuildMenu()
         {
             // The managers: one GameObject that UserDataManager keeps across scene loads.
@@ -146,6 +161,11 @@ namespace Host
                 () => menuFlow[0].GoToSubMenu(SubMenu.Training), () => menuFlow[0].GoToSubMenu(SubMenu.Army) };
             GameObject carousel = Wire.Go("Carousel", mainScreen.gameObject);
             Animation[] anims = items.Select(i => Wire.Anim(Wire.Go(i, carousel), i + "Idle")).ToArray();
+            string[] labels = { "txt_adventure_caps", "txt_ranked_caps", "txt_training_caps", "txt_armyupgrades_caps" };
+            for (int i = 0; i < items.Length; i++)
+            {
+                Label(anims[i].gameObject, "Label", labels[i]);
+            }
             Wire.Add<MainMenuSelector>(mainScreen.gameObject, "_anims", anims, "_items", anims.Select(a => a.gameObject).ToArray(), "_root", carousel.transform,
                 "_onItemClick", actions.Select(Click).ToArray(),
                 "_activateOnOffline", new[] { Wire.Go("OfflineBanner", mainScreen.gameObject) }, "_deactivateOnOffline", new[] { Wire.Go("RankedOnline", mainScreen.gameObject) });
@@ -200,8 +220,16 @@ namespace Host
             Wire.Add<FacebookPic>(Wire.Child<RawImage>(profileScreen.gameObject, "Picture").gameObject);
 
             Animation settingsScreen = Screen(canvas, "Settings");
+            // The language list folds under its header: closed one row high, open a row per language.
+            GameObject languages = Wire.Go("Languages", settingsScreen.gameObject);
+            GameObject header = Wire.Go("Header", languages), opened = Wire.Go("Opened", header);
+            opened.SetActive(false);
+            LayoutElement languagesLayout = Wire.Add<LayoutElement>(languages);
+            languagesLayout.preferredHeight = 80f;
+            Wire.Add<Button>(header).onClick.AddListener(Wire.Add<ToggleCategory>(languages, "_layout", languagesLayout, "_elementSize", 80f,
+                "_isOpenRoot", opened, "_isCloseRoot", Wire.Go("Closed", header), "_speed", 1000f).Toggle);
             SettingsController settings = Wire.Add<SettingsController>(settingsScreen.gameObject,
-                "_languageImages", System.Enum.GetValues(typeof(Language)).Cast<Language>().Select(l => Wire.Child<Image>(settingsScreen.gameObject, "Language_" + l)).ToArray());
+                "_languageImages", System.Enum.GetValues(typeof(Language)).Cast<Language>().Select(l => Wire.Child<Image>(languages, "Language_" + l)).ToArray());
             ((Toggle)Wire.Get(settings, "_musicToggle")).onValueChanged.AddListener(settings.ToggleMusic);
             ((Toggle)Wire.Get(settings, "_sfxToggle")).onValueChanged.AddListener(settings.ToggleSFX);
             ((Toggle)Wire.Get(settings, "_perfToggle")).onValueChanged.AddListener(settings.ToggleOptmizedPerfomance);
@@ -218,6 +246,7 @@ namespace Host
             GameObject backButton = Wire.Go("BackButton", canvas);
             Wire.Anim(backButton);
             Wire.Add<AndroidBackButton>(backButton).GetComponent<Button>().onClick.AddListener(() => menuFlow[0].OnBackClick());
+            ClickSound(backButton, "Back");
             GameObject loading = Wire.Go("Loading", canvas);
             menuFlow[0] = Wire.Add<MenuFlowController>(Wire.Go("MenuFlow", canvas), "_resultView", result, "_backButton", backButton,
                 "_loading", Wire.Add<LoadingBase>(loading), "_loginMenuAnimation", loginScreen, "_mainMenuAnimation", mainScreen, "_armyMenuAnimation", armyScreen,
@@ -231,8 +260,10 @@ namespace Host
         static void BuildMatchmaking()
         {
             GameObject root = Wire.Go("Matchmaking");
+            PopupController waiting = Popup(root, "WaitingForOpponent");
+            Label(waiting.gameObject, "Label", "txt_waitingforopponent");
             Wire.Add<MatchmakingController>(root, "animation", Wire.Anim(root), "animIn", "MatchmakingIn", "animOut", "MatchmakingOut",
-                "_waitingForOpponent", Popup(root, "WaitingForOpponent"), "_opponentDecline", Popup(root, "OpponentDecline"),
+                "_waitingForOpponent", waiting, "_opponentDecline", Popup(root, "OpponentDecline"),
                 "_otherGuy", Wire.Child<OtherGuyView>(root, "OtherGuy"));
         }
 
@@ -271,9 +302,33 @@ namespace Host
             Wire.Add<FlowController>(flow, "_ghostPrefabRed", Assets.Ghost, "_loading", loadingBase, "_countdown", countdown, "_nextRoundAnimator", nextRound,
                 "_connectionLostPopup", connectionLost, "_replacementSpeed", 400f, "_boardRoot", boardGo.transform,
                 "_commanderNormalColor", new Color(1f, 1f, 1f), "_commanderOrderGivenColor", new Color(1f, 0.8f, 0.2f));
-            Wire.Add<ShowRemotePlayerName>(Wire.Child<Text>(canvas, "RemoteName").gameObject);
-            Wire.Add<ShowRemotePlayerLevel>(Wire.Child<Text>(canvas, "RemoteLevel").gameObject);
-            Wire.Add<ShowRemotePlayerRank>(Wire.Child<Text>(canvas, "RemoteRank").gameObject);
+            // The outro's retry: only offline play replays a match (FlowController.RetryGame).
+            GameObject retry = Wire.Go("Retry", (GameObject)Wire.Get(flow.GetComponent<InGameObjectiveController>(), "_outroRoot"));
+            Wire.Add<OfflineOnly>(retry);
+            Wire.Add<Button>(retry).onClick.AddListener(flow.GetComponent<FlowController>().RetryGame);
+            ClickSound(retry, "Retry");
+
+            // The player cards: the frame and level take the player's rank colour, the banner and
+            // name the skin's. The opponent's level, rank and picture come from the room's other
+            // player, so they show only online.
+            foreach (bool local in new[] { true, false })
+            {
+                GameObject card = Wire.Go(local ? "LocalCard" : "RemoteCard", canvas);
+                Text name = Wire.Child<Text>(card, "Name"), level = Wire.Child<Text>(card, "Level");
+                Wire.Add<ColorWithPlayerRank>(card, "_localPlayer", local, "_image", Wire.Child<Image>(card, "Frame"), "_text", level);
+                Wire.Add<ColorWithPlayerSkin>(card, "_localPlayer", local, "_image", Wire.Child<Image>(card, "Banner"), "_text", name);
+                if (local)
+                {
+                    Wire.Add<ShowPlayerName>(name.gameObject);
+                    Wire.Add<ShowPlayerLevel>(level.gameObject);
+                    continue;
+                }
+                Wire.Add<ShowRemotePlayerName>(name.gameObject);
+                Wire.Add<ShowRemotePlayerLevel>(level.gameObject);
+                Wire.Add<DisableOnOffline>(level.gameObject);
+                Wire.Add<DisableOnOffline>(Wire.Add<ShowRemotePlayerRank>(Wire.Child<Text>(card, "Rank").gameObject).gameObject);
+                Wire.Add<DisableOnOffline>(Wire.Add<RemotePlayerPic>(Wire.Child<RawImage>(card, "Picture").gameObject).gameObject);
+            }
         }
     }
 }

@@ -150,14 +150,14 @@ namespace Host
             return (Component)typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes).MakeGenericMethod(type).Invoke(go, null);
         }
 
-        static Type[] _gameBehaviours;
+        static Type[] _behaviours;
 
-        /// <summary>The game's behaviours on a GameObject, shown or hidden.</summary>
+        /// <summary>The behaviours on a GameObject (the game's, then the engine's and plugins': a Text, an AudioSource...), shown or hidden.</summary>
         public static IEnumerable<Component> Components(GameObject go)
         {
-            _gameBehaviours = _gameBehaviours ?? GameAssembly.GetTypes().Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsGenericTypeDefinition).ToArray();
+            _behaviours = _behaviours ?? GameAssembly.GetTypes().Concat(typeof(MonoBehaviour).Assembly.GetTypes()).Where(t => typeof(Behaviour).IsAssignableFrom(t) && !t.IsGenericTypeDefinition).ToArray();
             MethodInfo get = typeof(GameObject).GetMethod("GetComponent", Type.EmptyTypes);
-            return _gameBehaviours.Select(t => (Component)get.MakeGenericMethod(t).Invoke(go, null)).Where(c => c != null).Distinct();
+            return _behaviours.Select(t => (Component)get.MakeGenericMethod(t).Invoke(go, null)).Where(c => c != null).Distinct();
         }
 
         /// <summary>FindObjectsOfType with a type known only at run time.</summary>

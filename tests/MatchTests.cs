@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -183,6 +184,27 @@ public class MatchTests : IDisposable
         flow.AbandonGame();
         Assert.Equal(GameResultStatus.loose, Play.Result.GetLastResult());
         Assert.True(Engine.RunUntil(() => World.InMenu(SubMenu.MainMenu), 10));
+    }
+
+    [Fact]
+    public void TrainingCardsTakeTheRankAndSkinColoursAndOnlyOfflineObjectsShow()
+    {
+        world.Launch();
+        Play.Start(Host.Assets.Training);
+        FlowController flow = FlowController.Instance;
+        Assert.Equal(GameDataManager.Instance.GetRank(UserDataManager.Instance.UserProfile.rating).Color, World.Find("Canvas/LocalCard/Frame").GetComponent<Image>().color);
+        Assert.Equal(flow.RemotePlayerSkin.MainColor, World.Find("Canvas/RemoteCard/Name").GetComponent<Text>().color);
+        // The opponent's level, rank and picture come from an online room.
+        Assert.False(World.Find("Canvas/RemoteCard/Picture").activeSelf || World.Find("Canvas/RemoteCard/Rank").activeSelf);
+
+        // The outro offers the offline retry, which clicks with its sound.
+        flow.LocalEndGame(false);
+        flow.LocalEndGame(false);
+        GameObject retry = World.Find("Canvas/Outro/Retry");
+        Assert.True(Engine.RunUntil(() => retry.activeInHierarchy, 10));
+        retry.GetComponent<Button>().onClick.Invoke();
+        Assert.True(World.Find("Canvas/Sfx1").GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(GameResultStatus.none, Play.Result.GetLastResult());
     }
 
     [Fact]

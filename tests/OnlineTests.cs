@@ -109,6 +109,8 @@ public class OnlineTests : IDisposable
             Assert.True(Paced(() => FlowController.Instance != null && FlowController.Instance.IsInit, 30));
             Assert.True(PhotonNetwork.isMasterClient);
             Assert.True(Paced(() => FlowController.Instance.RemotePlayer.DisplayName == "Ben", 5));
+            // Online, the opponent's picture shows on its card.
+            Assert.True(World.Find("Canvas/RemoteCard/Picture").activeSelf);
             Board board = UnityEngine.Object.FindObjectOfType<Board>();
             Func<bool> knightMoved = () => UnityEngine.Object.FindObjectsOfType<PieceBase>()
                 .Any(p => p.Type == PieceType.Knight && !p.IsWhite && board.GetPiecePosition(p) != null && board.GetPiecePosition(p).y == 5);
@@ -121,6 +123,8 @@ public class OnlineTests : IDisposable
             Assert.True(Paced(knightMoved, 20));
 
             ben.Send("FlowController.AbandonGame");
+            // Ana's outro has no retry: only offline play replays.
+            Assert.True(Paced(() => World.Find("Canvas/Outro").activeSelf && !World.Find("Canvas/Outro/Retry").activeSelf, 15));
             Assert.True(Paced(() => Play.BackInMenu(SubMenu.WinResult), 30));
             Assert.True(Paced(() => ben.Saw("lose game"), 15));
         }

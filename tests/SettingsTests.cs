@@ -56,6 +56,9 @@ public class SettingsTests
             Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && World.InMainMenu(), 10));
             Assert.Equal("PARAMÈTRES", "txt_settings_caps".Localize());
             Assert.Equal(Language.french, StringDatabase.Instance.GetLanguage());
+            // A static label's LocalizeText reads its key in the new language.
+            Engine.Run(0.1f);
+            Assert.Equal("CLASSÉ", World.Find("Canvas/MainMenu/Carousel/Ranked/Label").GetComponent<Text>().text);
         }
     }
 
