@@ -190,6 +190,7 @@ namespace Host
 
             Animation profileScreen = Screen(canvas, "PlayerProfile");
             Wire.Add<RatingHistoryController>(profileScreen.gameObject);
+            Wire.Child<RankBarController>(profileScreen.gameObject, "RankBar", "_rankController", ranks);
             Wire.Add<ShowPlayerName>(Wire.Child<Text>(profileScreen.gameObject, "Name").gameObject);
             Wire.Add<ShowPlayerLevel>(Wire.Child<Text>(profileScreen.gameObject, "Level").gameObject);
             Wire.Add<ShowPlayerRankName>(Wire.Child<Text>(profileScreen.gameObject, "RankName").gameObject);

@@ -208,6 +208,26 @@ public class MenuTests : MenuTestBase
     }
 
     [Fact]
+    public void ACrownBoughtFromTheArmyIsEquippedAndSavedOnLeaving()
+    {
+        Launch(pawns: 120);
+        Flow.GoToSubMenu(SubMenu.Army);
+        var crowns = UnityEngine.Object.FindObjectOfType<ArmyCrownSelectionView>();
+        crowns.OnClickNext();
+        Engine.Run(1);
+        crowns.OnClick();
+        Engine.Run(1);
+        QuickPurchaseController.Instance.Confirm();
+        Assert.True(Engine.RunUntil(() => !QuickPurchaseController.Instance.gameObject.activeSelf, 5));
+        Assert.Equal("crown_commander", Profile.KingEquippedCrown);
+
+        LeaveAndWaitForTheSave();
+        Start();
+        Assert.Equal("crown_commander", Profile.KingEquippedCrown);
+        Assert.Equal(20, Profile.PawnCount);
+    }
+
+    [Fact]
     public void TheProfileWidgetsShowLevelXpRankAndRatingAndTheTopBarThePawns()
     {
         Launch(pawns: 42, xp: 1300, rating: 1450); // level 4 of 1200-1500 XP, the third rank
@@ -245,6 +265,18 @@ public class MenuTests : MenuTestBase
         Assert.Equal(Host.Assets.Ranks[2].Name.Localize(), Field<Text>(bar, "_currentRankName").text);
         Assert.Equal(Host.Assets.Ranks[3].Name.Localize(), Field<Text>(bar, "_nextRankName").text);
         Assert.Equal(1f, Field<Slider>(bar, "_slider").value);
+    }
+
+    [Fact]
+    public void ANewPlayersProfileShowsTheLowestRankFrom0PartlyFilled()
+    {
+        Launch();
+        Flow.GoToSubMenu(SubMenu.PlayerProfile);
+        Engine.Run(1);
+        RankBarController bar = Find("Canvas/PlayerProfile/RankBar").GetComponent<RankBarController>();
+        Assert.Equal("0", Field<Text>(bar, "_currentRankRating").text);
+        Assert.Equal("1200", Field<Text>(bar, "_nextRankRating").text);
+        Assert.Equal(1001f / 1200, Field<Slider>(bar, "_slider").value, 4);
     }
 
     /// <summary>Leaves the army screen and waits for SAVE_LOADOUT's answer.</summary>

@@ -61,16 +61,15 @@ public class RankBarController : MonoBehaviour
 		if (currentRankIndex < GameDataManager.Instance.Ranks.Count - 1)
 		{
 			nextRank = GameDataManager.Instance.Ranks[currentRankIndex + 1];
-			Rank lastLossRank = GameDataManager.Instance.Ranks[0];
+			int lastLossMaxRank = -1;
 			if (currentRankIndex > 0)
-				lastLossRank = GameDataManager.Instance.Ranks[currentRankIndex - 1];
+				lastLossMaxRank = GameDataManager.Instance.Ranks[currentRankIndex - 1].MaxRank;
 
 			_currentRankIcon.sprite = currentRank.Icon;
 			_currentRankName.text = currentRank.Name.Localize();
 			_currentRankName.color = currentRank.Color;
-			// A rank starts one above the previous rank's MaxRank; the lowest rank uses Ranks[0]
-			// as its own lower bound.
-			_currentRankRating.text = (lastLossRank.MaxRank + 1).ToString();
+			// A rank starts one above the previous rank's MaxRank; the lowest rank starts at 0.
+			_currentRankRating.text = (lastLossMaxRank + 1).ToString();
 
             _currentRating.text = rating.ToString();
 
@@ -81,8 +80,8 @@ public class RankBarController : MonoBehaviour
 
 			// Example: previous MaxRank 1000, current MaxRank 1200, rating 1100 gives 100 / 200 =
 			// 0.5.
-			float rangeForCurrentRank = (float)(currentRank.MaxRank - lastLossRank.MaxRank);
-			float currentPosInRank = (float)(rating - lastLossRank.MaxRank);
+			float rangeForCurrentRank = (float)(currentRank.MaxRank - lastLossMaxRank);
+			float currentPosInRank = (float)(rating - lastLossMaxRank);
 			_slider.value = currentPosInRank / rangeForCurrentRank;
 		}
 		else
