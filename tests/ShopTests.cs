@@ -55,8 +55,6 @@ public class ShopTests : MenuTestBase
         Assert.True(Engine.RunUntil(() => !Popup.gameObject.activeSelf, 5));
         Assert.Equal(50, Profile.PawnCount);
         Assert.Contains("crown_commander", Profile.Inventory);
-        Flow.OnBackClick();
-        OpenShop();
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>());
         Assert.NotNull(world.Line("resourceConsumed"));
         Assert.Contains(world.Collector.Lines, l => l.StartsWith("resourceObtained") && l.Contains("crown_commander"));

@@ -224,17 +224,20 @@ public class QuickPurchaseController : MonoBehaviour
     }
 
     /// <summary>
-    /// Waits until the inventory is non-empty before notifying and closing. A profile that already
-    /// had items passes at once, without waiting for the refresh started in Confirm.
+    /// Waits until the refresh started in Confirm has answered to the end (its profile load raises
+    /// OnUserDataRefreshed, with the item bought in the inventory) before notifying and closing, so
+    /// that the loaded profile does not undo what listeners set, such as the crown equipped.
     /// </summary>
     private IEnumerator DoWaitForProfileUpdate(string itemId)
     {
-        while (UserDataManager.Instance.UserProfile.Inventory == null
-                ||
-                UserDataManager.Instance.UserProfile.Inventory.Count == 0)
+        bool refreshed = false;
+        UnityEngine.Events.UnityAction onRefreshed = () => refreshed = true;
+        UserDataManager.Instance.OnUserDataRefreshed.AddListener(onRefreshed);
+        while (!refreshed)
         {
             yield return null;
         }
+        UserDataManager.Instance.OnUserDataRefreshed.RemoveListener(onRefreshed);
         OnPurchaseOver.Invoke(itemId);
         Close();
     }
