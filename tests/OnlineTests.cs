@@ -134,6 +134,8 @@ public class OnlineTests : IDisposable
         Assert.Equal(984, (int)data["players"][Ben]["playerData"]["rating"]);
         Assert.Equal(new[] { 1000, 1016 }, data["players"][Ana]["playerData"]["ratingHistory"].Select(r => (int)r));
         Assert.Equal(16, UnityEngine.Object.FindObjectOfType<ResultHolder>().RatingDifference);
+        Assert.Equal(Constants.kEntryPrice, UnityEngine.Object.FindObjectOfType<ResultHolder>().PawnDifference);
+        Assert.Equal(100, Pawns);
     }
 
     [Fact]

@@ -110,7 +110,12 @@ namespace StandInServer
                 case "WIN_GAME":
                 case "LOSE_GAME":
                 {
-                    Game(request)["result"] = key == "WIN_GAME" ? "win" : "lose";
+                    JObject game = Game(request);
+                    game["result"] = key == "WIN_GAME" ? "win" : "lose";
+                    // A win in a game started as Ranked (the bot match too) gives that mode's entry
+                    // fee as the prize, as the game records it (MatchMakingReward).
+                    if (key == "WIN_GAME" && (string)game["GameMode"] == "Ranked" && Registered["entryFees"] is JObject)
+                        player["currency1"] = (long)player["currency1"] + ((long?)Registered["entryFees"]["Ranked"] ?? 0);
                     JObject script = Levels(player);
                     script["rating"] = Rating(player);
                     script["pawns"] = player["currency1"];
