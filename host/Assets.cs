@@ -16,7 +16,7 @@ namespace Host
 
         static readonly PieceType[] Types = { PieceType.Pawn, PieceType.Tower, PieceType.Knight, PieceType.Bishop, PieceType.King, PieceType.Queen };
 
-        public static Item DefaultCrown, Crown2;
+        public static Item DefaultCrown, Crown2, HourglassCrown, FrostCrown, HorsemanCrown, MadCrown;
         public static SkinSet DefaultSkinSet, SkinSet2;
         public static List<PieceData> Pieces;
         public static LevelData Training, Ranked, FakeRanked;
@@ -53,10 +53,22 @@ namespace Host
             Crown2 = Data<Item>("crown_commander", "Id", "crown_commander", "Name", "Commander crown", "KingName", "The Commander", "ShortDescription", "Give orders while cooling down.",
                 "LongDescription", "A piece that is cooling down takes one order, played when it is ready.", "Skill", Skill.Commander, "Value", 1f, "Cooldown", 20f,
                 "TargetSelection", TargetSelection.EachPiece, "TargetFaction", TargetFaction.Ally, "Price", 100);
+            // Crowns with a skill button (tap it, then a piece) and crowns that change how the king moves.
+            HourglassCrown = Data<Item>("crown_hourglass", "Id", "crown_hourglass", "Name", "Hourglass crown", "KingName", "The Timekeeper", "ShortDescription", "Ready one piece at once.",
+                "LongDescription", "Tap the crown, then one of your pieces: its cooldown is over.", "Skill", Skill.CancelCooldown, "Cooldown", 15f,
+                "TargetSelection", TargetSelection.OnePiece, "TargetFaction", TargetFaction.Ally, "Price", 150);
+            FrostCrown = Data<Item>("crown_frost", "Id", "crown_frost", "Name", "Frost crown", "KingName", "The Frozen King", "ShortDescription", "Freeze one enemy piece.",
+                "LongDescription", "Tap the crown, then an enemy piece: it rests for its whole cooldown.", "Skill", Skill.ForceCooldown, "Cooldown", 20f,
+                "TargetSelection", TargetSelection.OnePiece, "TargetFaction", TargetFaction.Ennemy, "Price", 200);
+            HorsemanCrown = Data<Item>("crown_horseman", "Id", "crown_horseman", "Name", "Horseman crown", "KingName", "The Horseman", "ShortDescription", "The king jumps like a knight.",
+                "LongDescription", "Your king moves as a knight does.", "Skill", Skill.Horseman, "TargetSelection", TargetSelection.EachPiece, "TargetFaction", TargetFaction.Ally, "Price", 250);
+            MadCrown = Data<Item>("crown_mad", "Id", "crown_mad", "Name", "Mad crown", "KingName", "The Mad King", "ShortDescription", "The king never moves the same way.",
+                "LongDescription", "Your king moves as a piece drawn at random, drawn again after each move.", "Skill", Skill.Mad, "TargetSelection", TargetSelection.EachPiece,
+                "TargetFaction", TargetFaction.Ally, "Price", 250);
 
             Pieces = Types.Select(t => Data<PieceData>("piece_" + t, "Type", t, "_baseSpeed", 300f, "_baseCooldown", 4f,
                 "_speed", Stats(StatType.SpeedIncrease, 30f), "_cooldown", Stats(StatType.CooldownDecrease, 0.4f),
-                "_availableItems", t == PieceType.King ? new[] { DefaultCrown, Crown2 } : new Item[0])).ToList();
+                "_availableItems", t == PieceType.King ? new[] { DefaultCrown, Crown2, HourglassCrown, FrostCrown, HorsemanCrown, MadCrown } : new Item[0])).ToList();
 
             Capture = new GameMode { Name = "Capture", VictoryText = "Victory", DefeatText = "Defeat" };
             Destruction = new GameMode { Name = "Destruction", VictoryText = "Victory", DefeatText = "Defeat" };
@@ -93,7 +105,7 @@ namespace Host
             FakeRanked = Level("RankedPractice", ai, "Rook the bot");
             FakeRanked.AIBackEndId = "bot_rook";
             ChapterData chapter = Data<ChapterData>("Chapter1", "Name", "The Border", "NodePrefab", Node("StoryNode"), "BossNodePrefab", Node("StoryBossNode"),
-                "Levels", new[] { Level("Story1", ai, "Sentry"), Level("Story2", ai, "Captain"), Level("Story3", ai, "Warlord") });
+                "Levels", StoryAssets.Levels(ai));
             Story = Data<StoryData>("Story", "Name", "The Kingdom", "MenuPrefab", StoryMap(chapter.Levels.Count, 1), "Chapters", new[] { chapter });
             Rewards = Wire.List(new StoryModeReward { LevelIndex = 3, Item = Crown2.Id });
 
@@ -145,7 +157,7 @@ namespace Host
         }
 
         /// <summary>A level with the usual chess setup, White on rows 0-1 and Black on rows 6-7.</summary>
-        static LevelData Level(string name, GameObject ai, string opponent)
+        internal static LevelData Level(string name, GameObject ai, string opponent)
         {
             PieceType[] back = { PieceType.Tower, PieceType.Knight, PieceType.Bishop, PieceType.Queen, PieceType.King, PieceType.Bishop, PieceType.Knight, PieceType.Tower };
             var pieces = new List<PieceParameterData>();
@@ -168,12 +180,17 @@ namespace Host
             return Wire.Add<T>(prefab, fieldsAndValues);
         }
 
-        /// <summary>A piece: its icon, the cooldown timer inside its own root, sounds, animator.</summary>
+        /// <summary>
+        /// A piece: its icon, the cooldown timer inside its own root, sounds, and the animator whose
+        /// "Fall" state (a pit trap's trigger) ends by destroying the piece.
+        /// </summary>
         static GameObject Piece(string name, PieceType type)
         {
             GameObject piece = Wire.Prefab(name);
             Image timer = Wire.Child<Image>(Wire.Go("TimerRoot", piece), "Timer");
-            Photon<PieceBase>(piece, "_type", type, "_timer", timer, "_animator", Wire.Add<Animator>(piece), "_sounds", Wire.Add<PieceSounds>(piece),
+            Animator animator = Wire.Add<Animator>(piece);
+            animator.states.Add(new Animator.State { trigger = "Fall", length = 1f, behaviours = { ScriptableObject.CreateInstance<DestroyPieceAfterAnim>() } });
+            Photon<PieceBase>(piece, "_type", type, "_timer", timer, "_animator", animator, "_sounds", Wire.Add<PieceSounds>(piece),
                 "_onDeathParticle", Wire.Prefab(name + "_Death"), "_onBeingTargeted", Wire.Child<Image>(piece, "OnBeingTargeted").gameObject, "_startegicValue", type == PieceType.King ? 100f : type == PieceType.Queen ? 9f : type == PieceType.Pawn ? 1f : 3f);
             return piece;
         }
