@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -256,6 +257,37 @@ public class MatchTests : IDisposable
         Assert.True(Engine.RunUntil(() => Play.At(0, 5) == tower, 30));
     }
 
+    /// <summary>The player owns and wears the crown, then starts a training match.</summary>
+    private static void WearAndStartTraining(Item crown)
+    {
+        UserDataManager.Instance.UserProfile.Inventory.Add(crown.Id);
+        UserDataManager.Instance.UserProfile.KingEquippedCrown = crown.Id;
+        Play.Start(Host.Assets.Training);
+        Assert.Equal(crown.Skill, SkillController.Instance.CurrentSkill);
+    }
+
+    [Fact]
+    public void TheFrostCrownsButtonPutsTheEnemyPieceTappedNextIntoItsCooldown()
+    {
+        world.Launch();
+        WearAndStartTraining(Host.Assets.FrostCrown);
+        PieceBase tower = Play.At(0, 7);
+        Assert.False(tower.IsCoolingDown());
+
+        SkillController.Instance.OnClick();
+        tower.OnClick();
+        Assert.Equal(tower.Cooldown, tower.CooldownTimer);
+        Assert.True(SkillController.Instance.IsCoolingDown());
+    }
+
+    [Fact]
+    public void TheHorsemanCrownsKingJumpsLikeAKnight()
+    {
+        world.Launch();
+        WearAndStartTraining(Host.Assets.HorsemanCrown);
+        Assert.Equal("32 52", Play.Moves(4, 0));
+    }
+
     [Fact]
     public void TheKingCastlesWithAnUnmovedTowerAndAPawnOnTheLastRowBecomesAQueen()
     {
@@ -333,24 +365,84 @@ public class MatchTests : IDisposable
         Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
         Play.QuitOutro(SubMenu.MainMenu);
 
-        // Destruction: the side left with no piece loses; a king is a piece like any other.
-        Play.Start(Play.Level(GameObjective.Destruction, 1, "T00", "p06"));
-        Play.Move(0, 0, 0, 6);
-        Assert.True(Engine.RunUntil(() => Play.Ended, 3));
+        // Destruction (the story's level): the match ends only when a side has no piece left, the king included.
+        Play.Start(Host.StoryAssets.DestructionLevel);
+        Play.PlayToResult();
         Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+        Assert.Empty(FlowController.Instance.RemotePlayer.ActiveSet.AllPieces);
         Play.QuitOutro(SubMenu.MainMenu);
 
-        // Survival: taking the black king does nothing; white wins each round by lasting the time.
-        LevelData survival = Play.Level(GameObjective.Survival, 2, "K40", "Q33", "k37");
-        survival.objectiveValue = 3;
-        Play.Start(survival);
-        Play.Move(3, 3, 3, 7);
-        Engine.Run(2.5f);
+        // Survival in the storm (the story's level): the timer counts down from the level's time,
+        // taking the black king does nothing, lightning flashes, and lasting the time wins (the AI
+        // is sent away so that only the time decides).
+        Play.Start(Host.StoryAssets.SurvivalLevel);
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<AIBehaviour>().gameObject);
+        Text timer = World.Field<Text>(UnityEngine.Object.FindObjectOfType<InGameObjectiveController>(), "_pveTimer");
+        Engine.Run(1.5f);
+        Assert.Equal("00:38", timer.text);
+        FlowController.Instance.RemotePlayer.ActiveSet.King.DestroyPiece();
+        Engine.Run(1);
         Assert.False(FlowController.Instance.GamePaused);
-        Assert.True(Engine.RunUntil(() => FlowController.Instance.GamePaused, 1));
-        Assert.False(Play.Ended);
-        Assert.True(Engine.RunUntil(() => Play.Ended, 20));
+        Assert.True(Engine.RunUntil(() => !Camera.main.enabled, 10));
+        Assert.True(Engine.RunUntil(() => Camera.main.enabled, 10));
+        Assert.True(Engine.RunUntil(() => Play.Ended, 40));
         Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
+    }
+
+    [Fact]
+    public void APieceLandingOnATrapOfTheStoryLevelGetsItsEffect()
+    {
+        world.Launch();
+        Play.Start(Host.StoryAssets.TrapLevel);
+        PieceBase muddy = Play.At(1, 1), falling = Play.At(3, 1), spiked = Play.At(5, 1);
+        float speed = muddy.Speed, cooldown = muddy.Cooldown;
+        Play.Move(1, 1, 1, 3);
+        Play.Move(3, 1, 3, 3);
+        Play.Move(5, 1, 5, 3);
+        Assert.True(Engine.RunUntil(() => Play.At(1, 3) == muddy && Play.At(3, 3) == falling, 3));
+        Assert.Equal(speed / 2, muddy.Speed);
+        Assert.Equal(cooldown * 2, muddy.Cooldown);
+
+        // The spikes kill at once; the pit's fall animation ends the piece when it is over.
+        Assert.True(Engine.RunUntil(() => spiked == null, 1));
+        Assert.NotNull(falling);
+        Assert.True(Engine.RunUntil(() => falling == null, 2));
+        Assert.Equal(14, FlowController.Instance.LocalPlayer.ActiveSet.AllPieces.Count);
+    }
+
+    [Fact]
+    public void TheBossKeepsEachSidesLossesBetweenRoundsThenMovesOnToItsNextRound()
+    {
+        world.Launch();
+        Play.Start(Host.StoryAssets.BossLevel);
+        FlowController flow = FlowController.Instance;
+        GameParameter parameter = UnityEngine.Object.FindObjectOfType<GameParameter>();
+        Func<bool, string> pieces = white => string.Join(" ", (white ? flow.LocalPlayer : flow.RemotePlayer).ActiveSet.AllPieces.Select(p => p.LogicId).OrderBy(i => i));
+        Action winRound = () =>
+        {
+            flow.RemotePlayer.ActiveSet.King.DestroyPiece();
+            Assert.True(Engine.RunUntil(() => flow.GamePaused, 1));
+            Assert.True(Engine.RunUntil(() => !flow.GamePaused, 30));
+        };
+        Assert.True(World.Find("Canvas/Countdown/noRegenModifier").activeSelf);
+        flow.LocalPlayer.ActiveSet.GetPieceWithId("Pawn0white").DestroyPiece();
+        flow.RemotePlayer.ActiveSet.GetPieceWithId("Pawn0black").DestroyPiece();
+        string white = pieces(true);
+
+        winRound();
+        Assert.Same(Host.StoryAssets.BossLevel, parameter.LevelData);
+        Assert.Equal(white, pieces(true));
+        Assert.Equal(15, flow.RemotePlayer.ActiveSet.AllPieces.Count);
+        Assert.DoesNotContain("Pawn0black", pieces(false));
+
+        winRound();
+        Assert.Same(Host.StoryAssets.BossRound2, parameter.LevelData);
+        Assert.Equal(white, pieces(true));
+        Assert.Equal("Bishop0black Bishop1black King0black Knight0black Knight1black Queen0black Tower0black Tower1black", pieces(false));
+        Assert.False(Play.Ended);
+
+        flow.RetryGame();
+        Assert.Same(Host.StoryAssets.BossLevel, parameter.LevelData);
     }
 
     [Fact]

@@ -16,6 +16,11 @@ public class ShopTests : MenuTestBase
         return UnityEngine.Object.FindObjectsOfType<T>().Single();
     }
 
+    private static string[] CrownsOnSale()
+    {
+        return UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>().Select(v => Field<Item>(v, "_item").Id).ToArray();
+    }
+
     private void OpenShop()
     {
         Flow.GoToSubMenu(SubMenu.Shop);
@@ -49,7 +54,8 @@ public class ShopTests : MenuTestBase
     {
         Launch(pawns: 150);
         OpenShop();
-        InShop<ShopItemCrownView>().OnClick();
+        Assert.Equal(5, CrownsOnSale().Length);
+        UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>().Single(v => Field<Item>(v, "_item").Id == "crown_commander").OnClick();
         Engine.Run(1);
         Popup.Confirm();
         Assert.True(Engine.RunUntil(() => !Popup.gameObject.activeSelf, 5));
@@ -57,7 +63,7 @@ public class ShopTests : MenuTestBase
         Assert.Contains("crown_commander", Profile.Inventory);
         Flow.OnBackClick();
         OpenShop();
-        Assert.Empty(UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>());
+        Assert.DoesNotContain("crown_commander", CrownsOnSale());
         Assert.NotNull(world.Line("resourceConsumed"));
         Assert.Contains(world.Collector.Lines, l => l.StartsWith("resourceObtained") && l.Contains("crown_commander"));
     }

@@ -33,7 +33,8 @@ public class StoryTests
             world.Launch();
             MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
             Engine.Run(1);
-            Assert.Equal("unlocked locked locked", Map());
+            Assert.Equal("unlocked locked locked locked locked", Map());
+            Assert.Equal("StoryBossNode(Clone)", World.Find("Node4", UnityEngine.Object.FindObjectOfType<StoryMapView>().transform).transform.GetChild(0).name);
 
             UserProfile profile = UserDataManager.Instance.UserProfile;
             int xp = profile.xp, pawns = profile.PawnCount;
@@ -45,7 +46,7 @@ public class StoryTests
             Assert.Equal(pawns + Chezz.Constants.kPawnReward, UserDataManager.Instance.UserProfile.PawnCount);
             MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
             Engine.Run(1);
-            Assert.Equal("completed unlocked locked", Map());
+            Assert.Equal("completed unlocked locked locked locked", Map());
             Assert.False(PlayerPrefs.HasKey("UseLocalProfile"));
             Assert.Equal(1, (int)JObject.Parse(File.ReadAllText(world.DataFile)).SelectTokens("$..currentLevel").Single());
         }
