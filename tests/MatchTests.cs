@@ -139,7 +139,8 @@ public static class Play
 
 public class MatchTests : IDisposable
 {
-    private readonly World world = new World();
+    // A player past the first login, so no profile load after sign-in undoes a crown equipped in a test.
+    private readonly World world = new World(World.Players(World.Player("p1", "Tester", World.Seasoned, World.Device, 50, 0, "crown_commander", "crown_frost", "crown_horseman")));
 
     public void Dispose()
     {
@@ -260,7 +261,6 @@ public class MatchTests : IDisposable
     public void TheCommanderCrownLetsACoolingPieceTakeOneOrderThatRunsWhenItIsReady()
     {
         world.Launch();
-        UserDataManager.Instance.UserProfile.Inventory.Add(Host.Assets.Crown2.Id);
         UserDataManager.Instance.UserProfile.KingEquippedCrown = Host.Assets.Crown2.Id;
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
         Assert.Equal(Skill.Commander, SkillController.Instance.CurrentSkill);
@@ -281,7 +281,6 @@ public class MatchTests : IDisposable
     /// <summary>The player owns and wears the crown, then starts a training match.</summary>
     private static void WearAndStartTraining(Item crown)
     {
-        UserDataManager.Instance.UserProfile.Inventory.Add(crown.Id);
         UserDataManager.Instance.UserProfile.KingEquippedCrown = crown.Id;
         Play.Start(Host.Assets.Training);
         Assert.Equal(crown.Skill, SkillController.Instance.CurrentSkill);
