@@ -188,9 +188,9 @@ public class MenuTests : MenuTestBase
     }
 
     [Fact]
-    public void AnUnownedCrownIsOnlyPreviewedAndOfferedForSaleAndOneSkinSetCannotBeCycled()
+    public void AnUnownedCrownIsOnlyPreviewedAndOfferedForSaleThenEquippedAndSavedOnceBoughtAndOneSkinSetCannotBeCycled()
     {
-        Launch();
+        Launch(pawns: 120);
         Flow.GoToSubMenu(SubMenu.Army);
         FindArmy().SelectNextSkin();
         Assert.Equal("txt_noskingotoshop".Localize(), Field<Text>(ErrorPopupController.Instance, "text").text);
@@ -205,22 +205,11 @@ public class MenuTests : MenuTestBase
         crowns.OnClick();
         Assert.True(QuickPurchaseController.Instance.gameObject.activeSelf);
         Assert.Equal("100", Field<Text>(QuickPurchaseController.Instance, "_priceVirtual").text);
-    }
 
-    [Fact]
-    public void ACrownBoughtFromTheArmyIsEquippedAndSavedOnLeaving()
-    {
-        Launch(pawns: 120);
-        Flow.GoToSubMenu(SubMenu.Army);
-        var crowns = UnityEngine.Object.FindObjectOfType<ArmyCrownSelectionView>();
-        crowns.OnClickNext();
-        Engine.Run(1);
-        crowns.OnClick();
         Engine.Run(1);
         QuickPurchaseController.Instance.Confirm();
         Assert.True(Engine.RunUntil(() => !QuickPurchaseController.Instance.gameObject.activeSelf, 5));
         Assert.Equal("crown_commander", Profile.KingEquippedCrown);
-
         LeaveAndWaitForTheSave();
         Start();
         Assert.Equal("crown_commander", Profile.KingEquippedCrown);
