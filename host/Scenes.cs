@@ -53,10 +53,10 @@ namespace Host
             GameObject blur = Wire.Go("Blur", canvas);
             blur.tag = "blurRoot";
             blurController = Wire.Add<BlurController>(blur);
-            // The music sources hold a blank clip with a track's length, standing in for the missing music.
+            // The music sources loop a blank clip with a track's length, standing in for the missing music.
             Wire.Child<AudioManager>(canvas, "Audio", "_sources", new[] { Wire.Child<AudioSource>(canvas, "Sfx1"), Wire.Child<AudioSource>(canvas, "Sfx2") },
-                "_mainMusicSource", Wire.Child<AudioSource>(canvas, "MainMusic", "m_Clip", new AudioClip { name = "MainMusic", length = 180f }),
-                "_secondaryMusicSource", Wire.Child<AudioSource>(canvas, "SecondaryMusic", "m_Clip", new AudioClip { name = "SecondaryMusic", length = 180f }));
+                "_mainMusicSource", Wire.Child<AudioSource>(canvas, "MainMusic", "m_Clip", new AudioClip { name = "MainMusic", length = 180f }, "m_Loop", true),
+                "_secondaryMusicSource", Wire.Child<AudioSource>(canvas, "SecondaryMusic", "m_Clip", new AudioClip { name = "SecondaryMusic", length = 180f }, "m_Loop", true));
             return canvas;
         }
 

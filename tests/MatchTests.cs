@@ -461,8 +461,17 @@ public class MatchTests : IDisposable
         Assert.Equal("Bishop0black Bishop1black King0black Knight0black Knight1black Queen0black Tower0black Tower1black", pieces(false));
         Assert.False(Play.Ended);
 
+
+        // Lost, then retried: the first round takes its own two wins again.
+        flow.LocalPlayer.ActiveSet.King.DestroyPiece();
+        Assert.True(Engine.RunUntil(() => Play.Ended, 10));
         flow.RetryGame();
         Assert.Same(Host.StoryAssets.BossLevel, parameter.LevelData);
+        Assert.True(Engine.RunUntil(() => !flow.GamePaused, 30));
+        winRound();
+        Assert.Same(Host.StoryAssets.BossLevel, parameter.LevelData);
+        winRound();
+        Assert.Same(Host.StoryAssets.BossRound2, parameter.LevelData);
     }
 
     [Fact]

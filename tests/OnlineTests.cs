@@ -102,6 +102,8 @@ public class OnlineTests : IDisposable
             ben.Send("MenuFlowController.OnClickQuickMatch");
             Assert.True(Paced(() => Matchmaker.Instance.MatchFound && Card.PlayerName.text == "Ben", 10));
             Assert.Equal("1000", Card.Rating.text);
+            // Ben is new: his stored level 0 shows as 1, as on his own card.
+            Assert.Equal("1", Card.Level.text);
             Matchmaker.Instance.Controller.OnAcceptClick();
             ben.Send("MatchmakingController.OnAcceptClick");
 
@@ -111,6 +113,7 @@ public class OnlineTests : IDisposable
             Assert.True(Paced(() => FlowController.Instance.RemotePlayer.DisplayName == "Ben", 5));
             // Online, the opponent's picture shows on its card.
             Assert.True(World.Find("Canvas/RemoteCard/Picture").activeSelf);
+            Assert.True(Paced(() => UnityEngine.Object.FindObjectOfType<ShowRemotePlayerLevel>().GetComponent<UnityEngine.UI.Text>().text == "1", 5));
             Board board = UnityEngine.Object.FindObjectOfType<Board>();
             Func<bool> knightMoved = () => UnityEngine.Object.FindObjectsOfType<PieceBase>()
                 .Any(p => p.Type == PieceType.Knight && !p.IsWhite && board.GetPiecePosition(p) != null && board.GetPiecePosition(p).y == 5);
@@ -337,7 +340,8 @@ public class OnlineTests : IDisposable
         }
         Assert.InRange(ratings.Min(), 900, 920);
         Assert.InRange(ratings.Max(), 1080, 1099);
-        Assert.Equal(Enumerable.Range(2, 13), levels.OrderBy(l => l));
+        // Stored 2 to 14, shown one-based.
+        Assert.Equal(Enumerable.Range(3, 13), levels.OrderBy(l => l));
     }
 
     // The other player's room on the relay: private, for two, the creator white with the scene loaded.

@@ -778,6 +778,7 @@ public class FlowController : MonoBehaviour
             if (_parameter.LevelData.FirstRound != null)
             {
                 _parameter.LevelData = _parameter.LevelData.FirstRound;
+                _winCountToFinish = _parameter.LevelData.WinCountToFinish;
                 Debug.Log("use first level data : " + _parameter.LevelData.Name);
             }
 

@@ -114,12 +114,12 @@ public class MatchmakingController : MonoBehaviour {
     public void ShowMatchFound(GSData opponentData, String displayName, String fbId) {
         _matchFoundText.text = string.Format("txt_playerisready".Localize(displayName));
         _otherGuy.PlayerName.text = displayName;
-        // Missing rating defaults to 1000, missing level to 0.
+        // Missing rating defaults to 1000, missing level to 0; the stored level is shown one-based.
         var rating = opponentData.GetInt(Chezz.Constants.kRating) ?? 1000;
         _otherGuy.Rating.text = rating.ToString();
         _otherGuy.ClassName.text = GameDataManager.Instance.GetRank(rating).Name.Localize();
         _otherGuy.ClassName.color = GameDataManager.Instance.GetRank(rating).Color;
-        _otherGuy.Level.text = (opponentData.GetInt(Chezz.Constants.kLevel) ?? 0).ToString();
+        _otherGuy.Level.text = ((opponentData.GetInt(Chezz.Constants.kLevel) ?? 0) + 1).ToString();
         if (!string.IsNullOrEmpty(fbId)) {
             LoadProfilePic(fbId);
         }

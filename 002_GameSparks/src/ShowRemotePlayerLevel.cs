@@ -17,7 +17,7 @@ public class ShowRemotePlayerLevel : MonoBehaviour
 
             if (enemy != null)
             {
-                GetComponent<Text>().text = enemy.Level.ToString();
+                GetComponent<Text>().text = (enemy.Level + 1).ToString();
                 _isSet = true;
             }
         }
