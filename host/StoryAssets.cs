@@ -52,7 +52,7 @@ namespace Host
         }
 
         /// <summary>Pieces in short words: "K40" is a white king on x=4, y=0, lower case is black (P T N B Q K).</summary>
-        static List<PieceParameterData> Layout(string words, float speed = 150f, float cooldown = 4f)
+        public static List<PieceParameterData> Layout(string words, float speed = 150f, float cooldown = 4f)
         {
             const string letters = "ptnbqk";
             PieceType[] types = { PieceType.Pawn, PieceType.Tower, PieceType.Knight, PieceType.Bishop, PieceType.Queen, PieceType.King };

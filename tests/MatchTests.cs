@@ -19,18 +19,16 @@ public static class Play
     }
 
     /// <summary>
-    /// A level without AI: "K40" is a white king on x=4, y=0, lower case is black (P T N B Q K).
+    /// A level without AI, its pieces in the story levels' notation: "K40" is a white king on x=4, y=0.
     /// </summary>
     public static LevelData Level(GameObjective objective, int winCount, params string[] pieces)
     {
-        var types = new Dictionary<char, PieceType> { { 'p', PieceType.Pawn }, { 't', PieceType.Tower }, { 'n', PieceType.Knight },
-            { 'b', PieceType.Bishop }, { 'q', PieceType.Queen }, { 'k', PieceType.King } };
         LevelData level = ScriptableObject.CreateInstance<LevelData>();
         level.Name = "Test";
         level.objective = objective;
         level.WinCountToFinish = winCount;
         level.AISkin = Host.Assets.DefaultSkinSet.SkinAway;
-        level.Parameters = pieces.Select(p => new PieceParameterData { Type = types[char.ToLower(p[0])], IsWhite = char.IsUpper(p[0]), X = p[1] - '0', Y = p[2] - '0' }).ToList();
+        level.Parameters = Host.StoryAssets.Layout(string.Join(" ", pieces));
         return level;
     }
 
@@ -460,7 +458,6 @@ public class MatchTests : IDisposable
         Assert.Equal(white, pieces(true));
         Assert.Equal("Bishop0black Bishop1black King0black Knight0black Knight1black Queen0black Tower0black Tower1black", pieces(false));
         Assert.False(Play.Ended);
-
 
         // Lost, then retried: the first round takes its own two wins again.
         flow.LocalPlayer.ActiveSet.King.DestroyPiece();
