@@ -14,6 +14,7 @@ public class AnalyticsTests : IDisposable
     private readonly World world = new World();
     private readonly TestLog log = new TestLog();
     private readonly FireRooster sdk;
+    private readonly CultureInfo culture = CultureInfo.CurrentCulture;
 
     public AnalyticsTests()
     {
@@ -25,6 +26,7 @@ public class AnalyticsTests : IDisposable
     public void Dispose()
     {
         world.Dispose();
+        CultureInfo.CurrentCulture = culture;
     }
 
     // Starts the SDK as the game does, records, and returns what reached the collector.
@@ -39,7 +41,9 @@ public class AnalyticsTests : IDisposable
     [Fact]
     public void TransactionsKeepPriceAsNumberAndDateAsText()
     {
-        DateTime date = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Local);
+        // A receipt in the device's own time, on a device whose calendar is not the Gregorian one.
+        DateTime date = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc).ToLocalTime();
+        CultureInfo.CurrentCulture = new CultureInfo("th-TH");
         Assert.Equal(new[] {
             "transactionInitiated v1 {\"store\":\"googleplay\",\"product_price\":199,\"tx_id\":\"t1\"}",
             "transactionCompleted v1 {\"tx_id\":\"t1\",\"store_tx_id\":\"s1\",\"receipt_date\":\"2020-01-02T03:04:05Z\"}",
@@ -69,11 +73,11 @@ public class AnalyticsTests : IDisposable
     }
 
     [Fact]
-    public void TutorialStepAndCompletionShareTheWireName()
+    public void TutorialStepAndCompletionHaveTheirOwnWireNames()
     {
         Assert.Equal(new[] {
             "tutorialStarted v1 {}",
-            "tutorialCompleted v1 {\"tutorial_step\":0}",
+            "tutorialStepPassed v1 {\"tutorial_step\":0}",
             "tutorialCompleted v1 {}" },
             Sent(() =>
             {

@@ -99,9 +99,9 @@ namespace DRAVETIA.Event
         /// </summary>
         public EventTransactionFailed SetReceiptDate(DateTime date)
         {
-            // The Z in the pattern is written out as-is. The DateTime value is not converted
-            // first.
-            this.AddParam(EventTransactionFailed.REPR_RECEIPT_DATE, date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+            // The Z in the pattern is written out as-is, so the value is converted to UTC first,
+            // and written with the invariant culture's calendar and separators.
+            this.AddParam(EventTransactionFailed.REPR_RECEIPT_DATE, date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture));
             return this;
         }
         public EventTransactionFailed SetReceiptInfo(string info)

@@ -90,9 +90,9 @@ namespace DRAVETIA.Event
         /// </summary>
         public EventTransactionInitiated SetReceiptDate(DateTime date)
         {
-            // The Z in the pattern is written out as-is. The DateTime value is not converted
-            // first.
-            this.AddParam(EventTransactionInitiated.REPR_RECEIPT_DATE, date.ToString("yyyy-MM-ddTHH:mm:ssZ"));
+            // The Z in the pattern is written out as-is, so the value is converted to UTC first,
+            // and written with the invariant culture's calendar and separators.
+            this.AddParam(EventTransactionInitiated.REPR_RECEIPT_DATE, date.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture));
             return this;
         }
         public EventTransactionInitiated SetReceiptInfo(string info)

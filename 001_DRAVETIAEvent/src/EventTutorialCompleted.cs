@@ -6,7 +6,7 @@ namespace DRAVETIA.Event
     public class EventTutorialCompleted : EventEntity<EventTutorialCompleted>
     {
         /// <summary>
-        /// Wire name and version for this event. The step passed event uses the same name string.
+        /// Wire name and version for this event.
         /// </summary>
         private const string EVENT_NAME = "tutorialCompleted";
         private const int EVENT_VERSION = 1;

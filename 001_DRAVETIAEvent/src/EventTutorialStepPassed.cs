@@ -7,10 +7,9 @@ namespace DRAVETIA.Event
     public class EventTutorialStepPassed : EventEntity<EventTutorialStepPassed> 
     {
         /// <summary>
-        /// The name string is "tutorialCompleted", the same as the tutorial completed event. Only
-        /// the "tutorial_step" key tells the two apart in reports.
+        /// Wire name and version for this event.
         /// </summary>
-        private const string EVENT_NAME = "tutorialCompleted";
+        private const string EVENT_NAME = "tutorialStepPassed";
         private const int EVENT_VERSION = 1;
         internal const string REPR_TUTORIAL_STEP = "tutorial_step";
 

@@ -34,7 +34,7 @@ public class EventExample : MonoBehaviour
         FireRooster.Instance.StartSDK ("YOUR_APP_SECRET", DRAVETIA.Environment.SANDBOX, "http://203.0.113.10:6001");
         StartCoroutine(NiceEffect());
     } 
-    private void update()
+    private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Space))
         {
