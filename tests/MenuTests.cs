@@ -67,6 +67,26 @@ public class MenuTests : MenuTestBase
         Assert.NotNull(world.Line("backToLobby"));
         Engine.Run(1);
         Assert.False(Field<GameObject>(Flow, "_backButton").activeSelf);
+
+        // A second controller removes itself and leaves the first one in place.
+        MenuFlowController first = Flow;
+        new GameObject("MenuFlow2").AddComponent<MenuFlowController>();
+        Engine.Run(0.1f);
+        Assert.Same(first, Flow);
+    }
+
+    [Fact]
+    public void WithoutAResultHolderTheMenuStillOpensAfterTheLoginAndOnTheNextLoad()
+    {
+        world = new World(server: false);
+        Load();
+        PlayerPrefs.SetString("SerializedProfile", "{\"DisplayName\":\"Saved player\",\"HasSetupUserName\":true}");
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<ResultHolder>());
+        Assert.True(Engine.RunUntil(InMainMenu, 12));
+
+        UnityEngine.SceneManagement.SceneManager.LoadScene("scn_menu");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<ResultHolder>());
+        Assert.True(Engine.RunUntil(InMainMenu, 2));
     }
 
     [Fact]
@@ -195,6 +215,15 @@ public class MenuTests : MenuTestBase
         FindArmy().SelectNextSkin();
         Assert.Equal("txt_noskingotoshop".Localize(), Field<Text>(ErrorPopupController.Instance, "text").text);
         Assert.True(Field<GameObject>(ErrorPopupController.Instance, "_shopButton").activeSelf);
+        // Asked again while it slides out, then once it is gone, the popup opens again.
+        PopupController error = ErrorPopupController.Instance.GetComponent<PopupController>();
+        Engine.Run(1);
+        error.Close();
+        FindArmy().SelectNextSkin();
+        Engine.Run(1);
+        FindArmy().SelectNextSkin();
+        Assert.True(error.IsOpen && error.gameObject.activeSelf);
+        error.CloseImmediate();
 
         var crowns = UnityEngine.Object.FindObjectOfType<ArmyCrownSelectionView>();
         crowns.OnClickNext();

@@ -62,7 +62,15 @@ public class SettingsTests
             Assert.Equal("SETTINGS", "txt_settings_caps".Localize());
             MenuFlowController before = MenuFlowController.Instance;
 
-            OpenSettings().SetLanguage((int)Language.french);
+            SettingsController settings = OpenSettings();
+            // The list opened and closed again at once ends at its closed height.
+            LayoutElement languages = World.Find("Canvas/Settings/Languages").GetComponent<LayoutElement>();
+            World.Find("Canvas/Settings/Languages").GetComponent<ToggleCategory>().Toggle();
+            World.Find("Canvas/Settings/Languages").GetComponent<ToggleCategory>().Toggle();
+            Engine.Run(2);
+            Assert.Equal(80f, languages.preferredHeight);
+
+            settings.SetLanguage((int)Language.french);
 
             Assert.True(Engine.RunUntil(() => MenuFlowController.Instance != before && World.InMainMenu(), 10));
             Assert.Equal("PARAMÈTRES", "txt_settings_caps".Localize());

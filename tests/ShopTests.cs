@@ -85,6 +85,27 @@ public class ShopTests : MenuTestBase
     }
 
     [Fact]
+    public void OfflineEachPurchasePopupShowsTheOfflinePanelAndClosesWithItsBlur()
+    {
+        world = new World(server: false);
+        Load();
+        PlayerPrefs.SetString("SerializedProfile", "{\"DisplayName\":\"Saved player\",\"HasSetupUserName\":true}");
+        Assert.True(Engine.RunUntil(InMainMenu, 12));
+        OpenShop();
+        GameObject blur = Field<GameObject>(Field<BlurController>(Popup, "blur"), "_blur");
+        foreach (Action click in new Action[] { UnityEngine.Object.FindObjectsOfType<ShopSkinSetView>()[0].OnClick, UnityEngine.Object.FindObjectsOfType<ShopItemCrownView>()[0].OnClick,
+            UnityEngine.Object.FindObjectsOfType<ShopItemView>()[0].OnClick })
+        {
+            click();
+            Assert.True(Popup.gameObject.activeSelf && Field<GameObject>(Popup, "_offlineRoot").activeSelf);
+            Engine.Run(1);
+            Popup.Close();
+            Assert.True(Engine.RunUntil(() => !Popup.gameObject.activeSelf, 2));
+            Assert.False(blur.activeSelf);
+        }
+    }
+
+    [Fact]
     public void ARewardedVideoCreditsPawnsAndItsCooldownHoldsTheNextOneBack()
     {
         Launch(pawns: 5);

@@ -198,12 +198,13 @@ public class ArmyController : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the listener that OnEnterMenu added, so repeated visits don't stack purchase
-    /// callbacks. The crown listener added there is never removed.
+    /// Removes the listeners that OnEnterMenu added, so repeated visits don't stack purchase or
+    /// crown callbacks.
     /// </summary>
     public void OnQuitMenu()
     {
         QuickPurchaseController.Instance.OnPurchaseOver.RemoveListener(OnPurchaseOver);
+        _crownView.OnSelectItem.RemoveListener(OnCrownSelected);
         FindObjectOfType<UserDataManager>().SaveArmyProfile();
     }
 
@@ -333,9 +334,9 @@ public class ArmyController : MonoBehaviour
         if (value < maxCooldown)
         {
             var oldCooldownValue = UserDataManager.Instance.UserProfile.GetPieceCooldown(view.Type);
-            if (oldCooldownValue < value && value - oldCooldownValue <= UserDataManager.Instance.UserProfile.AvailablePoint)
+            if (oldCooldownValue < value)
             {
-                if (UserDataManager.Instance.UserProfile.AvailablePoint > 0)
+                if (value - oldCooldownValue <= UserDataManager.Instance.UserProfile.AvailablePoint)
                 {
                     AudioManager.Instance.Play(_onAddPoint);
                     // The slider value is truncated to an int before storing. Any point accounting
@@ -381,9 +382,9 @@ public class ArmyController : MonoBehaviour
         if (value < maxSpeed)
         {
             var oldSpeedValue = UserDataManager.Instance.UserProfile.GetPieceSpeed(view.Type);
-            if (oldSpeedValue < value && value - oldSpeedValue <= UserDataManager.Instance.UserProfile.AvailablePoint)
+            if (oldSpeedValue < value)
             {
-                if (UserDataManager.Instance.UserProfile.AvailablePoint > 0)
+                if (value - oldSpeedValue <= UserDataManager.Instance.UserProfile.AvailablePoint)
                 {
                     AudioManager.Instance.Play(_onAddPoint);
                     UserDataManager.Instance.UserProfile.SetPieceSpeed(view.Type, (int) value);

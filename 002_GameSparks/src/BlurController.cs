@@ -49,8 +49,12 @@ public class BlurController : MonoBehaviour
     public IEnumerator WaitAndActivate()
     {
         yield return null;
-        _cam.depth = 10;
-        _blur.SetActive(true);
+        // A Deactivate during that frame disabled the camera, and the blur stays off.
+        if (_cam.enabled)
+        {
+            _cam.depth = 10;
+            _blur.SetActive(true);
+        }
     }
 
     public void Deactivate()

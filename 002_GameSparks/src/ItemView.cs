@@ -17,7 +17,7 @@ public class ItemView : MonoBehaviour {
     private bool _ownItem;
 
     public void SetItem(Item item) {
-        _title.text = item.name;
+        _title.text = item.Name.Localize();
         _image.sprite = item.InMenuIcon;
         // Requires a loaded user profile; ownership is by item Id in the inventory.
         _ownItem = UserDataManager.Instance.UserProfile.Inventory.Contains(item.Id);

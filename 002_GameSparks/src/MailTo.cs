@@ -20,8 +20,8 @@ public class MailTo : MonoBehaviour {
 
 	public void Send() {
 		string to = EscapeURL(_to);
-		string subject = EscapeURL(_subject);
-		string msg = EscapeURL(_msg);
+		string subject = Uri.EscapeDataString(_subject);
+		string msg = Uri.EscapeDataString(_msg);
 
 		if(_addVersion)
 		{

@@ -159,9 +159,11 @@ public class MenuFlowController : MonoBehaviour {
 
     void OnDestroy()
     {
-        // Cleared even when a duplicate is destroyed, which leaves Instance null until the next
-        // Awake.
-        Instance = null;
+        // Cleared only by the instance it points at, so a destroyed duplicate leaves it unchanged.
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
 	#endregion
@@ -251,7 +253,7 @@ public class MenuFlowController : MonoBehaviour {
             _loading.StopLoading();
 
             var holder = FindObjectOfType<ResultHolder>();
-            var lastResult = holder.GetLastResult();
+            var lastResult = holder != null ? holder.GetLastResult() : GameResultStatus.NONE;
             // A result with no change in xp, rating and pawns shows no result screen; the player
             // goes back to story or main menu.
             if(lastResult == GameResultStatus.NONE
@@ -285,7 +287,7 @@ public class MenuFlowController : MonoBehaviour {
         }
 
         var holder = FindObjectOfType<ResultHolder>();
-        var lastResult = holder.GetLastResult();
+        var lastResult = holder != null ? holder.GetLastResult() : GameResultStatus.NONE;
         if (lastResult == GameResultStatus.NONE || (holder.XpDifference == 0 && holder.RatingDifference == 0 && holder.PawnDifference == 0))
         {
             if (holder != null && holder.IsStoryMode)

@@ -36,9 +36,9 @@ public class PopupController : MonoBehaviour
 	{
 		if (!isOpen)
 		{
-			isOpen = true;
 			if (!isTransitioning)
 			{
+				isOpen = true;
 				if (blur != null && !_noBlur)
 					blur.Activate();
 				gameObject.SetActive(true);

@@ -103,8 +103,7 @@ public class QuickPurchaseController : MonoBehaviour
             {
                 blur.Activate();
             }
-            // Offline only swaps the panels under the popup. The popup object itself is not
-            // activated here, and the blur is already on.
+            // Offline shows the popup with the offline panel in place of the item.
             if (UserDataManager.Instance.IsConnected)
             {
                 // The pack's granted amount is positive, unlike the negative prices set in Show.
@@ -137,6 +136,9 @@ public class QuickPurchaseController : MonoBehaviour
                 _offlineRoot.SetActive(true);
                 _itemRoot.SetActive(false);
                 _spinner.SetActive(false);
+                _isTransitioning = true;
+                gameObject.SetActive(true);
+                _animation.Play(animIn);
             }
         }
     }
@@ -180,6 +182,9 @@ public class QuickPurchaseController : MonoBehaviour
                 _offlineRoot.SetActive(true);
                 _itemRoot.SetActive(false);
                 _spinner.SetActive(false);
+                _isTransitioning = true;
+                gameObject.SetActive(true);
+                _animation.Play(animIn);
             }
         }
     }
@@ -219,6 +224,9 @@ public class QuickPurchaseController : MonoBehaviour
                 _offlineRoot.SetActive(true);
                 _itemRoot.SetActive(false);
                 _spinner.SetActive(false);
+                _isTransitioning = true;
+                gameObject.SetActive(true);
+                _animation.Play(animIn);
             }
         }
     }

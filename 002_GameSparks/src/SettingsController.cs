@@ -90,7 +90,7 @@ public class SettingsController : MonoBehaviour
 	public void ToggleSFX(bool value)
 	{
 		PlayerPrefs.SetInt("MuteSFX", value ? 1 : 0);
-		if (!value)
+		if (value)
 			AudioManager.Instance.StopAllSFX();
 	}
 

@@ -155,14 +155,15 @@ public class ShopController : MonoBehaviour
     private void OnClickSkinSetPurchase(SkinSet skinSet)
     {
         QuickPurchaseController.Instance.Show(skinSet);
-        // A listener is added on every click and never removed, so the shop refreshes once per
-        // accumulated listener.
+        // Removed first so that repeated clicks keep a single listener.
+        QuickPurchaseController.Instance.OnPurchaseOver.RemoveListener(OnPurchaseOver);
         QuickPurchaseController.Instance.OnPurchaseOver.AddListener(OnPurchaseOver);
     }
 
     private void OnClickItemPurchase(Item item)
     {
         QuickPurchaseController.Instance.Show(item);
+        QuickPurchaseController.Instance.OnPurchaseOver.RemoveListener(OnPurchaseOver);
         QuickPurchaseController.Instance.OnPurchaseOver.AddListener(OnPurchaseOver);
     }
 

@@ -38,6 +38,7 @@ public class ToggleCategory : MonoBehaviour {
         var baseSize = _elementSize * transform.childCount + _buffer;
         float distance = Mathf.Abs(baseSize - _layout.preferredHeight);
         // Duration scales with distance so the speed is constant; a zero _speed divides by zero.
+        LeanTween.cancel(gameObject);
         LeanTween.value(gameObject, OnTweenHeight, _layout.preferredHeight, baseSize, distance / _speed);
         _isOpenRoot.SetActive(true);
         _isCloseRoot.SetActive(false);
@@ -51,6 +52,7 @@ public class ToggleCategory : MonoBehaviour {
         // Closed height is exactly one element, the header row.
         var baseSize = _elementSize;
         float distance = Mathf.Abs(baseSize - _layout.preferredHeight);
+        LeanTween.cancel(gameObject);
         LeanTween.value(gameObject, OnTweenHeight, _layout.preferredHeight, baseSize, distance / _speed);
         _isOpenRoot.SetActive(false);
         _isCloseRoot.SetActive(true);
