@@ -61,6 +61,23 @@ public class HostStartTests
             Assert.True(Engine.RunUntil(World.InMainMenu, 3));
             Assert.Equal("Saved player", UserDataManager.Instance.UserProfile.DisplayName);
             Assert.False(UserDataManager.Instance.IsConnected);
+
+            // The saved profile has no rating history: the profile's graph keeps its axis upright.
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.PlayerProfile);
+            WMG_Axis_Graph axis = World.Find("axis", World.Find("Canvas/PlayerProfile").transform).GetComponent<WMG_Axis_Graph>();
+            Assert.True(axis.yAxis.AxisMinValue <= axis.yAxis.AxisMaxValue);
+        }
+    }
+
+    [Fact]
+    public void AFailedDeviceSignInStartsTheSavedProfileOffline()
+    {
+        // A record the backend can't read: it drops the connection instead of signing the device in.
+        using (var world = new World(JObject.Parse("{players:{broken:5}}")))
+        {
+            world.Launch(() => PlayerPrefs.SetString("SerializedProfile", JsonConvert.SerializeObject(new UserProfile { DisplayName = "Saved player", HasSetupUserName = true })));
+            Assert.Equal("Saved player", UserDataManager.Instance.UserProfile.DisplayName);
+            Assert.False(UserDataManager.Instance.IsConnected);
         }
     }
 }

@@ -163,6 +163,20 @@ public class MatchTests : IDisposable
         Assert.Equal(0, Play.Result.XpDifference + Play.Result.PawnDifference + Play.Result.RatingDifference);
 
         Play.QuitOutro(SubMenu.MainMenu);
+
+        // Results with a new crown and no pawns, without then with a rating change: the reward panel shows the crown.
+        Transform rewards = World.Field<Transform>(MenuFlowController.Instance.ResultView, "_rewardRoot");
+        foreach (int rating in new[] { 0, 16 })
+        {
+            int shown = rewards.childCount;
+            Play.Result.XpDifference = 10;
+            Play.Result.RatingDifference = rating;
+            Play.Result.NewItems = new List<string> { Host.Assets.Crown2.Id };
+            Play.Result.SaveResult(true);
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.WinResult);
+            Assert.True(Engine.RunUntil(() => rewards.childCount == shown + 1, 30));
+            Assert.True(Engine.RunUntil(World.InMainMenu, 30));
+        }
     }
 
     [Fact]

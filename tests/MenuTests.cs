@@ -254,6 +254,10 @@ public class MenuTests : MenuTestBase
         Assert.Equal(Host.Assets.Ranks[2].Name.Localize(), Field<Text>(bar, "_currentRankName").text);
         Assert.Equal(Host.Assets.Ranks[3].Name.Localize(), Field<Text>(bar, "_nextRankName").text);
         Assert.Equal(1f, Field<Slider>(bar, "_slider").value);
+        // A top rank with a ceiling: a rating above it is still the top rank.
+        Host.Assets.Ranks[3].MaxRank = 1999;
+        bar.Refresh(2500);
+        Assert.Equal(Host.Assets.Ranks[3].Name.Localize(), Field<Text>(bar, "_nextRankName").text);
     }
 
     [Fact]

@@ -176,11 +176,11 @@ public class SettingsTests
         {
             GameObject asset = Engine.CreateAsset("Strings");
             typeof(StringDatabase).GetField("_stringsFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(asset.AddComponent<StringDatabase>(), new TextAsset(Strings));
+                .SetValue(asset.AddComponent<StringDatabase>(), new TextAsset(Strings + "\n"));
             Object.Instantiate(asset);
 
-            // The system language (English here) is the first run's choice.
-            Assert.Equal((int)Language.english, PlayerPrefs.GetInt("language"));
+            // The system language (English here) is the first run's choice, also from a file ending in a newline.
+            Assert.Equal((int)Language.english, PlayerPrefs.GetInt("language", -1));
             Assert.Equal("One\nTwo", "txt_lines".Localize());
             StringDatabase.Instance.SetLanguage(Language.chineseSimplified);
             Assert.Equal("Ni hao!", "txt_hello".Localize());

@@ -70,6 +70,15 @@ public class StoryTests
             Assert.Equal(pawns + Chezz.Constants.kPawnReward, profile.PawnCount);
             Assert.Contains(Host.Assets.Crown2.Id, profile.Inventory);
             Assert.Equal(new[] { Host.Assets.Crown2.Id }, Play.Result.NewItems);
+
+            // A map with more nodes than the story has levels, the player past its last level: the map still scrolls to the player's node.
+            Play.QuitOutro(SubMenu.WinResult);
+            Host.Assets.Story.Chapters[0].Levels.RemoveRange(3, 2);
+            MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode);
+            UnityEngine.UI.ScrollRect scroll = World.Field<UnityEngine.UI.ScrollRect>(UnityEngine.Object.FindObjectOfType<StoryModeController>(), "_scrollRect");
+            scroll.verticalNormalizedPosition = 1;
+            Engine.Run(1);
+            Assert.Equal(0.5f, scroll.verticalNormalizedPosition);
         }
     }
 }

@@ -216,12 +216,12 @@ public class GameDataManager : MonoBehaviour
 
     /// <summary>
     /// Ranks must be ordered by ascending MaxRank; the first rank whose MaxRank is at least rating
-    /// wins. A rating above the last one runs past the end and throws.
+    /// wins. A rating above the last one gets the last rank.
     /// </summary>
     public Rank GetRank(int rating)
     {
         int index = 0;
-        while(index < _ranks.Count && rating > _ranks[index].MaxRank)
+        while(index < _ranks.Count - 1 && rating > _ranks[index].MaxRank)
         {
             index += 1;
         }

@@ -185,11 +185,11 @@ public class LoginManager : MonoBehaviour {
 		new FacebookConnectRequest().SetAccessToken(AccessToken.CurrentAccessToken.TokenString).SetSyncDisplayName(false).Send((response) => {
 			if (response.HasErrors) {
                 // Logout clears PlayerPrefs, including the autologin key, and reloads the menu
-                // scene before the retry.
+                // scene before falling back to the device.
                 Logout(true);
                 IsLoggingIn = true;
                 Debug.LogError("Something failed when connecting with Facebook " + response.Errors.JSON.ToString());
-				OnClickLoginFacebook();
+				OnClickDevice();
 			} else {
 				PlayerPrefs.SetInt("autologinFB", 1);
 
@@ -202,7 +202,7 @@ public class LoginManager : MonoBehaviour {
 
 	public void OnClickDevice() {
 
-		// On failure only a log is written, and IsLoggingIn stays true.
+		// On failure the saved profile is played offline, as when no server answers.
 		new DeviceAuthenticationRequest().Send((response) => {
 			if (!response.HasErrors) {
 				IsLoggedIn = true;
@@ -211,6 +211,10 @@ public class LoginManager : MonoBehaviour {
 				LoginFinish(response.UserId);
 			} else {
 				Debug.Log ("Error Authenticating Device..." + response.Errors.ToString());
+				IsLoggingIn = false;
+				if ( !UserDataManager.Instance.ProfileLoaded ) {
+					UserDataManager.Instance.StartOfflineGame();
+				}
 			}
 		});
 	}
@@ -285,7 +289,7 @@ public class LoginManager : MonoBehaviour {
 			new ChangeUserDetailsRequest().SetDisplayName( newUserName ).Send((response) => {
 				if (!response.HasErrors) {
 					// The local profile is updated only after the server accepts the name; on
-					// error the menu never moves past login.
+					// error the login ends without it, and the next login picks a name again.
 					UserDataManager.Instance.UserProfile.DisplayName = newUserName;
 					UserDataManager.Instance.UserProfile.HasSetupUserName = true;
 					UserDataManager.Instance.SaveArmyProfile();
@@ -298,6 +302,7 @@ public class LoginManager : MonoBehaviour {
 					}
 				} else {
                     Debug.LogError("Error changing display name : " + response.Errors.JSON);
+                    MenuFlowController.Instance.OnLoginOver();
                 }
 			});
 		}

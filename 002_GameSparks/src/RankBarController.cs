@@ -127,7 +127,7 @@ public class RankBarController : MonoBehaviour
 			// string.
 			_animRatingDiff.text = ratingDiff.ToString("+#;-#");
 		}
-		else
+		else if (ratingDiff < 0)
 		{
 			_ratingDownAnimation.gameObject.SetActive(true);
 			_ratingDownAnimation.Play();

@@ -25,9 +25,8 @@ public class RatingHistoryController : MonoBehaviour {
         _series.pointValues = new WMG_List<Vector2>();
         var ratingHistory = UserDataManager.Instance.UserProfile.ratingHistory;
 
-        // With no history min stays int.MaxValue and max stays 0, which feed straight into the
-        // axis bounds.
-        int min = int.MaxValue;
+        // With no history both bounds stay 0.
+        int min = (ratingHistory != null && ratingHistory.Count > 0) ? int.MaxValue : 0;
         int max = 0;
         if(ratingHistory != null)
         {

@@ -271,7 +271,7 @@ public class ResultScreenView : MonoBehaviour
 
 			yield return StartCoroutine(PlayXpIncrease(result.XpDifference));
 
-			if (result.RatingDifference == 0 && result.PawnDifference == 0)
+			if (result.RatingDifference == 0 && result.PawnDifference == 0 && result.NewItems.Count == 0)
 			{
 				yield break;
 			}
@@ -301,7 +301,7 @@ public class ResultScreenView : MonoBehaviour
 
 			yield return StartCoroutine(PlayRatingIncrease(result.RatingDifference));
 
-			if (result.PawnDifference == 0)
+			if (result.PawnDifference == 0 && result.NewItems.Count == 0)
 			{
 				yield break;
 			}

@@ -12,7 +12,8 @@ public class ShowPlayerLevel : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		UserDataManager.Instance.OnUserDataRefreshed.RemoveListener(Refresh);
+		if ( UserDataManager.Instance != null )
+			UserDataManager.Instance.OnUserDataRefreshed.RemoveListener(Refresh);
 	}
 
 	/// <summary>

@@ -11,7 +11,8 @@ public class ShowRankIcon : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		UserDataManager.Instance.OnUserDataRefreshed.RemoveListener(Refresh);
+		if ( UserDataManager.Instance != null )
+			UserDataManager.Instance.OnUserDataRefreshed.RemoveListener(Refresh);
 	}
 
 	void Refresh() {

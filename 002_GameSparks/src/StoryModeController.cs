@@ -88,7 +88,7 @@ public class StoryModeController : MonoBehaviour
         {
             // Walks chapters until the cumulative level count passes the current level. Example:
             // chapters of 5 and 6 levels with level 7 stop after two chapters, chapterIdx 2.
-            while (currentLvl >= levelCount)
+            while (currentLvl >= levelCount && chapterIdx < _currentStory.Chapters.Count)
             {
                 rTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, rTransform.rect.height + _storyMapView.GetChapterViewRect(chapterIdx).height);
                 // Chapter 0 has no unlock animation. The PlayerPrefs flag plays the full unlock

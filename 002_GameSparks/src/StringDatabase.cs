@@ -46,7 +46,7 @@ public class StringDatabase : MonoBehaviour
         if (_stringsFile != null)
         {
             string data = _stringsFile.text;
-            string[] lines = data.Split('\n');
+            string[] lines = data.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             // Line 0 is the header row. The key sits in column 0 and language N in column N+1, so
             // every row needs a column for each Language value, or the index throws.
             for (int i = 1; i < lines.Length; ++i)

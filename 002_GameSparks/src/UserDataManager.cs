@@ -445,6 +445,7 @@ public class UserDataManager : MonoBehaviour
                         {
                             Instance.UserProfile.Inventory.Add(reward.Item);
                         }
+                        Instance.SaveProfileLocal();
                     }
                     if (Instance.UserProfile.CurrentLevel == 1)
                     {
