@@ -176,6 +176,25 @@ public class OnlineTests : IDisposable
             Assert.Equal(100 - Constants.kEntryPrice, Pawns);
             Assert.True(Engine.RunUntil(() => Pawns == 100, 2));
 
+            // Ben, named with braces, is found while Ana's waiting popup slides out by itself: the
+            // popup comes back with him. Ana cancels the found match and gets her fee back once.
+            world.Backend.MatchmakingWait = TimeSpan.FromSeconds(30);
+            ben.Request(".ChangeUserDetailsRequest", new JObject { ["displayName"] = "{Ben}" });
+            QuickMatch();
+            MatchmakingController popup = Matchmaker.Instance.Controller;
+            Assert.True(Engine.RunUntil(() => Field<Animation>(popup, "animation").IsPlaying("MatchmakingOut"), 5));
+            queue();
+            Assert.True(Engine.RunUntil(() => Matchmaker.Instance.MatchFound && Card.PlayerName.text == "{Ben}", 5));
+            Assert.Equal("{Ben} is ready!", Field<UnityEngine.UI.Text>(popup, "_matchFoundText").text);
+            Assert.True(Field<bool>(popup, "_isOpen"));
+            popup.OnCancelClick();
+            Assert.Equal(100, Pawns);
+            Engine.Run(Constants.kWaitForOpponentConfirmationTimer + 1);
+            Assert.Equal(100, Pawns);
+            Assert.Null(GameSparks.Api.Messages.ScriptMessage.Listener);
+            ben.Request(".ChangeUserDetailsRequest", new JObject { ["displayName"] = "Ben" });
+            world.Backend.MatchmakingWait = TimeSpan.FromSeconds(0.5);
+
             // Ana cancels: Ben, asking next, finds nobody waiting.
             QuickMatch();
             Assert.Equal(100 - Constants.kEntryPrice, Pawns);
@@ -191,6 +210,15 @@ public class OnlineTests : IDisposable
             Assert.True(Paced(() => ben.Has(m => (string)m["@class"] == ".MatchNotFoundMessage"), 5));
             Assert.Equal(found, ben.Count(m => (string)m["@class"] == ".MatchFoundMessage"));
         }
+
+        // A match with a player the backend can't describe is still shown, and its wait gives the fee back.
+        QuickMatch();
+        GameSparks.Api.Messages.MatchFoundMessage.Listener(new GameSparks.Api.Messages.MatchFoundMessage(GameSparks.Core.GSData.FromJson(
+            JsonConvert.SerializeObject(new { matchId = "gone", participants = new[] { new { id = Ana, displayName = "Ana", externalIds = new { } },
+                new { id = "dan000000000000000000000", displayName = "Dan", externalIds = new { } } } }))));
+        Assert.True(Engine.RunUntil(() => Matchmaker.Instance.MatchFound && Card.PlayerName.text == "Dan", 5));
+        Assert.Equal(100 - Constants.kEntryPrice, Pawns);
+        Assert.True(Engine.RunUntil(() => Pawns == 100, Constants.kWaitForOpponentConfirmationTimer + 2));
     }
 
     [Fact]
@@ -300,7 +328,12 @@ public class OnlineTests : IDisposable
     public void ALoserWhoIsNotTheMasterLeavesTheRatingToTheMasterAlsoAfterABotMatch()
     {
         world.Backend.MatchmakingWait = TimeSpan.FromSeconds(30);
-        SignIn();
+        // The relay can't be reached at sign-in: the region probe gives up, and a later one finds it.
+        System.Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:1");
+        world.Launch();
+        Engine.Run(5);
+        System.Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + world.Relay.Port);
+        Assert.True(Engine.RunUntil(() => Field<bool>(ChezzPhotonManager.Instance, "_updatedRegion"), 60));
         UnityEngine.Object.FindObjectOfType<GameParameter>().IsFake = true;
         using (var ben = new Line(world.Backend.Port))
         using (var room = new Line(world.Relay.Port))

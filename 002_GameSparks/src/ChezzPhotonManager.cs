@@ -30,6 +30,8 @@ public class ChezzPhotonManager : MonoBehaviour
     private bool _cancelChallenge;
     private bool _updatingRegion;
     private bool _updatedRegion;
+    private bool _connectFailed;
+    private Texture2D _fbPicture;
 
     public GameParameter param;
 
@@ -76,10 +78,11 @@ public class ChezzPhotonManager : MonoBehaviour
     private IEnumerator ConnectToServer(CloudRegionCode region = CloudRegionCode.none)
     {
         // When already connected, nothing is done and the region argument is ignored. Otherwise
-        // this yields each frame until OnConnectedToMaster sets the flag.
+        // this yields each frame until OnConnectedToMaster sets the flag or the connection fails.
         if (!PhotonNetwork.connected)
         {
             ConnectedToMaster = false;
+            _connectFailed = false;
 
             string version = "1.0";
             if (region == CloudRegionCode.none)
@@ -87,7 +90,7 @@ public class ChezzPhotonManager : MonoBehaviour
             else
                 PhotonNetwork.ConnectToRegion(region, version);
 
-            while (!ConnectedToMaster) yield return null;
+            while (!ConnectedToMaster && !_connectFailed) yield return null;
         }
     }
 
@@ -105,7 +108,8 @@ public class ChezzPhotonManager : MonoBehaviour
         if (_isInGame)
         {
             PhotonNetwork.LeaveRoom();
-            while (!_isInGame) yield return null;
+            while (PhotonNetwork.room != null) yield return null;
+            _isInGame = false;
         }
     }
 
@@ -136,8 +140,8 @@ public class ChezzPhotonManager : MonoBehaviour
         {
             if (_isInGame)
                 break;
-            _joinRoomRequestOver = false;
-            PhotonNetwork.JoinRoom(roomId);
+            // A join that cannot be sent (no connection) gets no callback, so it ends the attempt.
+            _joinRoomRequestOver = !PhotonNetwork.JoinRoom(roomId);
             while (!_joinRoomRequestOver)
                 yield return null;
             yield return new WaitForSeconds(1);
@@ -212,6 +216,7 @@ public class ChezzPhotonManager : MonoBehaviour
     public virtual void OnFailedToConnectToPhoton(DisconnectCause cause)
     {
         Debug.LogError("Cause: " + cause);
+        _connectFailed = true;
     }
 
     public void CancelChallenge()
@@ -233,9 +238,12 @@ public class ChezzPhotonManager : MonoBehaviour
         WWW WWW_FBPicture = new WWW("http://graph.facebook.com/" + facebookID + "/picture?width=300&height=300");
         yield return WWW_FBPicture;
 
-        Texture2D tempPic = new Texture2D(300, 300);
-        WWW_FBPicture.LoadImageIntoTexture(tempPic);
-        otherGuyView.FbPic.texture = tempPic;
+        // One texture is kept and loaded again for each opponent.
+        if (_fbPicture == null)
+            _fbPicture = new Texture2D(300, 300);
+        WWW_FBPicture.LoadImageIntoTexture(_fbPicture);
+        WWW_FBPicture.Dispose();
+        otherGuyView.FbPic.texture = _fbPicture;
     }
 
     /// <summary>
@@ -317,8 +325,10 @@ public class ChezzPhotonManager : MonoBehaviour
     {
         _joinRoomRequestOver = true;
         _isInGame = true;
-        int paramIndex = (int)PhotonNetwork.room.customProperties["paramIndex"];
-        int bgIndex = (int)PhotonNetwork.room.customProperties["paramBgIndex"];
+        // A room made without these properties (OnPhotonRandomJoinFailed) plays the first level
+        // on its own background.
+        int paramIndex = (int?)PhotonNetwork.room.customProperties["paramIndex"] ?? 0;
+        int bgIndex = (int?)PhotonNetwork.room.customProperties["paramBgIndex"] ?? -1;
         param.IsStoryMode = false;
         param.LevelData = GameDataManager.Instance.RankedLevels[paramIndex];
         if(bgIndex >= 0)

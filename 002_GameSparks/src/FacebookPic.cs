@@ -41,7 +41,9 @@ public class FacebookPic : MonoBehaviour
             yield return null;
         }
 
-        _rawImage.texture = UserDataManager.Instance.UserProfile.GetProfileTexture();
+        // The picture may have been destroyed (a scene change) while the request was pending.
+        if (_rawImage != null)
+            _rawImage.texture = UserDataManager.Instance.UserProfile.GetProfileTexture();
     }
 
 }

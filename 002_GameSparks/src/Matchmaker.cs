@@ -126,6 +126,7 @@ public class Matchmaker : MonoBehaviour
             if (response.HasErrors)
             {
                 Debug.Log(response.Errors);
+                RequestCancelMatchMaking();
             }
 		});
 
@@ -160,6 +161,7 @@ public class Matchmaker : MonoBehaviour
 				}
 
 				_isInQueue = false;
+				_matchFound = false;
 				yield break;
 			}
 		}
@@ -211,6 +213,7 @@ public class Matchmaker : MonoBehaviour
 		MenuFlowController.Instance.Loading.CancelClickEvent.RemoveListener(RequestCancelMatchMaking);
 		MatchFoundMessage.Listener -= OnMatchFound;
 		MatchNotFoundMessage.Listener -= OnMatchNotFound;
+		ScriptMessage.Listener -= OnScriptMessage;
 	}
 
 	/// <summary>
@@ -268,6 +271,9 @@ public class Matchmaker : MonoBehaviour
             Analytics.CustomEvent("OnlineGameCancel");
 
             _isInQueue = false;
+            // A match already found is given up too, so its wait neither joins nor refunds again.
+            _matchFound = false;
+            _localHasDecline = true;
 
             new MatchmakingRequest()
             .SetAction("cancel")
@@ -343,7 +349,11 @@ public class Matchmaker : MonoBehaviour
                 }
                 else
                 {
+                    // Without the opponent's data the match is still shown, with defaults, and
+                    // the answer timeout still runs.
                     Debug.Log("Error getting opponent info");
+                    Controller.ShowMatchFound(new GSData(new Dictionary<string, object>()), otherGuy.DisplayName, string.Empty);
+                    StartCoroutine(WaitForBothConfirmation());
                 }
             });
     }
@@ -374,6 +384,7 @@ public class Matchmaker : MonoBehaviour
 				{
 					ScriptMessage.Listener -= OnScriptMessage;
 					_isInQueue = false;
+					_matchFound = false;
 					_localHasDecline = true;
 					Controller.Hide();
 				}
@@ -386,6 +397,7 @@ public class Matchmaker : MonoBehaviour
 		else
 		{
 			_isInQueue = false;
+			_matchFound = false;
 			_localHasDecline = true;
 			Controller.Hide();
 		}
@@ -424,6 +436,7 @@ public class Matchmaker : MonoBehaviour
 	private void JoinOrCreateRoom()
 	{
 		_isInQueue = false;
+		_matchFound = false;
 		Controller.ShowWaitingForOpponent();
 		if (_message != null)
 		{

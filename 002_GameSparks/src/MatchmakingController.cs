@@ -49,6 +49,7 @@ public class MatchmakingController : MonoBehaviour {
     private bool isTransitioning;
 
     private bool _isMatchFound;
+    private Texture2D _fbPicture;
 
     private void Awake() {
         _root.SetActive(false);
@@ -105,14 +106,18 @@ public class MatchmakingController : MonoBehaviour {
         // Requests a 300 by 300 public profile picture for the given id.
         WWW www = new WWW("http://graph.facebook.com/" + facebookID + "/picture?width=300&height=300");
         yield return www;
-        // The texture is resized by LoadImageIntoTexture to the downloaded image.
-        Texture2D tempPic = new Texture2D(300, 300);
-        www.LoadImageIntoTexture(tempPic);
-        _otherGuy.FbPic.texture = tempPic;
+        // The texture is resized by LoadImageIntoTexture to the downloaded image. One texture is
+        // kept and loaded again for each opponent.
+        if (_fbPicture == null) {
+            _fbPicture = new Texture2D(300, 300);
+        }
+        www.LoadImageIntoTexture(_fbPicture);
+        www.Dispose();
+        _otherGuy.FbPic.texture = _fbPicture;
     }
 
     public void ShowMatchFound(GSData opponentData, String displayName, String fbId) {
-        _matchFoundText.text = string.Format("txt_playerisready".Localize(displayName));
+        _matchFoundText.text = "txt_playerisready".Localize(displayName);
         _otherGuy.PlayerName.text = displayName;
         // Missing rating defaults to 1000, missing level to 0; the stored level is shown one-based.
         var rating = opponentData.GetInt(Chezz.Constants.kRating) ?? 1000;
@@ -131,6 +136,8 @@ public class MatchmakingController : MonoBehaviour {
         _matchNotFound.SetActive(false);
         _menu.SetActive(true);
         if (!_isOpen) {
+            // A slide-out still playing (the waiting popup's auto close) gives way to the slide-in.
+            isTransitioning = false;
             Open();
         }
     }

@@ -3,12 +3,14 @@
 // LoadImageIntoTexture leaves the texture blank.
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, System.IDisposable
     {
         public WWW(string url) { }
 
         public override bool keepWaiting { get { return false; } }
 
         public void LoadImageIntoTexture(Texture2D texture) { }
+
+        public void Dispose() { }
     }
 }
