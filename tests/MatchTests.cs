@@ -138,7 +138,7 @@ public static class Play
 public class MatchTests : IDisposable
 {
     // A player past the first login, so no profile load after sign-in undoes a crown equipped in a test.
-    private readonly World world = new World(World.Players(World.Player("p1", "Tester", World.Seasoned, World.Device, 50, 0, "crown_commander", "crown_frost", "crown_horseman")));
+    private readonly World world = new World(World.Players(World.Player("p1", "Tester", World.Seasoned, World.Device, 50, 0, "crown_commander", "crown_frost", "crown_horseman", "crown_hourglass")));
 
     public void Dispose()
     {
@@ -229,12 +229,20 @@ public class MatchTests : IDisposable
         Assert.True(Engine.RunUntil(() => Play.At(2, 2) != null && Play.At(2, 2).IsWhite, 3));
         Assert.Equal(4, FlowController.Instance.RemotePlayer.ActiveSet.AllPieces.Count);
         Assert.True(Play.At(2, 2).IsCoolingDown());
+
+        // The bishop is selected when an enemy heads to one of its cells: the cells left keep one order each.
+        Play.At(6, 2).OnClick();
+        UnityEngine.Object.FindObjectOfType<Board>().RpcMovePieceToCell(7, 3, Play.At(5, 5).LogicId, FlowController.Instance.LogicScaledTime);
+        Engine.Frame();
+        Assert.Equal("51 53 71", string.Join(" ", Play.At(6, 2).PossibleMoves.Select(c => "" + c.x + c.y).OrderBy(c => c)));
+        Assert.Single(World.Field<List<Delegate>>(Play.Cell(5, 3).OnBoardCellClick, "_calls"));
     }
 
     [Fact]
     public void APieceDraggedAndDroppedOnACellMovesThereAndDroppedOffTheBoardStays()
     {
         world.Launch();
+        UserDataManager.Instance.UserProfile.KingEquippedCrown = Host.Assets.HourglassCrown.Id;
         Play.Start(Play.Level(GameObjective.TakeKing, 2, "K40", "T00", "k47"));
         PieceBase tower = Play.At(0, 0);
 
@@ -253,6 +261,17 @@ public class MatchTests : IDisposable
         Engine.Frame();
         Assert.True(tower.IsMoving);
         Assert.True(Engine.RunUntil(() => Play.At(0, 3) == tower, 3));
+
+        // After the crown's button, the king dragged is the skill's target, never selected: dropped, its ghost goes.
+        PieceBase king = Play.At(4, 0);
+        SkillController.Instance.OnClick();
+        Input.SimulateMouse(king.transform.position, true);
+        king.OnDrag(null);
+        Engine.Frame();
+        Input.SimulateMouse(king.transform.position, false);
+        Engine.Run(0.1f);
+        GameObject ghost = World.Field<GameObject>(king, "_ghost");
+        Assert.True(ghost == null);
     }
 
     [Fact]
@@ -403,6 +422,10 @@ public class MatchTests : IDisposable
         Assert.False(FlowController.Instance.GamePaused);
         Assert.True(Engine.RunUntil(() => !Camera.main.enabled, 10));
         Assert.True(Engine.RunUntil(() => Camera.main.enabled, 10));
+        // One flash at a time: while it lights, no other starts.
+        Engine.Run(0.1f);
+        var running = (System.Collections.IList)typeof(Coroutine).GetField("running", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.Single(running.Cast<object>().Where(c => World.Field<MonoBehaviour>(c, "_owner") is StormModifier));
         Assert.True(Engine.RunUntil(() => Play.Ended, 40));
         Assert.Equal(GameResultStatus.win, Play.Result.GetLastResult());
     }

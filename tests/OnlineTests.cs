@@ -317,6 +317,12 @@ public class OnlineTests : IDisposable
             Assert.True(Engine.RunUntil(() => FlowController.Instance != null && PhotonNetwork.player.customProperties.ContainsKey(Constants.kIsWhiteAttribute), 20));
             Assert.False(PhotonNetwork.isMasterClient);
 
+            // Ben's networked Player arrives: Ana's copy of it plays Ben's colour, white.
+            room.Send(new JObject { ["op"] = "inst", ["prefab"] = "Prefab_Player", ["ids"] = new JArray(1001), ["pos"] = new JArray(0, 0, 0), ["rot"] = new JArray(0, 0, 0, 1) });
+            Func<Player> bens = () => UnityEngine.Object.FindObjectsOfType<Player>().SingleOrDefault(p => p.PhotonPlayer != null && !p.PhotonPlayer.isLocal);
+            Assert.True(Paced(() => bens() != null, 5));
+            Assert.True(bens().IsWhite);
+
             FlowController.Instance.AbandonGame();
             Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
         }

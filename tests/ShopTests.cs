@@ -121,5 +121,24 @@ public class ShopTests : MenuTestBase
         objectives.ShowDoubleXPAd();
         Assert.True(Engine.RunUntil(() => Profile.xp == 140, 5));
         Assert.Equal(80, result.XpDifference);
+
+        // Next match, the player closes the ad before its end: no XP is added.
+        Assert.True(Engine.RunUntil(() => Play.BackInMenu(SubMenu.MainMenu, SubMenu.WinResult), 20));
+        Flow.OnClickOfflineTraining(Host.Assets.Training);
+        Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectOfType<FlowController>() != null, 10));
+        Engine.Run(8);
+        flow = UnityEngine.Object.FindObjectOfType<FlowController>();
+        objectives = UnityEngine.Object.FindObjectOfType<InGameObjectiveController>();
+        flow.LocalEndGame(false);
+        Engine.Run(6);
+        flow.LocalEndGame(false);
+        Assert.True(Engine.RunUntil(() => Field<GameObject>(objectives, "_outroRoot").activeSelf && Field<GameObject>(objectives, "_doubleXPButton").activeSelf, 10));
+        result = UnityEngine.Object.FindObjectOfType<ResultHolder>();
+        result.XpDifference = 40;
+        objectives.ShowDoubleXPAd();
+        AppODealManager.Instance.onRewardedVideoClosed();
+        Assert.True(Engine.RunUntil(() => !Field<GameObject>(objectives, "_doubleXPButton").activeSelf, 5));
+        Engine.Run(2);
+        Assert.Equal(140, Profile.xp);
     }
 }

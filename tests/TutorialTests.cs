@@ -60,6 +60,8 @@ public class TutorialTests : IDisposable
         Assert.True(shown("SelectQueen"));
         Assert.True(GameObject.Find("Hint").activeInHierarchy);
         Assert.True(Engine.RunUntil(() => !Play.At(3, 6).IsCoolingDown(), 3));
+        // The hint listens to the queen once, beside her player.
+        Assert.Equal(2, World.Field<System.Collections.Generic.List<Delegate>>(Play.At(3, 6).OnSelectPiece, "_calls").Count);
         Play.At(3, 6).OnClick();
         Assert.True(shown("TakeKnight"));
         Assert.Null(GameObject.Find("Hint"));

@@ -276,6 +276,10 @@ public class AIBehaviour : MonoBehaviour
         {
             _AIPlayer = _flowController.Players.Find(p => !p.IsWhite);
             _humanPlayer = _flowController.Players.Find(p => p.IsWhite);
+            if (_AIPlayer == null || _humanPlayer == null)
+            {
+                return;
+            }
         }
 
         // Counts down in logic-scaled time, so the time scale speeds or slows decisions.

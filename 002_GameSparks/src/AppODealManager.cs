@@ -75,6 +75,7 @@ public class AppODealManager : MonoBehaviour, IInterstitialAdListener, ISkippabl
 	public void ShowOnEndGame(Action<AdStatus> callback = null)
 	{
 		_callback = callback;
+		_resetEndGameCounter = false;
 
 		int typeWanted = 0;
 		string placement = string.Empty;

@@ -178,8 +178,11 @@ public class Board : MonoBehaviour
         {
             piece = _pieceCache[pieceId];
         }
-        while (piece == null)
+        // Online, the piece may not have arrived yet: wait up to about 5 seconds of frame time.
+        float timeout = 5;
+        while (piece == null && timeout > 0)
         {
+            timeout -= Time.deltaTime;
             piece = FindObjectsOfType<PieceBase>().ToList().Find(pb=>pb.LogicId == pieceId);
             _pieceCache[pieceId] = piece;
             yield return null;

@@ -102,7 +102,7 @@ public class GhostDrag : UIBehaviour
 	public void OnDrop()
 	{
 		// A cooling-down piece may still move when the commander skill evaluates true for it.
-		if (!Original.IsCoolingDown() || SkillController.Instance.EvaluateCommanderSkill(Original))
+		if ((!Original.IsCoolingDown() || SkillController.Instance.EvaluateCommanderSkill(Original)) && Original.PossibleMoves != null)
 		{
 			BoardCell bestCell = null;
 			float distance = float.MaxValue;

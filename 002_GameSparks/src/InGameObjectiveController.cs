@@ -317,8 +317,10 @@ public class InGameObjectiveController : MonoBehaviour {
         _doubleXPButton.SetActive(false);
         _outroDoubleXPFlag = (status == AppODealManager.AdStatus.finished);
         ResultHolder result = FindObjectOfType<ResultHolder>();
-        // The XP is added whatever the ad status.
-        UserDataManager.Instance.AddXP(result.XpDifference);
+        if (_outroDoubleXPFlag)
+        {
+            UserDataManager.Instance.AddXP(result.XpDifference);
+        }
     }
 
     public void PlayTopBarIn()

@@ -792,6 +792,7 @@ public class PieceBase : Photon.MonoBehaviour
             _possibleMoves = newPossibleMoves;
             foreach (BoardCell cell in _possibleMoves)
             {
+                cell.OnBoardCellClick.RemoveListener(OnCellClick);
                 cell.OnBoardCellClick.AddListener(OnCellClick);
             }
         }

@@ -180,6 +180,7 @@ public class Player : Photon.MonoBehaviour
             // Assumes a two-player room, so the single other player owns this remote copy.
             _photonPlayer = PhotonNetwork.otherPlayers[0];
             bool otherIsWhite = (bool)_photonPlayer.customProperties[Constants.kIsWhiteAttribute];
+            IsWhite = otherIsWhite;
             Debug.Log("not my player : waiting for other pieces white ? : " + otherIsWhite);
             var pieceParams = _parameter.LevelData.Parameters.FindAll(p => p.IsWhite == otherIsWhite).ToList();
             StartCoroutine(WaitForPieces(pieceParams));

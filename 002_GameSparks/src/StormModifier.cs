@@ -106,6 +106,8 @@ public class StormModifier : MonoBehaviour {
             _timer -= Time.deltaTime * FlowController.Instance.LogicTimeScale;
             if (_timer <= 0)
             {
+                // The flash sets the next tick when it ends.
+                _timer = float.MaxValue;
                 StartCoroutine(PlayFlash());
             }
         }

@@ -9,8 +9,8 @@ public class TutorialHideOnPieceSelect : MonoBehaviour
     PieceBase _piece;
 
     /// <summary>
-    /// Polls each frame until the tagged piece exists. Once found, it adds another listener every
-    /// frame it stays active.
+    /// Polls each frame until the tagged piece exists. Once found, its listener is kept there once
+    /// for as long as this object stays active.
     /// </summary>
     private void Update()
     {
@@ -21,11 +21,13 @@ public class TutorialHideOnPieceSelect : MonoBehaviour
 
         if (_piece != null)
         {
-            _piece.OnSelectPiece.AddListener(
-                p =>
-                {
-                    gameObject.SetActive(false);
-                });
+            _piece.OnSelectPiece.RemoveListener(Hide);
+            _piece.OnSelectPiece.AddListener(Hide);
         }
+    }
+
+    private void Hide(PieceBase piece)
+    {
+        gameObject.SetActive(false);
     }
 }
