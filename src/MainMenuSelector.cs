@@ -62,15 +62,15 @@ public class MainMenuSelector : MonoBehaviour {
     }
 
     internal void RankedMatchmaking(bool searching) {
-        _rankedFound.gameObject.SetActive(false);
-        _rankedNormal.gameObject.SetActive(!searching);
-        _rankedSearching.gameObject.SetActive(searching);
+        _rankedFound.SetActive(false);
+        _rankedNormal.SetActive(!searching);
+        _rankedSearching.SetActive(searching);
     }
 
     public void MatchFound() {
-        _rankedFound.gameObject.SetActive(true);
-        _rankedNormal.gameObject.SetActive(false);
-        _rankedSearching.gameObject.SetActive(false);
+        _rankedFound.SetActive(true);
+        _rankedNormal.SetActive(false);
+        _rankedSearching.SetActive(false);
     }
 
     private int _itemIndex;

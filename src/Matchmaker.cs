@@ -108,11 +108,11 @@ public class Matchmaker : MonoBehaviour
 
 		Controller.ShowWaiting();
 
-		MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+		MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-		if (mm != null)
+		if (mainMenuSelector != null)
 		{
-			mm.RankedMatchmaking(true);
+			mainMenuSelector.RankedMatchmaking(true);
 		}
 
 		_isInQueue = true;
@@ -153,11 +153,11 @@ public class Matchmaker : MonoBehaviour
 				Controller.ShowOpponentDecline();
                 
 
-				MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+				MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-				if (mm != null)
+				if (mainMenuSelector != null)
 				{
-					mm.RankedMatchmaking(false);
+					mainMenuSelector.RankedMatchmaking(false);
 				}
 
 				_isInQueue = false;
@@ -195,14 +195,14 @@ public class Matchmaker : MonoBehaviour
     }
 
 
-	private void OnScriptMessage(ScriptMessage obj)
+	private void OnScriptMessage(ScriptMessage message)
 	{
-		if (obj.ExtCode == "OpponentAccept")
+		if (message.ExtCode == "OpponentAccept")
 		{
 			ScriptMessage.Listener -= OnScriptMessage;
 			_opponentIsReady = true;
 		}
-		else if (obj.ExtCode == "OpponentDecline")
+		else if (message.ExtCode == "OpponentDecline")
 		{
 			_opponentHasDecline = true;
 		}
@@ -258,11 +258,11 @@ public class Matchmaker : MonoBehaviour
 				{ "reason", "untracked"  }
 			};
 			SingletonUnity<FireRooster>.Instance.RecordEvent("onlineGameRequestFailed", properties);
-			MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+			MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-			if (mm != null)
+			if (mainMenuSelector != null)
 			{
-				mm.RankedMatchmaking(false);
+				mainMenuSelector.RankedMatchmaking(false);
 			}
 
 			Controller.Hide();
@@ -299,11 +299,11 @@ public class Matchmaker : MonoBehaviour
 
     private void OnMatchFound(MatchFoundMessage message)
     {
-        MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+        MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-        if (mm != null)
+        if (mainMenuSelector != null)
         {
-            mm.MatchFound();
+            mainMenuSelector.MatchFound();
         }
 
         // Stops further match messages, then starts listening for the opponent's accept or decline
@@ -318,8 +318,8 @@ public class Matchmaker : MonoBehaviour
 
         Analytics.CustomEvent("OnlineGameFound");
 
-        List<MatchFoundMessage._Participant> p = message.Participants.ToList();
-        MatchFoundMessage._Participant otherGuy = p.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
+        List<MatchFoundMessage._Participant> participants = message.Participants.ToList();
+        MatchFoundMessage._Participant otherGuy = participants.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
         
 		_matchFound = true;
 		_message = message;
@@ -360,19 +360,19 @@ public class Matchmaker : MonoBehaviour
 
 	public void DeclineMatch()
 	{
-		MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+		MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-		if (mm != null)
+		if (mainMenuSelector != null)
 		{
-			mm.RankedMatchmaking(false);
+			mainMenuSelector.RankedMatchmaking(false);
 		}
 
 		// With no real match (practice flow) there is no opponent to notify, so the state is reset
 		// locally.
 		if (_message != null)
 		{
-			List<MatchFoundMessage._Participant> p = _message.Participants.ToList();
-			MatchFoundMessage._Participant otherGuy = p.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
+			List<MatchFoundMessage._Participant> participants = _message.Participants.ToList();
+			MatchFoundMessage._Participant otherGuy = participants.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
 
 			new LogEventRequest()
 			.SetEventKey("ReadyForRanked")
@@ -407,17 +407,17 @@ public class Matchmaker : MonoBehaviour
 	{
         Controller.ShowWaitingForOpponent();
 		_localIsReady = true;
-		MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+		MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-		if (mm != null)
+		if (mainMenuSelector != null)
 		{
-			mm.RankedMatchmaking(false);
+			mainMenuSelector.RankedMatchmaking(false);
 		}
 
 		if (_message != null)
         {
-			List<MatchFoundMessage._Participant> p = _message.Participants.ToList();
-			MatchFoundMessage._Participant otherGuy = p.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
+			List<MatchFoundMessage._Participant> participants = _message.Participants.ToList();
+			MatchFoundMessage._Participant otherGuy = participants.Find(v => v.Id != UserDataManager.Instance.UserProfile.Id);
 
 			new LogEventRequest()
 			.SetEventKey("ReadyForRanked")
@@ -440,11 +440,11 @@ public class Matchmaker : MonoBehaviour
 		Controller.ShowWaitingForOpponent();
 		if (_message != null)
 		{
-			List<MatchFoundMessage._Participant> p = _message.Participants.ToList();
+			List<MatchFoundMessage._Participant> participants = _message.Participants.ToList();
 
 			// Exactly one side must create the room: the first listed participant creates it and
 			// the other joins it by match id.
-			if (p[0].Id == UserDataManager.Instance.UserProfile.Id)
+			if (participants[0].Id == UserDataManager.Instance.UserProfile.Id)
 			{
                 StartCoroutine(ChezzPhotonManager.Instance.CreatePrivateRoom(_message.MatchId, true, false, 0));
             }
@@ -462,11 +462,11 @@ public class Matchmaker : MonoBehaviour
 
     private void OnMatchNotFound(MatchNotFoundMessage message)
     {
-        MainMenuSelector mm = FindObjectOfType<MainMenuSelector>();
+        MainMenuSelector mainMenuSelector = FindObjectOfType<MainMenuSelector>();
 
-        if (mm != null)
+        if (mainMenuSelector != null)
         {
-            mm.RankedMatchmaking(false);
+            mainMenuSelector.RankedMatchmaking(false);
         }
 
 		_message = null;

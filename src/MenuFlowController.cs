@@ -196,16 +196,16 @@ public class MenuFlowController : MonoBehaviour {
 
             if (noAnim)
             {
-                var strName = "BackButtonOut";
+                var clipName = "BackButtonOut";
                 var anim = _backButton.GetComponent<Animation>();
                 // Sampling the out clip at its end pose hides the button in the same frame without
                 // playing it; the clip is disabled again so it does not keep driving the button.
-                anim.clip = anim.GetClip(strName);
-                anim[strName].enabled = true;
-                anim[strName].weight = 1f;
-                anim[strName].normalizedTime = 1.0f;
+                anim.clip = anim.GetClip(clipName);
+                anim[clipName].enabled = true;
+                anim[clipName].weight = 1f;
+                anim[clipName].normalizedTime = 1.0f;
                 anim.Sample();
-                anim[strName].enabled = false;
+                anim[clipName].enabled = false;
             }
             else{
                 StartCoroutine(DoCloseBackButton());
@@ -231,8 +231,7 @@ public class MenuFlowController : MonoBehaviour {
         DRAVETIA.SingletonUnity<DRAVETIA.FireRooster>.Instance.RecordEvent<DRAVETIA.Event.EventTutorialStarted> (new DRAVETIA.Event.EventTutorialStarted ());
         Debug.Log("first time seen : " + UserDataManager.Instance.UserProfile.Public.FirstTimeLoginSeen);
         FindObjectOfType<TopBarController>().FriendHelpButton.SetActive(false);
-        var main = FindObjectOfType<MainMenuSelector>();
-        main.SetFirstLoginEnabled(true);
+        FindObjectOfType<MainMenuSelector>().SetFirstLoginEnabled(true);
 
         // Set and saved straight away so the tutorial starts only once per profile.
         UserDataManager.Instance.UserProfile.Public.FirstTimeLoginSeen = true;
@@ -317,13 +316,13 @@ public class MenuFlowController : MonoBehaviour {
             _processing = true;
 
             _loading.StartLoading("txt_loadinghumor1".Localize());
-            var m = FindObjectOfType<ChezzPhotonManager>();
-            var g = FindObjectOfType<GameParameter>();
+            var photonManager = FindObjectOfType<ChezzPhotonManager>();
+            var parameter = FindObjectOfType<GameParameter>();
 
-            g.LevelData = levelData;
-            g.IsStoryMode = false;
-            g.IsFake = false;
-            m.StartOfflineMode();
+            parameter.LevelData = levelData;
+            parameter.IsStoryMode = false;
+            parameter.IsFake = false;
+            photonManager.StartOfflineMode();
         }
     }
 
@@ -334,14 +333,14 @@ public class MenuFlowController : MonoBehaviour {
             _processing = true;
 
             _loading.StartLoading("txt_loadinghumor2".Localize());
-            var m = FindObjectOfType<ChezzPhotonManager>();
-            var g = FindObjectOfType<GameParameter>();
+            var photonManager = FindObjectOfType<ChezzPhotonManager>();
+            var parameter = FindObjectOfType<GameParameter>();
 
-            g.LevelData = levelData;
-            g.IsStoryMode = true;
-            g.IsFake = false;
-            g.LevelIndex = levelIndex;
-            m.StartOfflineMode();
+            parameter.LevelData = levelData;
+            parameter.IsStoryMode = true;
+            parameter.IsFake = false;
+            parameter.LevelIndex = levelIndex;
+            photonManager.StartOfflineMode();
 
         }
     }
@@ -408,8 +407,8 @@ public class MenuFlowController : MonoBehaviour {
 	public void GoToSubMenu(SubMenu subMenu, bool noAnim = false)
 	{
 		Debug.Log("Go to : " + subMenu);
-		GameObject nextMenuSection = null;
-		GameObject prevMenuSection = null;
+		GameObject leavingMenuSection = null;
+		GameObject enteringMenuSection = null;
 
         _leaderboardPopup.Close();
 
@@ -420,10 +419,10 @@ public class MenuFlowController : MonoBehaviour {
 			return ;
 		}
         
-		var mmc = FindObjectOfType<MatchmakingController>();
-		if (mmc != null)
+		var matchmakingController = FindObjectOfType<MatchmakingController>();
+		if (matchmakingController != null)
 		{
-			mmc.Close();
+			matchmakingController.Close();
 		}
 
         // Input stays blocked until Update sees every menu clip stopped; Login at startup clears
@@ -434,17 +433,17 @@ public class MenuFlowController : MonoBehaviour {
 		switch (_currentSubMenu)
 		{
             case SubMenu.MainMenu:
-				nextMenuSection = _mainMenuAnimation.gameObject;
+				leavingMenuSection = _mainMenuAnimation.gameObject;
                 _mainMenuAnimation.Play("MainMenuOut");
 				break;
 
             case SubMenu.Army:
-				nextMenuSection = _armyMenuAnimation.gameObject;
+				leavingMenuSection = _armyMenuAnimation.gameObject;
 				_armyMenuAnimation.Play("ArmyOut");
 				break;
 
             case SubMenu.Shop:
-				nextMenuSection = _shopMenuAnimation.gameObject;
+				leavingMenuSection = _shopMenuAnimation.gameObject;
 				_shopMenuAnimation.Play("ShopOut");
 				break;
 
@@ -452,37 +451,37 @@ public class MenuFlowController : MonoBehaviour {
 				break;
                 
             case SubMenu.Settings:
-				nextMenuSection = _settingsAnimation.gameObject;
+				leavingMenuSection = _settingsAnimation.gameObject;
 				_settingsAnimation.Play("SettingsOut");
 				break;
                 
             case SubMenu.WinResult:
-				nextMenuSection = _winMenuAnimation.gameObject;
+				leavingMenuSection = _winMenuAnimation.gameObject;
                 _winMenuAnimation.Play("WinOut");
 				break;
 
             case SubMenu.Challenge:
-				nextMenuSection = _challengeMenuAnimation.gameObject;
+				leavingMenuSection = _challengeMenuAnimation.gameObject;
 				_challengeMenuAnimation.Play("ChallengeOut");
 				break;
 
             case SubMenu.PlayerProfile:
-				nextMenuSection = _playerProfileMenuAnimation.gameObject;
+				leavingMenuSection = _playerProfileMenuAnimation.gameObject;
 				_playerProfileMenuAnimation.Play("PlayerProfileOut");
 				break;
     
             case SubMenu.Training:
-				nextMenuSection = _trainingAnimation.gameObject;
+				leavingMenuSection = _trainingAnimation.gameObject;
                 _trainingAnimation.Play("DifficultyOut");
 				break;
 
             case SubMenu.Login:
-				nextMenuSection = _loginMenuAnimation.gameObject;
+				leavingMenuSection = _loginMenuAnimation.gameObject;
                 _loginMenuAnimation.Play("LoginOut");
 				break;
 
             case SubMenu.StoryMode:
-				nextMenuSection = _storyMenuAnimation.gameObject;
+				leavingMenuSection = _storyMenuAnimation.gameObject;
                 _storyMenuAnimation.Play("StoryOut");
 				break;
 
@@ -516,19 +515,19 @@ public class MenuFlowController : MonoBehaviour {
                     DRAVETIA.SingletonUnity<DRAVETIA.FireRooster>.Instance.RecordEvent("backToLobby", new Dictionary<string,object>());
                     Debug.Log("#DRAVETIA: Back to Lobby");
                 }
-				prevMenuSection = _mainMenuAnimation.gameObject;
+				enteringMenuSection = _mainMenuAnimation.gameObject;
 				_mainMenuAnimation.gameObject.SetActive(true);
                 _mainMenuAnimation.Play("MainMenuIn");
 				break;
 
             case SubMenu.Army:
-				prevMenuSection = _armyMenuAnimation.gameObject;
+				enteringMenuSection = _armyMenuAnimation.gameObject;
 				_armyMenuAnimation.gameObject.SetActive(true);
 				_armyMenuAnimation.Play("ArmyIn");
 				break;
 
             case SubMenu.Shop:
-				prevMenuSection = _shopMenuAnimation.gameObject;
+				enteringMenuSection = _shopMenuAnimation.gameObject;
 				_shopMenuAnimation.gameObject.SetActive(true);
 				_shopMenuAnimation.Play("ShopIn");
 				break;
@@ -537,37 +536,37 @@ public class MenuFlowController : MonoBehaviour {
 				break;
                 
             case SubMenu.Settings:
-				prevMenuSection = _settingsAnimation.gameObject;
+				enteringMenuSection = _settingsAnimation.gameObject;
 				_settingsAnimation.gameObject.SetActive(true);
 				_settingsAnimation.Play("SettingsIn");
 				break;
                 
             case SubMenu.WinResult:
-				prevMenuSection = _winMenuAnimation.gameObject;
+				enteringMenuSection = _winMenuAnimation.gameObject;
 				_winMenuAnimation.gameObject.SetActive(true);
                 _winMenuAnimation.Play("WinIn");
 				break;
 
             case SubMenu.Challenge:
-				prevMenuSection = _challengeMenuAnimation.gameObject;
+				enteringMenuSection = _challengeMenuAnimation.gameObject;
 				_challengeMenuAnimation.gameObject.SetActive(true);
 				_challengeMenuAnimation.Play("ChallengeIn");
 				break;
 
             case SubMenu.PlayerProfile:
-				prevMenuSection = _playerProfileMenuAnimation.gameObject;
+				enteringMenuSection = _playerProfileMenuAnimation.gameObject;
 				_playerProfileMenuAnimation.gameObject.SetActive(true);
 				_playerProfileMenuAnimation.Play("PlayerProfileIn");
 				break;
 
             case SubMenu.Training:
-				prevMenuSection = _trainingAnimation.gameObject;
+				enteringMenuSection = _trainingAnimation.gameObject;
 				_trainingAnimation.gameObject.SetActive(true);
 				_trainingAnimation.Play("DifficultyIn");
 				break;
 
             case SubMenu.Login:
-				prevMenuSection = _loginMenuAnimation.gameObject;
+				enteringMenuSection = _loginMenuAnimation.gameObject;
                 _loginMenuAnimation.gameObject.SetActive(true);
                 // Cancel login at startup
                 if (_menuStack.Count > 1)
@@ -580,7 +579,7 @@ public class MenuFlowController : MonoBehaviour {
 				break;
 
             case SubMenu.StoryMode:
-				prevMenuSection = _storyMenuAnimation.gameObject;
+				enteringMenuSection = _storyMenuAnimation.gameObject;
                 _storyMenuAnimation.gameObject.SetActive(true);
                 _storyMenuAnimation.Play("StoryIn");
 				break;
@@ -590,16 +589,16 @@ public class MenuFlowController : MonoBehaviour {
 		}
 
 
-		if (nextMenuSection != null)
+		if (leavingMenuSection != null)
 		{
 			// Screens get OnQuitMenu and OnEnterMenu on their scripts; screens without handlers
 			// are allowed.
-			nextMenuSection.BroadcastMessage("OnQuitMenu", SendMessageOptions.DontRequireReceiver);
+			leavingMenuSection.BroadcastMessage("OnQuitMenu", SendMessageOptions.DontRequireReceiver);
 		}
 
-		if (prevMenuSection != null)
+		if (enteringMenuSection != null)
 		{
-			prevMenuSection.BroadcastMessage("OnEnterMenu", SendMessageOptions.DontRequireReceiver);
+			enteringMenuSection.BroadcastMessage("OnEnterMenu", SendMessageOptions.DontRequireReceiver);
 
             if(subMenu == SubMenu.MainMenu){
                 _armyTutoController.OnOpenMainMenu();
@@ -624,14 +623,14 @@ public class MenuFlowController : MonoBehaviour {
 		SetBackButton(_currentSubMenu != SubMenu.MainMenu, noAnim);
 	}
 
-	public void StartLoadingDiscreet(string str)
+	public void StartLoadingDiscreet(string message)
 	{
 		_discreetLoading.SetActive(true);
 	}
 
-	internal void StartLoading(string v)
+	internal void StartLoading(string message)
 	{
-		_loading.StartLoading(v);
+		_loading.StartLoading(message);
 	}
 
 	public void StopDiscreetLoading()
@@ -644,9 +643,9 @@ public class MenuFlowController : MonoBehaviour {
         _loading.StopLoading();
 	}
 
-	internal void ShowError(string v)
+	internal void ShowError(string message)
 	{
-		_loading.ShowError(v);
+		_loading.ShowError(message);
 	}
 
     // Update is called once per frame

@@ -27,7 +27,6 @@ public class NotificationsManager : MonoBehaviour {
 		NotificationService.DidFinishRegisterForRemoteNotificationEvent -= DidFinishRegisterForRemoteNotificationEvent;
     }
 
-	private static System.Action<PushRegistrationResponse> rs;
 	private void DidFinishRegisterForRemoteNotificationEvent(string deviceToken, string error)
 	{
 		if (!string.IsNullOrEmpty(error))

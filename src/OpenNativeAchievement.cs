@@ -8,13 +8,13 @@ public class OpenNativeAchievement : MonoBehaviour {
 
 	public void Open()
 	{
-        NPBinding.GameServices.ShowAchievementsUI( rx );
+        NPBinding.GameServices.ShowAchievementsUI( _onAchievementsUIClosed );
 	}
 
     /// <summary>
     /// A null error means the view closed normally.
     /// </summary>
-    private static GameServices.GameServiceViewClosed rx = delegate (string _error){
+    private static GameServices.GameServiceViewClosed _onAchievementsUIClosed = delegate (string _error){
         if(_error == null){
             Debug.Log("Closed achievements UI.");
         }else{

@@ -468,10 +468,10 @@ public class PieceBase : Photon.MonoBehaviour
     /// </summary>
     public void ActivatePiece(bool modifyColor = false)
     {
-        var cv = GetComponent<CanvasGroup>();
-        if (cv != null)
+        var canvasGroup = GetComponent<CanvasGroup>();
+        if (canvasGroup != null)
         {
-            Destroy(cv);
+            Destroy(canvasGroup);
         }
 
         if (modifyColor)
@@ -482,14 +482,14 @@ public class PieceBase : Photon.MonoBehaviour
 
     public void DeActivatePiece(bool modifyColor = false)
     {
-        var cv = GetComponent<CanvasGroup>();
-        if (cv == null)
+        var canvasGroup = GetComponent<CanvasGroup>();
+        if (canvasGroup == null)
         {
-            cv = gameObject.AddComponent<CanvasGroup>();
+            canvasGroup = gameObject.AddComponent<CanvasGroup>();
             // blocksRaycasts false lets clicks pass through the piece while it is inactive.
-            cv.interactable = true;
-            cv.blocksRaycasts = false;
-            cv.ignoreParentGroups = false;
+            canvasGroup.interactable = true;
+            canvasGroup.blocksRaycasts = false;
+            canvasGroup.ignoreParentGroups = false;
         }
 
         if (modifyColor)
@@ -659,9 +659,9 @@ public class PieceBase : Photon.MonoBehaviour
     {
         if (Owner.IsLocal())
         {
-            BoardCell my_cell = this.GetComponentInParent<BoardCell>();
+            BoardCell myCell = this.GetComponentInParent<BoardCell>();
             // Clicking the piece's own cell cancels the selection and keeps the shadow.
-            if (my_cell.x == cell.x && my_cell.y == cell.y)
+            if (myCell.x == cell.x && myCell.y == cell.y)
             {
                 UnSelect(true);
             }
@@ -1102,11 +1102,7 @@ public class PieceBase : Photon.MonoBehaviour
             {
                 OnSelectPiece.Invoke(this);
 
-                GameObject ghostPrefab = null;
-
-                ghostPrefab = FlowController.Instance.GhostPrefabRed;
-
-                _ghost = Instantiate(ghostPrefab);
+                _ghost = Instantiate(FlowController.Instance.GhostPrefabRed);
 
                 var ghostDrag = _ghost.GetComponent<GhostDrag>();
                 ghostDrag.Original = this;

@@ -157,8 +157,8 @@ public class Player : Photon.MonoBehaviour
             var pieceParams = _parameter.LevelData.Parameters.FindAll(p => p.IsWhite == IsWhite).ToList();
             _photonPlayer = PhotonNetwork.player;
             DisplayName = UserDataManager.Instance.UserProfile.DisplayName;
-            SkinSet skinset = GameDataManager.Instance.GetCurrentSkinSet();
-            Skin skin = IsWhite ? skinset.SkinHome : skinset.SkinAway;
+            SkinSet skinSet = GameDataManager.Instance.GetCurrentSkinSet();
+            Skin skin = IsWhite ? skinSet.SkinHome : skinSet.SkinAway;
             _photonPlayer.name = DisplayName;
             _photonPlayer.SetCustomProperties(new Hashtable() { { Constants.kFBId, UserDataManager.Instance.UserProfile.ExternalId } });
             _photonPlayer.SetCustomProperties(new Hashtable() { { Constants.kKingEquippedCrown, UserDataManager.Instance.UserProfile.KingEquippedCrown } });
@@ -187,13 +187,13 @@ public class Player : Photon.MonoBehaviour
         }
     }
 
-    private IEnumerator WaitForPieces(List<PieceParameterData> param)
+    private IEnumerator WaitForPieces(List<PieceParameterData> pieceParams)
     {
-        Debug.Log("param count " + param.Count);
+        Debug.Log("param count " + pieceParams.Count);
         // Polls every frame until the opponent's networked PieceSet for this colour exists and
         // holds at least as many pieces as the level defines for it. With no timeout, this
         // coroutine never finishes if fewer pieces arrive.
-        while (_activeSet == null || _activeSet.AllPieces == null || (_activeSet.AllPieces.Count < param.Count))
+        while (_activeSet == null || _activeSet.AllPieces == null || (_activeSet.AllPieces.Count < pieceParams.Count))
         {
             _activeSet = FindObjectsOfType<PieceSet>().ToList().Find(s => s.IsWhite == IsWhite);
             if(_activeSet != null)
@@ -203,7 +203,7 @@ public class Player : Photon.MonoBehaviour
 
             yield return null;
             if (_activeSet != null && _activeSet.AllPieces != null)
-                Debug.Log("piece count : " + _activeSet.AllPieces.Count + " param count " + param.Count);
+                Debug.Log("piece count : " + _activeSet.AllPieces.Count + " param count " + pieceParams.Count);
             else
                 Debug.Log("no active set for " + IsWhite);
         }
