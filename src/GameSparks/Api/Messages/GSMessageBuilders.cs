@@ -23,9 +23,7 @@ namespace GameSparks.Api.Messages {
     		
     	private static ScriptMessage_OpponentAccept Create(GameSparks.Core.GSData data)
     	{
-    		var message = new ScriptMessage_OpponentAccept(data);
-
-			return message;
+    		return new ScriptMessage_OpponentAccept(data);
     	}
 
 		public override void NotifyListeners()
@@ -51,9 +49,7 @@ namespace GameSparks.Api.Messages {
     		
     	private static ScriptMessage_OpponentDecline Create(GameSparks.Core.GSData data)
     	{
-    		var message = new ScriptMessage_OpponentDecline(data);
-
-			return message;
+    		return new ScriptMessage_OpponentDecline(data);
     	}
 
 		public override void NotifyListeners()

@@ -16,12 +16,9 @@ namespace GameSparks.Api.Requests {
     	    request.AddString("eventKey", "UDPATE_CHALLENGE");
     	}
     	
-    	/// <summary>
-    	/// The reply object is cast to GSData because the typed response is built from GSData.
-    	/// </summary>
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogChallengeEventResponse((GSData)response);
+            return new LogChallengeEventResponse(response);
         }
     	
     	/// <summary>
@@ -64,7 +61,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogEventResponse((GSData)response);
+            return new LogEventResponse(response);
         }
     	
     	public LogEventRequest_UDPATE_RATING Set_GameId(string value)
@@ -95,7 +92,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogChallengeEventResponse((GSData)response);
+            return new LogChallengeEventResponse(response);
         }
     	
     	public LogChallengeEventRequest_UDPATE_RATING SetChallengeInstanceId(string challengeInstanceId)
@@ -131,7 +128,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogEventResponse((GSData)response);
+            return new LogEventResponse(response);
         }
     	
     }
@@ -146,7 +143,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogChallengeEventResponse((GSData)response);
+            return new LogChallengeEventResponse(response);
         }
     	
     	public LogChallengeEventRequest_WatchVideoAds SetChallengeInstanceId(string challengeInstanceId)
@@ -166,7 +163,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogEventResponse((GSData)response);
+            return new LogEventResponse(response);
         }
     	
     	public LogEventRequest_WIN_GAME Set_GameId(string value)
@@ -183,7 +180,7 @@ namespace GameSparks.Api.Requests {
     	
     	protected override GSTypedResponse BuildResponse(GSObject response)
         {
-            return new LogChallengeEventResponse((GSData)response);
+            return new LogChallengeEventResponse(response);
         }
     	
     	public LogChallengeEventRequest_WIN_GAME SetChallengeInstanceId(string challengeInstanceId)

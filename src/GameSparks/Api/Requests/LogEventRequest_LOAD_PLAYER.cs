@@ -15,7 +15,7 @@ namespace GameSparks.Api.Requests{
 			/// </summary>
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 		}
 }

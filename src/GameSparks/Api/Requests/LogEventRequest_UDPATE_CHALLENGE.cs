@@ -13,7 +13,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			public LogEventRequest_UDPATE_CHALLENGE Set_GameId( string value ) {
 				  request.AddString("GameId", value);

@@ -11,12 +11,11 @@ namespace GameSparks.Api.Requests{
 				request.AddString("eventKey", "ADD_XP");
 			}
 			/// <summary>
-			/// Wraps the raw reply in LogEventResponse. The cast expects the SDK to hand over a
-			/// GSData.
+			/// Wraps the raw reply in LogEventResponse.
 			/// </summary>
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			/// <summary>
 			/// Returns this so calls chain, e.g. new LogEventRequest_ADD_XP().Set_xp(50).
@@ -39,7 +38,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogChallengeEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogChallengeEventResponse(response);
 			}
 			public LogChallengeEventRequest_ADD_XP SetChallengeInstanceId(string challengeInstanceId)
 			{

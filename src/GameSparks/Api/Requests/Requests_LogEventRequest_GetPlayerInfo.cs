@@ -12,7 +12,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			public LogEventRequest_GetPlayerInfo Set_id( string value ) {
 				  request.AddString("id", value);
@@ -32,7 +32,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogChallengeEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogChallengeEventResponse(response);
 			}
 			public LogChallengeEventRequest_GetPlayerInfo SetChallengeInstanceId(string challengeInstanceId)
 			{

@@ -11,7 +11,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			public LogEventRequest_LOSE_GAME Set_GameId( string value ) {
 				  request.AddString("GameId", value);
@@ -31,7 +31,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogChallengeEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogChallengeEventResponse(response);
 			}
 			public LogChallengeEventRequest_LOSE_GAME SetChallengeInstanceId(string challengeInstanceId)
 			{

@@ -12,7 +12,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			public LogEventRequest_ReadyForRanked Set_OpponentId( string value ) {
 				  request.AddString("OpponentId", value);
@@ -36,7 +36,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogChallengeEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogChallengeEventResponse(response);
 			}
 			public LogChallengeEventRequest_ReadyForRanked SetChallengeInstanceId(string challengeInstanceId)
 			{

@@ -12,7 +12,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogEventResponse(response);
 			}
 			public LogEventRequest_SAVE_PROGRESSION Set_currentLevel( long value ) {
 				  request.AddNumber("currentLevel", value);
@@ -44,7 +44,7 @@ namespace GameSparks.Api.Requests{
 			}
 			override protected GameSparks.Core.GSTypedResponse BuildResponse (GameSparks.Core.GSObject response)
 			{
-				return new GameSparks.Api.Responses.LogChallengeEventResponse((GameSparks.Core.GSData)response);
+				return new GameSparks.Api.Responses.LogChallengeEventResponse(response);
 			}
 			public LogChallengeEventRequest_SAVE_PROGRESSION SetChallengeInstanceId(string challengeInstanceId)
 			{

@@ -24,20 +24,19 @@ namespace GameSparks.Api.Responses {
 		
 		/// <summary>
 		/// Every read builds a new enumerable over the raw "data" list and wraps each element as a
-		/// _LeaderboardEntry_RatingLeaderboard. The cast assumes the list comes back as
-		/// List&lt;object&gt;.
+		/// _LeaderboardEntry_RatingLeaderboard.
 		/// </summary>
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> Data_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("data"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("data"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 		/// <summary>
 		/// "first" and "last" hold the entries asked for with includeFirst and includeLast.
 		/// </summary>
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> First_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("first"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("first"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> Last_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("last"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("last"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 	}
 
@@ -50,13 +49,13 @@ namespace GameSparks.Api.Responses {
 		/// around-the-player reply.
 		/// </summary>
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> Data_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("data"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("data"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> First_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("first"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("first"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 		public GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard> Last_RatingLeaderboard {
-			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>((List<object>)response.GetObjectList("last"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
+			get{return new GameSparks.Core.GSEnumerable<_LeaderboardEntry_RatingLeaderboard>(response.GetObjectList("last"), (data) => { return new _LeaderboardEntry_RatingLeaderboard(data); }); }
 		}
 	}
 
