@@ -72,8 +72,7 @@ public class FriendChallengeController : MonoBehaviour
             }
 
             var msg = JsonConvert.DeserializeObject<RoomMessage>(challenge.ChallengeMessage);
-            var roomName = msg.roomName;
-            Debug.Log("Waiting for you in room : " + roomName);
+            Debug.Log("Waiting for you in room : " + msg.roomName);
 
             gameObject.SetActive(true);
             _animation.Play(animIn);
@@ -116,8 +115,7 @@ public class FriendChallengeController : MonoBehaviour
             }
 
             var msg = JsonConvert.DeserializeObject<RoomMessage>(message.Challenge.ChallengeMessage);
-            var roomName = msg.roomName;
-            Debug.Log("Waiting for you in room : " + roomName);
+            Debug.Log("Waiting for you in room : " + msg.roomName);
 
             gameObject.SetActive(true);
             _animation.Play(animIn);

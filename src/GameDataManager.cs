@@ -82,10 +82,10 @@ public class GameDataManager : MonoBehaviour
     /// XP where the current level began, e.g. 700 XP is past 600 but not 900, so 600; under 300
     /// gives 0.
     /// </summary>
-    public float GetLevelXpForXp(float oldXp)
+    public float GetLevelXpForXp(float xp)
     {
         int level = 0;
-        while(level < _xpPerLevel.Length && _xpPerLevel[level] <= oldXp)
+        while(level < _xpPerLevel.Length && _xpPerLevel[level] <= xp)
         {
             level += 1;
         }
@@ -104,10 +104,10 @@ public class GameDataManager : MonoBehaviour
     /// XP at which the next level starts, e.g. 700 gives 900; at or above 50050 gives -1 for max
     /// level.
     /// </summary>
-    public float GetNextLevelXpForXp(float oldXp)
+    public float GetNextLevelXpForXp(float xp)
     {
         int level = 0;
-        while (level < _xpPerLevel.Length && _xpPerLevel[level] <= oldXp)
+        while (level < _xpPerLevel.Length && _xpPerLevel[level] <= xp)
         {
             level += 1;
         }
@@ -125,10 +125,10 @@ public class GameDataManager : MonoBehaviour
     /// <summary>
     /// Counts thresholds reached, e.g. 300 gives 1, 299 gives 0; the cap is the table length, 20.
     /// </summary>
-    public int GetLevelForXp(float oldXp)
+    public int GetLevelForXp(float xp)
     {
         int level = 0;
-        while(level < _xpPerLevel.Length && _xpPerLevel[level] <= oldXp)
+        while(level < _xpPerLevel.Length && _xpPerLevel[level] <= xp)
         {
             level += 1;
         }

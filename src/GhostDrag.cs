@@ -19,7 +19,7 @@ public class GhostDrag : UIBehaviour
 	private PieceBase original;
 	private Vector3 _lastPosition;
 	private Canvas _canvas;
-	private BoardCell _orginCell;
+	private BoardCell _originCell;
 
 	public PieceBase Original
 	{
@@ -29,7 +29,7 @@ public class GhostDrag : UIBehaviour
 			original = value;
 			// Cached once so the starting cell can be put into the move list as a target, which
 			// lets the player drop the piece back where it came from.
-			_orginCell = original.GetComponentInParent<BoardCell>();
+			_originCell = original.GetComponentInParent<BoardCell>();
 		}
 	}
 
@@ -56,22 +56,22 @@ public class GhostDrag : UIBehaviour
 	/// Snaps to the nearest listed cell within kDragCellSnapRadius; ties keep the first cell found
 	/// because the test is strict.
 	/// </summary>
-	public void OnDrag(Vector3 InputPosition)
+	public void OnDrag(Vector3 inputPosition)
 	{
 
 		Vector2 position;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle (_canvas.transform as RectTransform, InputPosition, _canvas.worldCamera, out position);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle (_canvas.transform as RectTransform, inputPosition, _canvas.worldCamera, out position);
 		_lastPosition = _canvas.transform.TransformPoint (position);
 		_icon.sprite = Original.Icon.sprite;
 		bool isAway = true;
 		float distance = float.MaxValue;
 		if (Original.PossibleMoves != null) 
 		{
-			if (!Original.PossibleMoves.Contains(_orginCell))
+			if (!Original.PossibleMoves.Contains(_originCell))
 			{
 				// Adds the origin cell to the piece's own PossibleMoves list, so the list grows by
 				// that cell for as long as the piece keeps it.
-				Original.PossibleMoves.Add(_orginCell);
+				Original.PossibleMoves.Add(_originCell);
 			}
 
 			for(int i = 0; i < Original.PossibleMoves.Count; i++)
@@ -106,9 +106,9 @@ public class GhostDrag : UIBehaviour
 		{
 			BoardCell bestCell = null;
 			float distance = float.MaxValue;
-			if (!Original.PossibleMoves.Contains(_orginCell))
+			if (!Original.PossibleMoves.Contains(_originCell))
 			{
-				Original.PossibleMoves.Add(_orginCell);
+				Original.PossibleMoves.Add(_originCell);
 			}
 
 			for(int i = 0; i < Original.PossibleMoves.Count; i++)
@@ -122,7 +122,7 @@ public class GhostDrag : UIBehaviour
 			}
 
 			// Dropping on the origin cell, or outside every snap radius, commits no move.
-			if(bestCell != null && bestCell!=_orginCell) 
+			if(bestCell != null && bestCell!=_originCell) 
 			{
 				// A pending action on the target's occupant runs in place of a normal cell click.
 				if (bestCell.OccupyingPiece!= null && bestCell.OccupyingPiece.GetComponent<PieceBase>().ActionOnNextClick!=null)

@@ -161,8 +161,7 @@ public class InGameObjectiveController : MonoBehaviour {
     {
         // The match is paused for as long as the intros play.
         FlowController.Instance.Pause(true);
-        List<GameObject> intros = _parameter.LevelData.Intros;
-        yield return StartCoroutine(ShowIntros(intros));
+        yield return StartCoroutine(ShowIntros(_parameter.LevelData.Intros));
         _blur.Deactivate();
         FlowController.Instance.Pause(false);
     }
@@ -360,11 +359,11 @@ public class InGameObjectiveController : MonoBehaviour {
         {
             if (_parameter.LevelData.Outros != null)
             {
-                foreach (var introPrefab in _parameter.LevelData.Outros)
+                foreach (var outroPrefab in _parameter.LevelData.Outros)
                 {
-                    GameObject introGo = Instantiate(introPrefab);
-                    introGo.transform.SetParent(_introRoot, false);
-                    InGameIntro intro = introGo.GetComponent<InGameIntro>();
+                    GameObject outroGo = Instantiate(outroPrefab);
+                    outroGo.transform.SetParent(_introRoot, false);
+                    InGameIntro intro = outroGo.GetComponent<InGameIntro>();
                     if (intro.UseBlur)
                     {
                         _blur.Activate();
@@ -374,7 +373,7 @@ public class InGameObjectiveController : MonoBehaviour {
                         _blur.Deactivate();
                     }
                     yield return StartCoroutine(intro.Play());
-                    Destroy(introGo);
+                    Destroy(outroGo);
                 }
             }
         }

@@ -44,9 +44,9 @@ public class InGameRoundCounter : MonoBehaviour
         {
             for (int i = 0; i < _roundIcons.Count; i++)
             {
-                InGameRoundCounterIcon iconOn = _roundIcons[i].GetComponent<InGameRoundCounterIcon>();
-                iconOn.GetComponent<Animator>().SetBool("on", i < winCount);
-                iconOn.IconOn.color = color;
+                InGameRoundCounterIcon icon = _roundIcons[i].GetComponent<InGameRoundCounterIcon>();
+                icon.GetComponent<Animator>().SetBool("on", i < winCount);
+                icon.IconOn.color = color;
             }
         }
     }

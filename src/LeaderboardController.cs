@@ -32,9 +32,9 @@ public class LeaderboardController : MonoBehaviour {
         Loading(true);
     }
 
-    private void Loading(bool isloading) {
-        _spinner.SetActive(isloading);
-        _leaderboardRoot.SetActive(!isloading);
+    private void Loading(bool isLoading) {
+        _spinner.SetActive(isLoading);
+        _leaderboardRoot.SetActive(!isLoading);
     }
 
     public void OnEnterMenu() {
@@ -54,42 +54,42 @@ public class LeaderboardController : MonoBehaviour {
                 List<AroundMeLeaderboardResponse._LeaderboardData> data = new List<AroundMeLeaderboardResponse._LeaderboardData>();
                 float playerIndex = 0;
                 // Copied to a list so the previous entry can be reached by index.
-                foreach (var kvp in response.Data) {
-                    data.Add(kvp);
+                foreach (var entryData in response.Data) {
+                    data.Add(entryData);
                 }
                 for (int i = 0; i < data.Count; i++) {
                     var userData = data[i];
                     // Rating must be stored as an integer in each entry's JSON data or int.Parse
                     // throws.
-                    var rating = GameDataManager.Instance.GetRank(int.Parse(userData.JSONData["Rating"].ToString()));
+                    var rank = GameDataManager.Instance.GetRank(int.Parse(userData.JSONData["Rating"].ToString()));
                     if (i > 0) {
                         var lastUserData = data[i - 1];
-                        var lastRating = GameDataManager.Instance.GetRank(int.Parse(lastUserData.JSONData["Rating"].ToString()));
+                        var lastRank = GameDataManager.Instance.GetRank(int.Parse(lastUserData.JSONData["Rating"].ToString()));
                         // A rank header is inserted only where the rank changes from the row
                         // above, plus one before the first row.
-                        if (rating != lastRating) {
-                            var rank = Instantiate(rating.LeaderboardPrefab);
-                            rank.transform.SetParent(_leaderboardRoot.transform, false);
+                        if (rank != lastRank) {
+                            var rankHeader = Instantiate(rank.LeaderboardPrefab);
+                            rankHeader.transform.SetParent(_leaderboardRoot.transform, false);
                         }
                     }else {
-                        var rank = Instantiate(rating.LeaderboardPrefab);
-                        rank.transform.SetParent(_leaderboardRoot.transform, false);
+                        var rankHeader = Instantiate(rank.LeaderboardPrefab);
+                        rankHeader.transform.SetParent(_leaderboardRoot.transform, false);
                     }
 
-                    GameObject currentPrefab;
+                    GameObject entryInstance;
                     if (userData.UserId == UserDataManager.Instance.UserProfile.Id) {
                         // The player's row is found by user id; if absent playerIndex stays 0 and
                         // the view scrolls to the top.
                         playerIndex = i;
-                        currentPrefab = Instantiate(_leaderboardEntryPrefabPlayer);
-                        currentPrefab.GetComponent<LeaderboardEntry>().Stroke.color = GameDataManager.Instance.GetRank(UserDataManager.Instance.UserProfile.rating).Color;
+                        entryInstance = Instantiate(_leaderboardEntryPrefabPlayer);
+                        entryInstance.GetComponent<LeaderboardEntry>().Stroke.color = GameDataManager.Instance.GetRank(UserDataManager.Instance.UserProfile.rating).Color;
                     }
                     else {
-                        currentPrefab = Instantiate(_leaderboardEntryPrefab);
+                        entryInstance = Instantiate(_leaderboardEntryPrefab);
                     }
 
-                    currentPrefab.transform.SetParent(_leaderboardRoot.transform, false);
-                    LeaderboardEntry entry = currentPrefab.GetComponent<LeaderboardEntry>();
+                    entryInstance.transform.SetParent(_leaderboardRoot.transform, false);
+                    LeaderboardEntry entry = entryInstance.GetComponent<LeaderboardEntry>();
                     entry.ShowEntry(userData);
                 }
                 // Index 10 of 50 entries gives 0.2; an empty list gives 0/0, which Clamp01 does
