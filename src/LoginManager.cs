@@ -188,7 +188,7 @@ public class LoginManager : MonoBehaviour {
                 // scene before falling back to the device.
                 Logout(true);
                 IsLoggingIn = true;
-                Debug.LogError("Something failed when connecting with Facebook " + response.Errors.JSON.ToString());
+                Debug.LogError("Something failed when connecting with Facebook " + response.Errors.JSON);
 				OnClickDevice();
 			} else {
 				PlayerPrefs.SetInt("autologinFB", 1);

@@ -25,8 +25,7 @@ public class PopupController : MonoBehaviour
 	{
 		if (blur == null)
 		{
-			GameObject blurGo = GameObject.FindGameObjectWithTag("blurRoot");
-			blur = blurGo.GetComponent<BlurController>();
+			blur = GameObject.FindGameObjectWithTag("blurRoot").GetComponent<BlurController>();
 		}
 		// Popups start hidden; Open activates the object again.
 		gameObject.SetActive(false);

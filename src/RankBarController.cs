@@ -61,15 +61,15 @@ public class RankBarController : MonoBehaviour
 		if (currentRankIndex < GameDataManager.Instance.Ranks.Count - 1)
 		{
 			nextRank = GameDataManager.Instance.Ranks[currentRankIndex + 1];
-			int lastLossMaxRank = -1;
+			int prevRankMaxRank = -1;
 			if (currentRankIndex > 0)
-				lastLossMaxRank = GameDataManager.Instance.Ranks[currentRankIndex - 1].MaxRank;
+				prevRankMaxRank = GameDataManager.Instance.Ranks[currentRankIndex - 1].MaxRank;
 
 			_currentRankIcon.sprite = currentRank.Icon;
 			_currentRankName.text = currentRank.Name.Localize();
 			_currentRankName.color = currentRank.Color;
 			// A rank starts one above the previous rank's MaxRank; the lowest rank starts at 0.
-			_currentRankRating.text = (lastLossMaxRank + 1).ToString();
+			_currentRankRating.text = (prevRankMaxRank + 1).ToString();
 
             _currentRating.text = rating.ToString();
 
@@ -80,8 +80,8 @@ public class RankBarController : MonoBehaviour
 
 			// Example: previous MaxRank 1000, current MaxRank 1200, rating 1100 gives 100 / 200 =
 			// 0.5.
-			float rangeForCurrentRank = (float)(currentRank.MaxRank - lastLossMaxRank);
-			float currentPosInRank = (float)(rating - lastLossMaxRank);
+			float rangeForCurrentRank = currentRank.MaxRank - prevRankMaxRank;
+			float currentPosInRank = rating - prevRankMaxRank;
 			_slider.value = currentPosInRank / rangeForCurrentRank;
 		}
 		else

@@ -36,8 +36,7 @@ public class ReplayCamera : MonoBehaviour
 
     internal void StartFollowingPiece(string finalPieceId)
     {
-        var piece = FindObjectsOfType<PieceBase>().ToList().Find(pb => pb.LogicId == finalPieceId);
-        _pieceToFollow = piece;
+        _pieceToFollow = FindObjectsOfType<PieceBase>().ToList().Find(pb => pb.LogicId == finalPieceId);
         _isPlaying = true;
     }
 

@@ -75,9 +75,7 @@ public class ResultScreenView : MonoBehaviour
 	/// </summary>
 	IEnumerator PlayRatingIncrease(int ratingDifference)
 	{
-		int rating = UserDataManager.Instance.UserProfile.rating - ratingDifference;
-
-		int oldRating = rating;
+		int oldRating = UserDataManager.Instance.UserProfile.rating - ratingDifference;
 		
 		yield return StartCoroutine(_rankBarController.PlayRatingUp(oldRating));
 
@@ -144,7 +142,7 @@ public class ResultScreenView : MonoBehaviour
 
 				// Values of 1 or more leave the remainder on the ring, and the level-up is played
 				// here when the loop was skipped before reaching it.
-				if (currentFillAmount < 1.0d) {
+				if (currentFillAmount < 1.0f) {
 					_xpRadial.fillAmount = currentFillAmount;
 				} else {
 					_xpRadial.fillAmount = currentFillAmount - 1.0f;
@@ -224,9 +222,9 @@ public class ResultScreenView : MonoBehaviour
 		_skip = false;
 	}
 
-	IEnumerator ShowAndGoBackToMenu(GameResultStatus status, ResultHolder result)
+	IEnumerator ShowAndGoBackToMenu(GameResultStatus status, ResultHolder resultHolder)
 	{
-		yield return StartCoroutine(ShowResultSteps(status, result));
+		yield return StartCoroutine(ShowResultSteps(status, resultHolder));
 		_skip = false;
 		yield return StartCoroutine(SkipOrWait(_delayAfterRankAndReward));
 		Close();
@@ -236,12 +234,12 @@ public class ResultScreenView : MonoBehaviour
 	/// Runs the XP, rating and reward steps in order, each skippable, and stops early when no later
 	/// step has anything to show.
 	/// </summary>
-	public IEnumerator ShowResultSteps(GameResultStatus status, ResultHolder result)
+	public IEnumerator ShowResultSteps(GameResultStatus status, ResultHolder resultHolder)
 	{
 		// Nothing changed, so the screen leaves at once without animation.
-		if (result.XpDifference == 0 && result.RatingDifference == 0 && result.PawnDifference == 0 && result.NewItems.Count == 0)
+		if (resultHolder.XpDifference == 0 && resultHolder.RatingDifference == 0 && resultHolder.PawnDifference == 0 && resultHolder.NewItems.Count == 0)
 		{
-			if(result != null && result.IsStoryMode)
+			if(resultHolder != null && resultHolder.IsStoryMode)
 			{
 				MenuFlowController.Instance.GoToSubMenu(SubMenu.StoryMode, false);
 			}
@@ -254,7 +252,7 @@ public class ResultScreenView : MonoBehaviour
 
 		_skip = false;
 		// XP is not animated once the level passes the end of the XpPerLevel table.
-		if (result.XpDifference != 0 && UserDataManager.Instance.UserProfile.level <= GameDataManager.Instance.XpPerLevel.Length)
+		if (resultHolder.XpDifference != 0 && UserDataManager.Instance.UserProfile.level <= GameDataManager.Instance.XpPerLevel.Length)
 		{
 			_xpAnimation.Play("ResultXpIn");
 
@@ -269,9 +267,9 @@ public class ResultScreenView : MonoBehaviour
 				yield return null;
 			}
 
-			yield return StartCoroutine(PlayXpIncrease(result.XpDifference));
+			yield return StartCoroutine(PlayXpIncrease(resultHolder.XpDifference));
 
-			if (result.RatingDifference == 0 && result.PawnDifference == 0 && result.NewItems.Count == 0)
+			if (resultHolder.RatingDifference == 0 && resultHolder.PawnDifference == 0 && resultHolder.NewItems.Count == 0)
 			{
 				yield break;
 			}
@@ -281,9 +279,9 @@ public class ResultScreenView : MonoBehaviour
 			_xpAnimation.Play("ResultXpOut");
 		}
 
-		if (result.RatingDifference != 0)
+		if (resultHolder.RatingDifference != 0)
 		{
-			int rating = UserDataManager.Instance.UserProfile.rating - result.RatingDifference;
+			int rating = UserDataManager.Instance.UserProfile.rating - resultHolder.RatingDifference;
 			_rankBarController.Refresh(rating);
 			_rankBarController.gameObject.SetActive(true);
 			_rankAnimation.Play("ResultRankIn");
@@ -299,9 +297,9 @@ public class ResultScreenView : MonoBehaviour
 				yield return null;
 			}
 
-			yield return StartCoroutine(PlayRatingIncrease(result.RatingDifference));
+			yield return StartCoroutine(PlayRatingIncrease(resultHolder.RatingDifference));
 
-			if (result.PawnDifference == 0 && result.NewItems.Count == 0)
+			if (resultHolder.PawnDifference == 0 && resultHolder.NewItems.Count == 0)
 			{
 				yield break;
 			}
@@ -312,15 +310,15 @@ public class ResultScreenView : MonoBehaviour
 		}
 
 		// Rewards show for a pawn change or for new items.
-		if (result.PawnDifference != 0 || result.NewItems.Count > 0)
+		if (resultHolder.PawnDifference != 0 || resultHolder.NewItems.Count > 0)
 		{
 			_rewardAnimation.Play("ResultRewardIn");
-			if (result.PawnDifference != 0)
+			if (resultHolder.PawnDifference != 0)
 			{
 				GameObject go = Instantiate(_rewardPrefab);
 				go.transform.SetParent(_rewardRoot, false);
 				RewardItemView view = go.GetComponent<RewardItemView>();
-				view.ShowPawn (result.PawnDifference);
+				view.ShowPawn (resultHolder.PawnDifference);
 
 				// Each reward is also recorded as an analytics event.
 				DRAVETIA.SingletonUnity<DRAVETIA.FireRooster>.Instance.RecordEvent(
@@ -328,12 +326,12 @@ public class ResultScreenView : MonoBehaviour
 					.SetItemId ("PawnReward")
 					.SetFlowName (MenuFlowController.Instance.CurrentSubMenu.ToString () + "_ResultReward")
 					.SetItemType (Constants.kCurrencyName)
-					.SetItemAmount (result.PawnDifference)
+					.SetItemAmount (resultHolder.PawnDifference)
 				);
 			}
-			if (result.NewItems != null)
+			if (resultHolder.NewItems != null)
 			{
-				foreach (string itemId in result.NewItems)
+				foreach (string itemId in resultHolder.NewItems)
 				{
 					GameObject go = Instantiate(_rewardPrefabItem);
 					go.transform.SetParent(_rewardRoot, false);

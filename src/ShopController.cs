@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
@@ -125,8 +126,7 @@ public class ShopController : MonoBehaviour
         GameObject videoIapGO = Instantiate(_videoIap);
         videoIapGO.transform.SetParent(_iapRoot, false);
 
-        System.Collections.Generic.List<Item> itemSet = GameDataManager.Instance.GetPieceData(PieceType.King).AvailableItems;
-        foreach (Item item in itemSet)
+        foreach (Item item in GameDataManager.Instance.GetPieceData(PieceType.King).AvailableItems)
         {
             if (!item.HideInStore && !UserDataManager.Instance.UserProfile.Inventory.Contains(item.Id))
             {
@@ -138,8 +138,7 @@ public class ShopController : MonoBehaviour
             }
         }
 
-        System.Collections.Generic.List<SkinSet> skinsetSet = GameDataManager.Instance.SkinSets;
-        foreach (SkinSet skinSet in skinsetSet)
+        foreach (SkinSet skinSet in GameDataManager.Instance.SkinSets)
         {
             if (!UserDataManager.Instance.UserProfile.Inventory.Contains(skinSet.Id))
             {
@@ -193,7 +192,7 @@ public class ShopController : MonoBehaviour
 
         if (_finishedTransaction != null && _regProductsList != null)
         {
-            var billingProduct = System.Linq.Enumerable.FirstOrDefault(_regProductsList, (p) => p.ProductIdentifier == _finishedTransaction.ProductIdentifier);
+            var billingProduct = _regProductsList.FirstOrDefault((p) => p.ProductIdentifier == _finishedTransaction.ProductIdentifier);
             if (billingProduct != null)
             {
                 // Only transactions that match a listed product are passed on for verification.

@@ -46,10 +46,10 @@ public class ShopVideoIAP : MonoBehaviour
                     {
                         Debug.Log("Success !");
                         int? credit = response.ScriptData.GetInt("credit");
-                        double? nextCredit = response.ScriptData.GetDouble("videoTimestamp");
+                        double? videoTimestamp = response.ScriptData.GetDouble("videoTimestamp");
                         // Missing values fall back to 0. A 0 timestamp is stored, and a 0 credit
                         // changes the currency by nothing.
-                        UserDataManager.Instance.UserProfile.videoAdsTimestamp = nextCredit.GetValueOrDefault();
+                        UserDataManager.Instance.UserProfile.videoAdsTimestamp = videoTimestamp.GetValueOrDefault();
 
                         CurrencyController.Instance.PlayModifyCurrency(credit.GetValueOrDefault());
 
@@ -65,7 +65,7 @@ public class ShopVideoIAP : MonoBehaviour
                     {
                         // Any server error is reported as a cooldown wait, whatever its cause.
                         ErrorPopupController.Instance.ShowError("txt_needtowaitrewardad".Localize(), false);
-                        Debug.Log("Error giving reward : " + response.Errors.JSON.ToString());
+                        Debug.Log("Error giving reward : " + response.Errors.JSON);
                     }
                 });
                 break;

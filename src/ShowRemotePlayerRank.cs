@@ -14,9 +14,9 @@ public class ShowRemotePlayerRank : MonoBehaviour
 			Player enemy = FlowController.Instance.Players.Find(p => !p.IsLocal());
 			if (enemy != null)
             {
-                Text t = GetComponent<Text>();
-                t.text = GameDataManager.Instance.GetRank(enemy.Rating).Name.Localize();
-                t.color = GameDataManager.Instance.GetRank(enemy.Rating).Color;
+                Text rankText = GetComponent<Text>();
+                rankText.text = GameDataManager.Instance.GetRank(enemy.Rating).Name.Localize();
+                rankText.color = GameDataManager.Instance.GetRank(enemy.Rating).Color;
                 _isSet = true;
             }
         }

@@ -45,8 +45,7 @@ public class StringDatabase : MonoBehaviour
         _strings = new Dictionary<string, Dictionary<Language, string>>();
         if (_stringsFile != null)
         {
-            string data = _stringsFile.text;
-            string[] lines = data.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = _stringsFile.text.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             // Line 0 is the header row. The key sits in column 0 and language N in column N+1, so
             // every row needs a column for each Language value, or the index throws.
             for (int i = 1; i < lines.Length; ++i)
@@ -65,8 +64,7 @@ public class StringDatabase : MonoBehaviour
                     Dictionary<Language, string> translations = new Dictionary<Language, string>();
                     _strings.Add(key, translations);
 
-                    Array languageArray = Enum.GetValues(typeof(Language));
-                    foreach (Language language in languageArray)
+                    foreach (Language language in Enum.GetValues(typeof(Language)))
                     {
                         string translation = values[((int)language) + 1];
                         // Turns a literal backslash-n in the file into a real line break.

@@ -82,9 +82,9 @@ public class TopBarController : MonoBehaviour
     /// </summary>
     public void RefreshCurrentMenu(SubMenu currentMenu)
 	{
-		foreach (Image i in _allMenus)
+		foreach (Image menuIcon in _allMenus)
 		{
-			i.color = _unselected;
+			menuIcon.color = _unselected;
 		}
 
 		switch (currentMenu)
@@ -155,10 +155,10 @@ public class TopBarController : MonoBehaviour
     /// </summary>
     public void OnDrag(object eventObject)
     {
-        PointerEventData dragObj = eventObject as PointerEventData;
-        if (dragObj.delta.x < -15f)
+        PointerEventData eventData = eventObject as PointerEventData;
+        if (eventData.delta.x < -15f)
             StartCoroutine(CloseMenu());
-        else if (dragObj.delta.x > 15f)
+        else if (eventData.delta.x > 15f)
             StartCoroutine(OpenMenu());
     }
 
