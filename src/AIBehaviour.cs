@@ -66,9 +66,9 @@ public class AIBehaviour : MonoBehaviour
     /// <summary>
     /// Cells match by coordinates, not by reference.
     /// </summary>
-    private bool IsThreatened(BoardCell origin, List<Move> HumanPossibleMove)
+    private bool IsThreatened(BoardCell origin, List<Move> possibleMoves)
     {
-        foreach (var move in HumanPossibleMove)
+        foreach (var move in possibleMoves)
         {
             if (move.Destination.x == origin.x && move.Destination.y == origin.y)
                 return true;
@@ -80,9 +80,9 @@ public class AIBehaviour : MonoBehaviour
     /// <summary>
     /// Also hands back the piece of the first matching move, or null.
     /// </summary>
-    private bool IsThreatened(BoardCell origin, List<Move> HumanPossibleMove, out PieceBase attackingPiece)
+    private bool IsThreatened(BoardCell origin, List<Move> possibleMoves, out PieceBase attackingPiece)
     {
-        foreach (var move in HumanPossibleMove)
+        foreach (var move in possibleMoves)
         {
             if (move.Destination.x == origin.x && move.Destination.y == origin.y)
             {
@@ -117,9 +117,7 @@ public class AIBehaviour : MonoBehaviour
             PieceBase defendingPiece; 
             if (IsThreatened(move.Origin, AIPossibleMoves, out defendingPiece))
             {
-                float d = (move.PieceToMove.GetStartegicValue() - attackingPiece.GetStartegicValue()) * 10;
-
-                moveWeight += d;
+                moveWeight += (move.PieceToMove.GetStartegicValue() - attackingPiece.GetStartegicValue()) * 10;
             }
             else
             {
@@ -165,7 +163,7 @@ public class AIBehaviour : MonoBehaviour
         if (moveWeight > 0 && deepness < 2)
         {
             List<BoardCell> FuturePossibleMoves = _board.GetPossibleMoves(move.PieceToMove, move.Destination, false);
-            List<float> moveDepenceWeights = new List<float>();
+            List<float> futureMoveWeights = new List<float>();
             foreach (BoardCell item in FuturePossibleMoves)
             {
                 Move futureMove = new Move();
@@ -174,12 +172,12 @@ public class AIBehaviour : MonoBehaviour
                 futureMove.Origin = move.Destination;
 
                 // Divided by 2 at this depth: a follow-up of 40 adds 20.
-                moveDepenceWeights.Add(GetMoveWeight(futureMove,HumanPossibleMoves,AIPossibleMovesCopy, deepness) / (deepness + 1));
+                futureMoveWeights.Add(GetMoveWeight(futureMove,HumanPossibleMoves,AIPossibleMovesCopy, deepness) / (deepness + 1));
             }
 
-            if (moveDepenceWeights.Count > 0)
+            if (futureMoveWeights.Count > 0)
             {
-                float futureMaxMove = moveDepenceWeights.Max(x => x);
+                float futureMaxMove = futureMoveWeights.Max(x => x);
                 moveWeight += futureMaxMove;
             }
         }
@@ -221,44 +219,44 @@ public class AIBehaviour : MonoBehaviour
             AIPossibleMoves[i].Weight = GetMoveWeight(AIPossibleMoves[i], humanPossibleMoves, AIPossibleMoves,0);
         }
 
-        List<Move> OrederedMoves = AIPossibleMoves.OrderByDescending(m => m.Weight).ToList();
-        Move choseMove;
-        if (OrederedMoves.Count > 0)
+        List<Move> orderedMoves = AIPossibleMoves.OrderByDescending(m => m.Weight).ToList();
+        Move chosenMove;
+        if (orderedMoves.Count > 0)
         {
             // Integer Range(0, 100) yields 0 to 99, so 90 takes the best on 91 of 100 draws; a
             // lone move is always taken.
-            if (OrederedMoves.Count == 1 || 
+            if (orderedMoves.Count == 1 || 
                 Random.Range(0, 100) <= _probabilityOfChoosingBest)
             {
                 List<Move> BestMoves = new List<Move>();
-                float maxWeight = OrederedMoves[0].Weight;
+                float maxWeight = orderedMoves[0].Weight;
 
-                for (int i = 0; i < OrederedMoves.Count; i++)
+                for (int i = 0; i < orderedMoves.Count; i++)
                 {
                     // Exact float equality; moves tied at the top weight are picked uniformly.
-                    if (maxWeight == OrederedMoves[i].Weight)
-                        BestMoves.Add(OrederedMoves[i]);
+                    if (maxWeight == orderedMoves[i].Weight)
+                        BestMoves.Add(orderedMoves[i]);
                 }
 
-                choseMove = BestMoves[Random.Range(0, BestMoves.Count)];
+                chosenMove = BestMoves[Random.Range(0, BestMoves.Count)];
             }
             else
             {
-                int rand = Random.Range(1, (OrederedMoves.Count / 2));
-                choseMove = OrederedMoves[rand];
+                int rand = Random.Range(1, (orderedMoves.Count / 2));
+                chosenMove = orderedMoves[rand];
             }
 
             // A negative pick leaves the AI idle until the next tick.
-            if (choseMove.Weight >= 0)
+            if (chosenMove.Weight >= 0)
             {
-                ExecuteMove(choseMove);
+                ExecuteMove(chosenMove);
             }
         }
     }
 
-    private void ExecuteMove(Move choseMove)
+    private void ExecuteMove(Move chosenMove)
     {
-        _board.RpcMovePieceToCell(choseMove.Destination.x, choseMove.Destination.y, choseMove.PieceToMove.LogicId, FlowController.Instance.LogicScaledTime);
+        _board.RpcMovePieceToCell(chosenMove.Destination.x, chosenMove.Destination.y, chosenMove.PieceToMove.LogicId, FlowController.Instance.LogicScaledTime);
     }
 
 	// Update is called once per frame

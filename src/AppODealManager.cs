@@ -42,7 +42,7 @@ public class AppODealManager : MonoBehaviour, IInterstitialAdListener, ISkippabl
 		
         int adTypes = Appodeal.INTERSTITIAL | Appodeal.SKIPPABLE_VIDEO | Appodeal.REWARDED_VIDEO;
         
-        Appodeal.confirm(2);
+        Appodeal.confirm(Appodeal.SKIPPABLE_VIDEO);
         Appodeal.disableWriteExternalStoragePermissionCheck();
         Appodeal.disableLocationPermissionCheck();
         // Auto-cache keeps all three types loading so isLoaded can pass when an ad is wanted.

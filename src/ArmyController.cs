@@ -219,26 +219,26 @@ public class ArmyController : MonoBehaviour
         {
             _currentPieceIndex = _currentPieceIndex + 1 < _armyViews.Count ? _currentPieceIndex + 1 : 0;
 
-            float _transitionTimer = 0.25f;
+            float transitionDuration = 0.25f;
 
             _isMoving = true;
 
             LeanTween.move(_armyViews[_currentPieceIndex].gameObject, _centerNode.transform.position,
-                _transitionTimer);
+                transitionDuration);
 
             var nextIndex = _currentPieceIndex + 1 < _armyViews.Count ? _currentPieceIndex + 1 : 0;
 
             _armyViews[nextIndex].transform.position = _farInNode.transform.position;
             LeanTween.move(_armyViews[nextIndex].gameObject, _inNode.transform.position,
-                _transitionTimer);
+                transitionDuration);
 
             var prevIndex = _currentPieceIndex - 1 >= 0 ? _currentPieceIndex - 1 : _armyViews.Count - 1;
-            LeanTween.move(_armyViews[prevIndex].gameObject, _outNode.transform.position, _transitionTimer);
+            LeanTween.move(_armyViews[prevIndex].gameObject, _outNode.transform.position, transitionDuration);
 
             // With 3 views, prevPrevIndex equals nextIndex. That piece then gets two move tweens,
             // to in and to far-out.
             var prevPrevIndex = prevIndex - 1 >= 0 ? prevIndex - 1 : _armyViews.Count - 1;
-            LeanTween.move(_armyViews[prevPrevIndex].gameObject, _farOutNode.transform.position, _transitionTimer);
+            LeanTween.move(_armyViews[prevPrevIndex].gameObject, _farOutNode.transform.position, transitionDuration);
             
             RefreshStatView();
 
@@ -261,24 +261,24 @@ public class ArmyController : MonoBehaviour
         {
             _currentPieceIndex = _currentPieceIndex - 1 >= 0 ? _currentPieceIndex - 1 : _armyViews.Count - 1;
 
-            float _transitionTimer = 0.25f;
+            float transitionDuration = 0.25f;
 
             _isMoving = true;
 
             LeanTween.move(_armyViews[_currentPieceIndex].gameObject, _centerNode.transform.position,
-                _transitionTimer);
+                transitionDuration);
 
             var nextIndex = _currentPieceIndex - 1 >= 0 ? _currentPieceIndex - 1 : _armyViews.Count - 1;
 
             _armyViews[nextIndex].transform.position = _farOutNode.transform.position;
             LeanTween.move(_armyViews[nextIndex].gameObject, _outNode.transform.position,
-                _transitionTimer);
+                transitionDuration);
 
             var prevIndex = _currentPieceIndex + 1 < _armyViews.Count ? _currentPieceIndex + 1 : 0;
-            LeanTween.move(_armyViews[prevIndex].gameObject, _inNode.transform.position, _transitionTimer);
+            LeanTween.move(_armyViews[prevIndex].gameObject, _inNode.transform.position, transitionDuration);
 
             var prevPrevIndex = prevIndex + 1 < _armyViews.Count ? prevIndex + 1 : 0;
-            LeanTween.move(_armyViews[prevPrevIndex].gameObject, _farInNode.transform.position, _transitionTimer);
+            LeanTween.move(_armyViews[prevPrevIndex].gameObject, _farInNode.transform.position, transitionDuration);
             
             RefreshStatView();
 
@@ -422,12 +422,12 @@ public class ArmyController : MonoBehaviour
     {
         var view = _armyViews[_currentPieceIndex];
 
-        _statsView.gameObject.SetActive(view.Type != PieceType.King);
-        _itemView.gameObject.SetActive(view.Type == PieceType.King);
+        _statsView.SetActive(view.Type != PieceType.King);
+        _itemView.SetActive(view.Type == PieceType.King);
 
         _currentPieceName.text = view.Name.Localize();
-        _speedSlider.value = (float) UserDataManager.Instance.UserProfile.GetPieceSpeed(view.Type);
-        _cooldownSlider.value = (float) UserDataManager.Instance.UserProfile.GetPieceCooldown(view.Type);
+        _speedSlider.value = UserDataManager.Instance.UserProfile.GetPieceSpeed(view.Type);
+        _cooldownSlider.value = UserDataManager.Instance.UserProfile.GetPieceCooldown(view.Type);
 
         var level = UserDataManager.Instance.UserProfile.GetPieceLevel(view.Type);
         _currentPieceLevel.text = string.Format("txt_lvlnbr".Localize(level.ToString()));
@@ -436,16 +436,16 @@ public class ArmyController : MonoBehaviour
         // it was.
         if (UserDataManager.Instance.UserProfile.AvailablePoint == 0)
         {
-            _pointAvailable.gameObject.SetActive(false);
+            _pointAvailable.SetActive(false);
             if (!_noPointAvailable.activeSelf)
             {
-                _noPointAvailable.gameObject.SetActive(true);
+                _noPointAvailable.SetActive(true);
             }
         }
         else
         {
-            _pointAvailable.gameObject.SetActive(true);
-            _noPointAvailable.gameObject.SetActive(false);
+            _pointAvailable.SetActive(true);
+            _noPointAvailable.SetActive(false);
             _availablePoint.text = UserDataManager.Instance.UserProfile.AvailablePoint.ToString();
         }
     }

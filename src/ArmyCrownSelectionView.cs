@@ -32,7 +32,7 @@ public class ArmyCrownSelectionView : MonoBehaviour
     
     private List<Item> _items;
     private bool _isMoving;
-    private int _currentPieceIndex;
+    private int _currentItemIndex;
     
     /// <summary>
     /// If currentItem is not in items, IndexOf returns -1. The next "next" step then moves to index
@@ -41,7 +41,7 @@ public class ArmyCrownSelectionView : MonoBehaviour
     public void Show(List<Item> items, Item currentItem)
     {
         _items = items;
-        _currentPieceIndex = _items.IndexOf(currentItem);
+        _currentItemIndex = _items.IndexOf(currentItem);
 
         _itemImage.sprite = currentItem.InMenuIcon;
         _itemTitle.text = currentItem.Name.Localize();
@@ -93,7 +93,7 @@ public class ArmyCrownSelectionView : MonoBehaviour
             yield return null;
         }
 
-        var currentItem = _items[_currentPieceIndex];
+        var currentItem = _items[_currentItemIndex];
 
         _itemImage.sprite = currentItem.InMenuIcon;
         _itemTitle.text = currentItem.Name.Localize();
@@ -104,7 +104,7 @@ public class ArmyCrownSelectionView : MonoBehaviour
         var ownItem = UserDataManager.Instance.UserProfile.Inventory.Contains(currentItem.Id);
         _buyItemRoot.SetActive(!ownItem);
 
-        OnSelectItem.Invoke(_items[_currentPieceIndex]);
+        OnSelectItem.Invoke(_items[_currentItemIndex]);
 
         _animation.Play("ItemViewIn");
         while (_animation.IsPlaying("ItemViewIn"))
@@ -119,10 +119,10 @@ public class ArmyCrownSelectionView : MonoBehaviour
     {
         if (!_isMoving)
         {
-            _currentPieceIndex++;
-            if (_currentPieceIndex >= _items.Count)
+            _currentItemIndex++;
+            if (_currentItemIndex >= _items.Count)
             {
-                _currentPieceIndex = 0;
+                _currentItemIndex = 0;
             }
 
             yield return StartCoroutine(ShowItem());
@@ -133,11 +133,11 @@ public class ArmyCrownSelectionView : MonoBehaviour
     {
         if (!_isMoving)
         {
-            _currentPieceIndex--;
+            _currentItemIndex--;
 
-            if (_currentPieceIndex < 0)
+            if (_currentItemIndex < 0)
             {
-                _currentPieceIndex = _items.Count - 1;
+                _currentItemIndex = _items.Count - 1;
             }
 
             yield return StartCoroutine(ShowItem());
@@ -149,6 +149,6 @@ public class ArmyCrownSelectionView : MonoBehaviour
     /// </summary>
     public void OnClick()
     {
-        QuickPurchaseController.Instance.Show(_items[_currentPieceIndex]);
+        QuickPurchaseController.Instance.Show(_items[_currentItemIndex]);
     }
 }

@@ -71,7 +71,7 @@ public class Board : MonoBehaviour
             {
                 _parameter = FindObjectOfType<GameParameter>();
             }
-            bg.transform.localScale = playFromBlackSide ? new Vector3(1f, -1f, 1f) : Vector3.one;
+            bg.localScale = playFromBlackSide ? new Vector3(1f, -1f, 1f) : Vector3.one;
             _playFromBlackSide = playFromBlackSide;
             var totalSize = ((RectTransform) transform).rect.width;
             var cellSize = totalSize/_xCellCount;
@@ -83,9 +83,9 @@ public class Board : MonoBehaviour
             {
                 for (var j = 0; j < _yCellCount; j++)
                 {
-                    var board = Instantiate(_boardCellPrefab);
-                    board.name = string.Format("Cell_{0}_{1}", i, j);
-                    var boardCell = board.GetComponent<BoardCell>();
+                    var cellGo = Instantiate(_boardCellPrefab);
+                    cellGo.name = string.Format("Cell_{0}_{1}", i, j);
+                    var boardCell = cellGo.GetComponent<BoardCell>();
                     boardCell.x = i;
                     boardCell.y = j;
                     cells.Add(boardCell);
@@ -142,21 +142,21 @@ public class Board : MonoBehaviour
 
     public GameObject InitBoardSide(bool isWhite)
     {
-        GameObject obj;
+        GameObject setGo;
         if (IsOffline)
         {
-            obj = Instantiate(Resources.Load(isWhite ? _whiteSetPrefab : _blackSetPrefab), Vector3.zero,
+            setGo = Instantiate(Resources.Load(isWhite ? _whiteSetPrefab : _blackSetPrefab), Vector3.zero,
                 Quaternion.identity) as GameObject;
         }
         else
         {
-            obj = PhotonNetwork.Instantiate(isWhite ? _whiteSetPrefab : _blackSetPrefab, Vector3.zero, Quaternion.identity, 0);
+            setGo = PhotonNetwork.Instantiate(isWhite ? _whiteSetPrefab : _blackSetPrefab, Vector3.zero, Quaternion.identity, 0);
         }
         
-        var set = obj.GetComponent<PieceSet>();
+        var set = setGo.GetComponent<PieceSet>();
         set.transform.SetParent(transform, false);
         set.IsWhite = isWhite;
-        return obj;
+        return setGo;
     }
 
 
@@ -214,8 +214,7 @@ public class Board : MonoBehaviour
         {
             for (int j = 0; j < _yCellCount; j++)
             {
-                GameObject p = _boardCells[i, j].OccupyingPiece;
-                if (p == piece.gameObject)
+                if (_boardCells[i, j].OccupyingPiece == piece.gameObject)
                 {
                     return _boardCells[i, j];
                 }
@@ -264,7 +263,7 @@ public class Board : MonoBehaviour
     public List<BoardCell> HighlightPossibleMove(PieceBase pieceToMove)
     {
         List<BoardCell> possibleMoves = new List<BoardCell>();
-        List<BoardCell> castingMoves = new List<BoardCell>();
+        List<BoardCell> castlingMoves = new List<BoardCell>();
         BoardCell origin = GetPiecePosition(pieceToMove);
         if (origin != null)
         {
@@ -285,8 +284,8 @@ public class Board : MonoBehaviour
                     break;
                 case PieceType.King:
                     possibleMoves.AddRange(GetAroundCell(origin, pieceToMove));
-                    castingMoves = CheckCastling(origin, pieceToMove).ToList();
-                    possibleMoves.AddRange(castingMoves);
+                    castlingMoves = CheckCastling(origin, pieceToMove).ToList();
+                    possibleMoves.AddRange(castlingMoves);
                     break;
                 case PieceType.Queen:
                     possibleMoves.AddRange(GetDiagonal(origin, pieceToMove));
@@ -300,7 +299,7 @@ public class Board : MonoBehaviour
 
             foreach (var target in possibleMoves)
             {
-                if (castingMoves.Contains(target))
+                if (castlingMoves.Contains(target))
                 {
                     target.OccupyingPiece.GetComponent<PieceBase>().OnCastlingTarget.SetActive(true);
                 }
@@ -325,16 +324,16 @@ public class Board : MonoBehaviour
         {
             if ((pieceToMove.Forward > 0 && origin.y == 0 && origin.x == 4) || (pieceToMove.Forward < 0 && origin.y == YCellCount - 1 && origin.x == 4))
             {
-                var hor = GetHorizontal(origin, pieceToMove, true);
+                var horizontalCells = GetHorizontal(origin, pieceToMove, true);
 
-                foreach (var boardCell in hor)
+                foreach (var boardCell in horizontalCells)
                 {
                     if (boardCell.OccupyingPiece != null)
                     {
-                        var piece2 = boardCell.OccupyingPiece.GetComponent<PieceBase>();
-                        if (piece2.Type == PieceType.Tower && !piece2.HasMovedOnce)
+                        var tower = boardCell.OccupyingPiece.GetComponent<PieceBase>();
+                        if (tower.Type == PieceType.Tower && !tower.HasMovedOnce)
                         {
-                            piece2.ActionOnNextClick = CastlingAction;
+                            tower.ActionOnNextClick = CastlingAction;
                             cells.Add(boardCell);
                         }
                     }
@@ -390,8 +389,8 @@ public class Board : MonoBehaviour
             int xAttackCell = origin.x - 1;
             if (xAttackCell >= 0 && xAttackCell < _xCellCount && _boardCells[xAttackCell, j].OccupyingPiece != null)
             {
-                var ennemy = _boardCells[xAttackCell, j].OccupyingPiece.GetComponent<PieceBase>();
-                if (ennemy.Owner != pieceToMove.Owner || includeProtection)
+                var enemy = _boardCells[xAttackCell, j].OccupyingPiece.GetComponent<PieceBase>();
+                if (enemy.Owner != pieceToMove.Owner || includeProtection)
                 {
                     cells.Add(_boardCells[xAttackCell, j]);
                 }
@@ -399,8 +398,8 @@ public class Board : MonoBehaviour
             xAttackCell = origin.x + 1;
             if (xAttackCell >= 0 && xAttackCell < _xCellCount && _boardCells[xAttackCell, j].OccupyingPiece != null)
             {
-                var ennemy = _boardCells[xAttackCell, j].OccupyingPiece.GetComponent<PieceBase>();
-                if (ennemy.Owner != pieceToMove.Owner || includeProtection)
+                var enemy = _boardCells[xAttackCell, j].OccupyingPiece.GetComponent<PieceBase>();
+                if (enemy.Owner != pieceToMove.Owner || includeProtection)
                 {
                     cells.Add(_boardCells[xAttackCell, j]);
                 }

@@ -235,14 +235,14 @@ public class ChezzPhotonManager : MonoBehaviour
     {
         // The texture size is only a placeholder; LoadImageIntoTexture resizes it to the
         // downloaded image.
-        WWW WWW_FBPicture = new WWW("http://graph.facebook.com/" + facebookID + "/picture?width=300&height=300");
-        yield return WWW_FBPicture;
+        WWW www = new WWW("http://graph.facebook.com/" + facebookID + "/picture?width=300&height=300");
+        yield return www;
 
         // One texture is kept and loaded again for each opponent.
         if (_fbPicture == null)
             _fbPicture = new Texture2D(300, 300);
-        WWW_FBPicture.LoadImageIntoTexture(_fbPicture);
-        WWW_FBPicture.Dispose();
+        www.LoadImageIntoTexture(_fbPicture);
+        www.Dispose();
         otherGuyView.FbPic.texture = _fbPicture;
     }
 

@@ -49,14 +49,14 @@ public class CurrencyController : MonoBehaviour
 		StartCoroutine(DoPlayAndDestroy(go));
 	}
 
-	IEnumerator DoPlayAndDestroy(GameObject gainGo)
+	IEnumerator DoPlayAndDestroy(GameObject currencyGo)
 	{
-		Animation anim = gainGo.GetComponent<Animation>();
+		Animation anim = currencyGo.GetComponent<Animation>();
 		anim.Play();
 		while (anim.isPlaying)
 			yield return null;
 
 		// Each floating text destroys itself when its animation ends.
-		GameObject.Destroy(gainGo);
+		GameObject.Destroy(currencyGo);
 	}
 }

@@ -12,7 +12,7 @@ public class FitSizeToScreen : MonoBehaviour
     {
         RectTransform rt = transform as RectTransform;
 
-        int width = (int)((float)height * ((float)Screen.width / (float)Screen.height));
+        int width = (int)(height * ((float)Screen.width / Screen.height));
 
         rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
     }

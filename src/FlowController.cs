@@ -284,8 +284,8 @@ public class FlowController : MonoBehaviour
             }
             if (_parameter.LevelData.ModifierPrefab != null)
             {
-                GameObject modifierPrefab = Instantiate<GameObject>(_parameter.LevelData.ModifierPrefab);
-                modifierPrefab.transform.position = Vector3.zero;
+                GameObject modifier = Instantiate<GameObject>(_parameter.LevelData.ModifierPrefab);
+                modifier.transform.position = Vector3.zero;
             }
         }
         
