@@ -99,8 +99,7 @@ public class Trap : MonoBehaviour {
                     trappedPiece.DestroyPiece();
                     break;
                 case TrapActivationType.PlayAnimation:
-                    var anim = trappedPiece.GetComponent<Animator>();
-                    anim.SetTrigger(_activations[i].ValueName);
+                    trappedPiece.GetComponent<Animator>().SetTrigger(_activations[i].ValueName);
                     break;
                 case TrapActivationType.ModifyCooldown:
                     // Multipliers compound: two activations with 0.5 leave a quarter of the

@@ -113,14 +113,14 @@ public class TutorialStepBase : MonoBehaviour
                 break;
         }
 
-        GameObject prefab = Instantiate(Resources.Load(resourceName), Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject pieceGo = Instantiate(Resources.Load(resourceName), Vector3.zero, Quaternion.identity) as GameObject;
         BoardCell cell = board.BoardCells[x, y];
-        prefab.transform.SetParent(cell.transform);
+        pieceGo.transform.SetParent(cell.transform);
 
-        prefab.transform.localPosition = Vector3.zero;
-        prefab.transform.localScale = Vector3.one;
+        pieceGo.transform.localPosition = Vector3.zero;
+        pieceGo.transform.localScale = Vector3.one;
 
-        PieceBase piece = prefab.GetComponent<PieceBase>();
+        PieceBase piece = pieceGo.GetComponent<PieceBase>();
         piece.LogicId = logicID;
 
         if (forLocalPlayer)
@@ -140,7 +140,7 @@ public class TutorialStepBase : MonoBehaviour
         piece.HasMovedOnce = true;
 
         // The cell must point at the new piece, or board logic treats the cell as empty.
-        cell.OccupyingPiece = prefab;
+        cell.OccupyingPiece = pieceGo;
 
         return piece;
     }

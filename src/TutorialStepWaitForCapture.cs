@@ -15,8 +15,7 @@ public class TutorialStepWaitForCapture : TutorialStepBase
     {
         base.Begin();
 
-        PieceBase[] pieces = FindObjectsOfType<PieceBase>();
-        PieceBase capturedPiece = pieces.ToList().Find(p => p.LogicId == _pieceId);
+        PieceBase capturedPiece = FindObjectsOfType<PieceBase>().ToList().Find(p => p.LogicId == _pieceId);
 
         StartCoroutine(WaitForCapture(capturedPiece));
     }

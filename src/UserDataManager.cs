@@ -99,8 +99,7 @@ public class UserDataManager : MonoBehaviour
         _userProfile = new UserProfile(!PlayerPrefs.HasKey("SerializedProfile"));
         if (PlayerPrefs.HasKey("SerializedProfile"))
         {
-            string str = PlayerPrefs.GetString("SerializedProfile");
-            _userProfile = JsonConvert.DeserializeObject<UserProfile>(str);
+            _userProfile = JsonConvert.DeserializeObject<UserProfile>(PlayerPrefs.GetString("SerializedProfile"));
         }
     }
 
@@ -211,8 +210,7 @@ public class UserDataManager : MonoBehaviour
 
                         // The server has already taken the ranked entry price. The profile copies
                         // its total instead of subtracting locally.
-                        int pawn = (int)response.ScriptData.GetInt(Constants.kCurrencyName);
-                        _userProfile.PawnCount = pawn;
+                        _userProfile.PawnCount = (int)response.ScriptData.GetInt(Constants.kCurrencyName);
 
                         Debug.Log("start game : " + _currentGameId);
                     }
@@ -341,8 +339,8 @@ public class UserDataManager : MonoBehaviour
                         {
                             int newXp = (int)data.GetInt(Constants.kXp);
                             int lvl = (int)data.GetInt(Constants.kLevel);
-                            int nextLvl = (int)data.GetInt(Constants.kNextLevelXp);
-                            int prevLvl = (int)data.GetInt(Constants.kPrevLevelXp);
+                            int nextLevelXp = (int)data.GetInt(Constants.kNextLevelXp);
+                            int prevLevelXp = (int)data.GetInt(Constants.kPrevLevelXp);
                             ResultHolder result = FindObjectOfType<ResultHolder>();
                             // The difference is added, not assigned, so XP from several AddXP
                             // calls adds up on the same ResultHolder. For example, +40 and then
@@ -363,8 +361,8 @@ public class UserDataManager : MonoBehaviour
 
                             _userProfile.xp = newXp;
                             _userProfile.level = lvl;
-                            _userProfile.nextLevelXp = nextLvl;
-                            _userProfile.prevLevelXp = prevLvl;
+                            _userProfile.nextLevelXp = nextLevelXp;
+                            _userProfile.prevLevelXp = prevLevelXp;
                         }
                     }
                     else
@@ -744,12 +742,11 @@ public class UserDataManager : MonoBehaviour
                     // pushing the local profile again.
                     PlayerPrefs.DeleteKey("UseLocalProfile");
 
-                    int pawn = (int)response.ScriptData.GetInt(Constants.kCurrencyName);
-                    _userProfile.PawnCount = pawn;
+                    _userProfile.PawnCount = (int)response.ScriptData.GetInt(Constants.kCurrencyName);
 
-                    _userProfile.xp = (int)(response.ScriptData.GetInt(Constants.kXp) ?? 0);
-                    _userProfile.prevLevelXp = (int)(response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0);
-                    _userProfile.nextLevelXp = (int)(response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0);
+                    _userProfile.xp = response.ScriptData.GetInt(Constants.kXp) ?? 0;
+                    _userProfile.prevLevelXp = response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0;
+                    _userProfile.nextLevelXp = response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0;
                     _userProfile.level = (int)(response.ScriptData.GetFloat(Constants.kLevel) ?? 0);
                     _userProfile.Inventory = new List<string>();
 
@@ -770,14 +767,14 @@ public class UserDataManager : MonoBehaviour
                         }
 
                         List<SkinSet> sets = GameDataManager.Instance.SkinSets;
-                        foreach (SkinSet k in sets)
+                        foreach (SkinSet skinSet in sets)
                         {
-                            long? ownedSkin = inventory.GetNumber(k.Id);
+                            long? ownedSkin = inventory.GetNumber(skinSet.Id);
                             if (ownedSkin != null)
                             {
                                 if (ownedSkin > 0)
                                 {
-                                    _userProfile.Inventory.Add(k.Id);
+                                    _userProfile.Inventory.Add(skinSet.Id);
                                 }
                             }
                         }
@@ -871,9 +868,9 @@ public class UserDataManager : MonoBehaviour
                 _isSaving = false;
                 if (!response.HasErrors)
                 {
-                    _userProfile.xp = (int)(response.ScriptData.GetInt(Constants.kXp) ?? 0);
-                    _userProfile.prevLevelXp = (int)(response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0);
-                    _userProfile.nextLevelXp = (int)(response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0);
+                    _userProfile.xp = response.ScriptData.GetInt(Constants.kXp) ?? 0;
+                    _userProfile.prevLevelXp = response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0;
+                    _userProfile.nextLevelXp = response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0;
                     _userProfile.level = (int)(response.ScriptData.GetFloat(Constants.kLevel) ?? 0);
 
                     OnUserDataRefreshed.Invoke();
@@ -1035,8 +1032,7 @@ public class UserDataManager : MonoBehaviour
 
                 _userProfile.DisplayName = response.DisplayName;
 
-                int pawn = (int)response.Currency1.Value;
-                _userProfile.PawnCount = pawn;
+                _userProfile.PawnCount = (int)response.Currency1.Value;
 
                 if (response.ExternalIds != null)
                 {
@@ -1068,14 +1064,14 @@ public class UserDataManager : MonoBehaviour
                     }
 
                     List<SkinSet> sets = GameDataManager.Instance.SkinSets;
-                    foreach (SkinSet k in sets)
+                    foreach (SkinSet skinSet in sets)
                     {
-                        long? ownedSkin = response.VirtualGoods.GetNumber(k.Id);
+                        long? ownedSkin = response.VirtualGoods.GetNumber(skinSet.Id);
                         if (ownedSkin != null)
                         {
                             if (ownedSkin > 0)
                             {
-                                _userProfile.Inventory.Add(k.Id);
+                                _userProfile.Inventory.Add(skinSet.Id);
                             }
                         }
                     }
@@ -1146,30 +1142,30 @@ public class UserDataManager : MonoBehaviour
                     var hasSetUp = data.GetString(Constants.kUserNameSetup);
                     // The flag is stored on the server as bool.ToString(), so only the exact
                     // string "True" counts as set up.
-                    _userProfile.HasSetupUserName = (hasSetUp == true.ToString()) ? true : false;
+                    _userProfile.HasSetupUserName = hasSetUp == true.ToString();
                     _userProfile.IsAdmin = data.GetBoolean("isAdmin") ?? false;
-                    _userProfile.xp = (int)(response.ScriptData.GetInt(Constants.kXp) ?? 0);
-                    _userProfile.prevLevelXp = (int)(response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0);
-                    _userProfile.nextLevelXp = (int)(response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0);
-                    _userProfile.Region = (int)(response.ScriptData.GetInt(Constants.kRegion) ?? 0);
+                    _userProfile.xp = response.ScriptData.GetInt(Constants.kXp) ?? 0;
+                    _userProfile.prevLevelXp = response.ScriptData.GetInt(Constants.kPrevLevelXp) ?? 0;
+                    _userProfile.nextLevelXp = response.ScriptData.GetInt(Constants.kNextLevelXp) ?? 0;
+                    _userProfile.Region = response.ScriptData.GetInt(Constants.kRegion) ?? 0;
                     _userProfile.level = (int)(data.GetFloat(Constants.kLevel) ?? 0);
                     // A player with no stored rating starts at 1000. The rating history starts
                     // with that same single value, so a graph of it is never empty.
-                    _userProfile.rating = (int)(data.GetInt(Constants.kRating) ?? 1000);
-                    _userProfile.KnightSpeed = (int)(data.GetInt(Constants.kArmyKnightSpeed) ?? 0);
-                    _userProfile.BishopSpeed = (int)(data.GetInt(Constants.kArmyBishopSpeed) ?? 0);
-                    _userProfile.TowerSpeed = (int)(data.GetInt(Constants.kArmyTowerSpeed) ?? 0);
-                    _userProfile.QueenSpeed = (int)(data.GetInt(Constants.kArmyQueenSpeed) ?? 0);
-                    _userProfile.KingSpeed = (int)(data.GetInt(Constants.kArmyKingSpeed) ?? 0);
-                    _userProfile.PawnSpeed = (int)(data.GetInt(Constants.kArmyPawnSpeed) ?? 0);
-                    _userProfile.KnightCooldown = (int)(data.GetInt(Constants.kArmyKnightCooldown) ?? 0);
-                    _userProfile.BishopCooldown = (int)(data.GetInt(Constants.kArmyBishopCooldown) ?? 0);
-                    _userProfile.TowerCooldown = (int)(data.GetInt(Constants.kArmyTowerCooldown) ?? 0);
-                    _userProfile.QueenCooldown = (int)(data.GetInt(Constants.kArmyQueenCooldown) ?? 0);
-                    _userProfile.KingCooldown = (int)(data.GetInt(Constants.kArmyKingCooldown) ?? 0);
-                    _userProfile.PawnCooldown = (int)(data.GetInt(Constants.kArmyPawnCooldown) ?? 0);
-                    _userProfile.CurrentLevel = (int)(data.GetInt(Constants.kCurrentLevel) ?? 0);
-                    _userProfile.CurrentStory = (int)(data.GetInt(Constants.kCurrentStory) ?? 0);
+                    _userProfile.rating = data.GetInt(Constants.kRating) ?? 1000;
+                    _userProfile.KnightSpeed = data.GetInt(Constants.kArmyKnightSpeed) ?? 0;
+                    _userProfile.BishopSpeed = data.GetInt(Constants.kArmyBishopSpeed) ?? 0;
+                    _userProfile.TowerSpeed = data.GetInt(Constants.kArmyTowerSpeed) ?? 0;
+                    _userProfile.QueenSpeed = data.GetInt(Constants.kArmyQueenSpeed) ?? 0;
+                    _userProfile.KingSpeed = data.GetInt(Constants.kArmyKingSpeed) ?? 0;
+                    _userProfile.PawnSpeed = data.GetInt(Constants.kArmyPawnSpeed) ?? 0;
+                    _userProfile.KnightCooldown = data.GetInt(Constants.kArmyKnightCooldown) ?? 0;
+                    _userProfile.BishopCooldown = data.GetInt(Constants.kArmyBishopCooldown) ?? 0;
+                    _userProfile.TowerCooldown = data.GetInt(Constants.kArmyTowerCooldown) ?? 0;
+                    _userProfile.QueenCooldown = data.GetInt(Constants.kArmyQueenCooldown) ?? 0;
+                    _userProfile.KingCooldown = data.GetInt(Constants.kArmyKingCooldown) ?? 0;
+                    _userProfile.PawnCooldown = data.GetInt(Constants.kArmyPawnCooldown) ?? 0;
+                    _userProfile.CurrentLevel = data.GetInt(Constants.kCurrentLevel) ?? 0;
+                    _userProfile.CurrentStory = data.GetInt(Constants.kCurrentStory) ?? 0;
                     _userProfile.ratingHistory = data.GetIntList(Constants.kRatingHistory);
                     if (_userProfile.ratingHistory == null || _userProfile.ratingHistory.Count == 0)
                     {
@@ -1252,5 +1248,4 @@ public class UserDataManager : MonoBehaviour
 
     private bool _requestDone;
     private bool _hasLoadedLobby;
-    private float tmp;
 }

@@ -151,7 +151,7 @@ public class UserProfile
     /// Graph API callback. It marks the picture as loaded even on error, so a failed request is not
     /// retried until ResetPicture.
     /// </summary>
-    void GetPicture(IGraphResult result)
+    void OnPictureReceived(IGraphResult result)
     {
         Debug.Log("pic received!");
         _fbPicIsLoaded = true;
@@ -190,7 +190,7 @@ public class UserProfile
             if (FB.IsLoggedIn && !_isRequestingFBPicture)
             {
                 _isRequestingFBPicture = true;
-                FB.API("/me/picture?width=" + "300" + "&height=" + "300", HttpMethod.GET, GetPicture);
+                FB.API("/me/picture?width=300&height=300", HttpMethod.GET, OnPictureReceived);
             }
         }
 

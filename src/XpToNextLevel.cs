@@ -29,7 +29,7 @@ public class XpToNextLevel : MonoBehaviour
 			// divide by zero.
 			int totalXpInLevel = UserDataManager.Instance.UserProfile.nextLevelXp - UserDataManager.Instance.UserProfile.prevLevelXp;
 			int currentXp = UserDataManager.Instance.UserProfile.xp - UserDataManager.Instance.UserProfile.prevLevelXp;
-			_image.fillAmount = (float)currentXp / (float)totalXpInLevel;
+			_image.fillAmount = (float)currentXp / totalXpInLevel;
 		}
 	}
 }
