@@ -19,8 +19,8 @@ namespace DRAVETIA
     {
         private const string LOG_TAG = "FireRooster";
         /// <summary>
-        /// The collector is always the one the FIREROOSTER_URL setting names, by default the
-        /// stand-in server on this machine, whatever address the caller gives.
+        /// The collector is always the one the FIREROOSTER_URL setting names, by default a
+        /// collector on this machine, whatever address the caller gives.
         /// </summary>
         private const string COLLECTOR_URL_SETTING = "FIREROOSTER_URL";
         private const string DEFAULT_COLLECTOR_URL = "http://127.0.0.1:6001/";

@@ -19,10 +19,9 @@ namespace DRAVETIA.Event
         internal const string REPR_PLAYER_SCORE = "player_score";
         internal const string REPR_PLAYED_TIME = "played_time";
         /// <summary>
-        /// The constant is named PLAYED, but its key is "player_moves_amount", the same key the
-        /// completed event uses.
+        /// The same key the completed event uses.
         /// </summary>
-        internal const string REPR_PLAYED_MOVES_AMOUNT = "player_moves_amount";
+        internal const string REPR_PLAYER_MOVES_AMOUNT = "player_moves_amount";
         /// <summary>
         /// Fail reasons are sent as a single string, not a list.
         /// </summary>
@@ -58,7 +57,7 @@ namespace DRAVETIA.Event
         }
         public EventPuzzleProgressionFailed SetPlayerMovesAmount(int movesAmount)
         {
-            this.AddParam(EventPuzzleProgressionFailed.REPR_PLAYED_MOVES_AMOUNT, movesAmount);
+            this.AddParam(EventPuzzleProgressionFailed.REPR_PLAYER_MOVES_AMOUNT, movesAmount);
             return this;
         }
         public EventPuzzleProgressionFailed SetPlayerFailedReasons(string failReasons)

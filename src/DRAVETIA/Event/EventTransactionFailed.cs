@@ -53,9 +53,9 @@ namespace DRAVETIA.Event
         /// <summary>
         /// The store id is stored under the key "store".
         /// </summary>
-        public EventTransactionFailed SetStoreId(string StoreId)
+        public EventTransactionFailed SetStoreId(string storeId)
         {
-            this.AddParam(EventTransactionFailed.REPR_STORE, StoreId);
+            this.AddParam(EventTransactionFailed.REPR_STORE, storeId);
             return this;
         }
         public EventTransactionFailed SetProductId(string productId)
